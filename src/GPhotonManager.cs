@@ -570,7 +570,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     return PhotonNetwork.ConnectUsingSettings(gameVersion);
   }
     
-  public void Disconnect(Action callback, bool reconnect)
+  public void Disconnect(Action callback = null, bool reconnect = false)
   {
     // A call while already disconnected or disconnecting is ignored. In that case the callback and
     // reconnect flag are not stored either.
@@ -638,7 +638,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     return m_listRoom;
   }
 
-  public bool CreateRoom(string name, int maxPlayer, Action<bool, object[]> callback, Hashtable properties, bool IsVisible, float playerTtl, float emptyRoomTtl)
+  public bool CreateRoom(string name, int maxPlayer, Action<bool, object[]> callback, Hashtable properties = null, bool IsVisible = true, float playerTtl = 0f, float emptyRoomTtl = 0f)
   {
     if (PhotonNetwork.inRoom)
       return false;
@@ -897,7 +897,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     return null;
   }
   
-  public void SetPlayerProperties(object key, object value, bool webForward)
+  public void SetPlayerProperties(object key, object value, bool webForward = false)
   {
     Hashtable properties = new Hashtable();
     properties[key] = value;

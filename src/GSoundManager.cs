@@ -236,7 +236,7 @@ public class GSoundManager : GSingletonMono<GSoundManager>
     /// A fDelay, 3D flag and distance set are applied before activation so that OnEnable picks them
     /// up.
     /// </summary>
-    public GSound Add(string strResID, bool IsLoop, Transform tmParent, bool isWorldPos, float fDelay, bool Is3DSound = false, float minDist = 1f, float maxDist = 100.0f, float volume = 1f)
+    public GSound Add(string strResID, bool IsLoop = false, Transform tmParent = null, bool isWorldPos = false, float fDelay = 0f, bool Is3DSound = false, float minDist = 1f, float maxDist = 100.0f, float volume = 1f)
     {
         if (string.IsNullOrEmpty(strResID))
         {

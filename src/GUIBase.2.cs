@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using Soltevo;
 //------------------------------------------------------------
 //! UI 애니메이션 스크립트.
 /// \UI Animation.cs 의 주석을 참고.

@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Soltevo.Audio;
-using Soltevo;
-using Soltevo.Network;
-using Soltevo.Misc;
-using Soltevo.CodeGenerator;
 #region GUI Manager
 //************************************************************
 //! GUI 관리자스크립트

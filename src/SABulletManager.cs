@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class SABulletManager {
 
-    private GCryptValue< int > m_cvAllocIndex = null;
+    private GCryptValue< int > m_cvAllocIndex;
 
     private Dictionary< int , SAObjectBullet > m_hashData = new Dictionary< int , SAObjectBullet >();
     public Dictionary< int , SAObjectBullet > hashData { get { return m_hashData; } }

@@ -13,13 +13,13 @@ public class SAEventManager : GSingletonMono< SAEventManager > {
 
     public class S_Event {
 
-        private GCryptValue<int> m_cvIndex = null;
-        private GCryptValue<SACSVEvent.E_GROUP> m_cvGroup = null;
-        private GCryptValue<int> m_cvLeftTime= null;
-        private GCryptValue<string> m_cvBegin = null;
-        private GCryptValue<string> m_cvEnd = null;
-        private GCryptValue<float> m_cvValue = null;
-        private GCryptValue<string> m_cvUrl = null;
+        private GCryptValue<int> m_cvIndex;
+        private GCryptValue<SACSVEvent.E_GROUP> m_cvGroup;
+        private GCryptValue<int> m_cvLeftTime;
+        private GCryptValue<string> m_cvBegin;
+        private GCryptValue<string> m_cvEnd;
+        private GCryptValue<float> m_cvValue;
+        private GCryptValue<string> m_cvUrl;
 
         public int index { get { return m_cvIndex.value; } set { m_cvIndex.value = value; } }
         public SACSVEvent.E_GROUP group { get { return m_cvGroup.value; } set { m_cvGroup.value = value; } }

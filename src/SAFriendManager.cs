@@ -11,11 +11,11 @@ using Newtonsoft.Json;
 public class SAFriendManager : GSingletonMono< SAFriendManager > {
     public class S_Data {
 
-        private GCryptValue< string > m_cvUId = null;
-        private GCryptValue< string > m_cvNickname = null;
-        private GCryptValue< int > m_cvUserExp = null;
+        private GCryptValue< string > m_cvUId;
+        private GCryptValue< string > m_cvNickname;
+        private GCryptValue< int > m_cvUserExp;
         private GCryptValue<int> m_cvWinPoint;
-        private GCryptValue< DateTime > m_cvAccTime = null;
+        private GCryptValue< DateTime > m_cvAccTime;
         
         public string uid { get { return m_cvUId.value; } set { m_cvUId.value = value; } }
         public string nickName { get { return m_cvNickname.value; } set { m_cvNickname.value = value; } }
@@ -35,7 +35,7 @@ public class SAFriendManager : GSingletonMono< SAFriendManager > {
         Total ,
     }
 
-    private GCryptValue< int > m_cvDeleteCount = null;
+    private GCryptValue< int > m_cvDeleteCount;
 
     private Dictionary< string , E_STATUS > m_hashStatus = new Dictionary< string , E_STATUS >();
     private Dictionary< string , S_Data > m_hashData = new Dictionary< string , S_Data >();
@@ -414,7 +414,7 @@ public class SAFriendManager : GSingletonMono< SAFriendManager > {
 
     private void OnWebResponseUserSummaryCB(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp) {
         NetBase.UserSummary.Ack ack = null;
-        switch(SAWeb.Response(req, resp, ref ack)) {
+        switch(SAWeb.Response(req, resp, out ack)) {
         case SAWeb.E_RESPONSE.Success:
             AddData(ack.Summary.Uid, ack.Summary.Nick, ack.Summary.Exp, ack.Summary.WP, null, GDateTime.Now);
             break;
@@ -422,7 +422,7 @@ public class SAFriendManager : GSingletonMono< SAFriendManager > {
             break;
         case SAWeb.E_RESPONSE.Server:
             {
-                var decrypted = GCrypt.AES_decrypt(System.Text.Encoding.UTF8.GetString(req.RawData), "AES_KEY_PLACEHOLDER");
+                var decrypted = GCrypt.AES_decrypt(System.Text.Encoding.UTF8.GetString(req.RawData), SAWeb.AES_KEY);
                 var origReq = JsonConvert.DeserializeObject<NetBase.UserSummary.Req>(decrypted);
                 // The failed uid is recovered by decrypting the original request body; sorting
                 // keeps the list usable by BinarySearch.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameTable;
 
 /// <summary>
 /// Counts items that can be unlocked or levelled up, for menu badges. Each count is cached and only

@@ -2,7 +2,6 @@
 // 알림 관리
 // =====================================================================================
 using UnityEngine;
-using GameTable;
 using Newtonsoft.Json;
 using System;
 

@@ -5,7 +5,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GP = GPPathFind;
 
 public class SAObjectAIAntenna : SAObjectAI {
 	#region class

@@ -535,7 +535,7 @@ public class SAPlayFuncManager : GSingletonMono<SAPlayFuncManager>
 		GSingletonPun<GPhotonManager>.Inst.Instantiate("Prefabs/PhotonObject");
 		GSingletonMono<SAPlayManager>.Inst.SetTeam(GSingletonPun<GPhotonManager>.Inst.objMyPlayer.photonView.ownerId, PunTeams.Team.blue);
 
-		(GSingletonPun<GPhotonManager>.Inst.objMyPlayer as SAObjectSync).SendSettingRoomData(charID, 1, 0, 0, weaponID, 1);
+		(GSingletonPun<GPhotonManager>.Inst.objMyPlayer as SAObjectSync).SendSettingRoomData(charID, 1, 0, 0, weaponID, 1, true);
 		GSingletonPun<GPhotonManager>.Inst.LoadLevel("SceneLoading");
 	}
 	

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using SACSVWeapon = SCSVWeapon.SACSVWeapon;
 
 /// <summary>
 /// Assigns each human or computer player a stable slot in their team's list so start positions are
@@ -28,10 +27,10 @@ public class SAPlayRespawnPos
         for (int i = 0; i < GSingletonPun<GPhotonManager>.Inst.roomPlayerList.Length; i++)
         {
             PunTeams.Team team = GSingletonMono<SAPlayManager>.Inst.GetTeam(GSingletonPun<GPhotonManager>.Inst.roomPlayerList[i].ID);
-            SCSVMap.SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
+            SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
             // Blackout maps put everyone in the single "none" list, so slots are counted across
             // all players instead of per team.
-            if (map.type.value == SCSVMap.SACSVMap.E_TYPE.Blackout)
+            if (map.type.value == SACSVMap.E_TYPE.Blackout)
             {
                 team = PunTeams.Team.none;
             }
@@ -47,8 +46,8 @@ public class SAPlayRespawnPos
         while (iter.MoveNext())
         {
             PunTeams.Team team = iter.Current.Value.team;
-            SCSVMap.SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
-            if (map.type.value == SCSVMap.SACSVMap.E_TYPE.Blackout)
+            SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
+            if (map.type.value == SACSVMap.E_TYPE.Blackout)
             {
                 team = PunTeams.Team.none;
             }
@@ -98,9 +97,9 @@ public class SAPlayRespawnPos
         PunTeams.Team team = GSingletonMono<SAPlayManager>.Inst.GetTeam(index);
         string userID = string.Empty;
 
-        SCSVMap.SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
+        SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
         // Must match the Blackout rule in Init, or the lookup would search the wrong list.
-        if (map.type.value == SCSVMap.SACSVMap.E_TYPE.Blackout)
+        if (map.type.value == SACSVMap.E_TYPE.Blackout)
         {
             team = PunTeams.Team.none;
         }

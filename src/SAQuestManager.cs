@@ -1,27 +1,23 @@
 using UnityEngine;
 
-using NetBase = SCNetBase.SACNetBase;
-using SACSVConfig = SCSVConfig.SACSVConfig;
-using SACSVQuest = SCSVQuest.SACSVQuest;
-using SACSVCharacter = SCSVCharacter.SACSVCharacter;
-using SACSVWeapon = SCSVWeapon.SACSVWeapon;
+using NetBase;
 
 public class SAQuestManager : GSingletonMono<SAQuestManager>
 {
     // sync quest id. 0 is clear
-    private GCryptValue<int> m_cvID = null;
+    private GCryptValue<int> m_cvID;
     // sync target id
-    private GCryptValue<int> m_cvTargetID = null;
+    private GCryptValue<int> m_cvTargetID;
     // sync progress id
-    private GCryptValue<int> m_cvProgress = null;
+    private GCryptValue<int> m_cvProgress;
     // no sync show progress
-    private GCryptValue<int> m_cvProgressNotice = null;
+    private GCryptValue<int> m_cvProgressNotice;
     // sync receive count
-    private GCryptValue<int> m_cvRecv = null;
+    private GCryptValue<int> m_cvRecv;
     // sync recv total count
-    private GCryptValue<int> m_cvRecvCount = null;
-    private GCryptValue<bool> m_cvEnableChange = null;
-    private GCryptValue<bool> m_cvEnableReward = null;
+    private GCryptValue<int> m_cvRecvCount;
+    private GCryptValue<bool> m_cvEnableChange;
+    private GCryptValue<bool> m_cvEnableReward;
     // reset time
     private System.DateTime m_dtReward = new System.DateTime();
     // csv data
@@ -165,7 +161,7 @@ public class SAQuestManager : GSingletonMono<SAQuestManager>
         this.progress = progress;
     }
 
-    public void UpdateAmount(SACSVQuest.E_TARGET_TYPE type, int targetId, int amount)
+    public void UpdateAmount(SACSVQuest.E_TARGET_TYPE type, int targetId = 0, int amount = 1)
     {
         if (0 == this.id)
         {
@@ -193,17 +189,25 @@ public class SAQuestManager : GSingletonMono<SAQuestManager>
                 return;
             }
         }
+        else if (type == SACSVQuest.E_TARGET_TYPE.Rank)
+        {
+            // Rank quests pass the finishing rank as targetId; only ranks within the first value count.
+            if (m_stCSV.targetCount[0].value < targetId)
+            {
+                return;
+            }
+        }
 
         // A non-zero target mode requires the current map type to match; maps other than Antenna
         // and Blackout never match.
         if ((int)m_stCSV.targetMode.value != 0)
         {
             SACSVQuest.E_TARGET_MODE mode = SACSVQuest.E_TARGET_MODE.None;
-            SCSVMap.SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
+            SACSVMap.S_Data map = GSingletonMono<SAPlayManager>.Inst.csvMap;
             switch (map.type.value)
             {
-                case SCSVMap.SACSVMap.E_TYPE.Antenna: mode = SACSVQuest.E_TARGET_MODE.TeamBattle; break;
-                case SCSVMap.SACSVMap.E_TYPE.Blackout: mode = SACSVQuest.E_TARGET_MODE.BattleSchool; break;
+                case SACSVMap.E_TYPE.Antenna: mode = SACSVQuest.E_TARGET_MODE.TeamBattle; break;
+                case SACSVMap.E_TYPE.Blackout: mode = SACSVQuest.E_TARGET_MODE.BattleSchool; break;
             }
             if (mode != m_stCSV.targetMode.value)
             {

@@ -1,23 +1,23 @@
 using System.Collections.Generic;
 
-using NetBase = SCNetBase.SACNetBase;
+using NetBase;
 
 public class SARankManager : GSingletonMono<SARankManager>
 {
     public class S_Data
     {
         // sync uid
-        private GCryptValue<string> m_cvUid = null;
+        private GCryptValue<string> m_cvUid;
         // sync nickname
-        private GCryptValue<string> m_cvNickname = null;
+        private GCryptValue<string> m_cvNickname;
         // sync rank
-        private GCryptValue<int> m_cvRank = null;
+        private GCryptValue<int> m_cvRank;
         // sync user level
-        private GCryptValue<int> m_cvUserLevel = null;
+        private GCryptValue<int> m_cvUserLevel;
         // sync last winpoint
-        private GCryptValue<int> m_cvPrevWinPoint = null;
+        private GCryptValue<int> m_cvPrevWinPoint;
         // sync current winpoint
-        private GCryptValue<int> m_cvCurrWinPoint = null;
+        private GCryptValue<int> m_cvCurrWinPoint;
 
         public string uid
         {
@@ -227,7 +227,7 @@ public class SARankManager : GSingletonMono<SARankManager>
     {
         GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(false, GUIBase.E_POPUP_TYPE.Total, GUIBase.E_SHOW_TYPE.Hide);
         NetBase.WPTopRanking.Ack ack = null;
-        switch (SAWeb.Response<NetBase.WPTopRanking.Ack>(req, resp, ref ack))
+        switch (SAWeb.Response<NetBase.WPTopRanking.Ack>(req, resp, out ack))
         {
             case SAWeb.E_RESPONSE.Success:
                 {

@@ -161,7 +161,7 @@ public class SASceneLoading : MonoBehaviour
 		if (0 < GSingletonMono<SAPlayManager>.Inst.aiPlayer.hashPlayer.Count 
 			&& false == GSingletonMono<SAPlayManager>.Inst.aiPlayer.isUpdateLevel)
 		{
-			GSingletonPun<GPhotonManager>.Inst.SendRaiseEvent(IDEvent.E_TYPE.UpdateLevel, string.Empty, EventCaching.AddToRoomCacheGlobal, false, true);
+			GSingletonPun<GPhotonManager>.Inst.SendRaiseEvent((byte)IDEvent.E_TYPE.UpdateLevel, string.Empty, EventCaching.AddToRoomCacheGlobal, false, true, null);
 		}
 	}
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using NetBase=SANetBase.NetBase;
+using NetBase;
 using System;
 /// <summary>
 /// [SA->SB]

@@ -376,7 +376,7 @@ public class SAUIBoxInfo : GUIBase
 	{
 		NetBase.BoxOpen.Ack ackPacket = null;
 
-		switch(SAWeb.Response(req, resp, ref ackPacket))
+		switch(SAWeb.Response(req, resp, out ackPacket))
 		{
 			case SAWeb.E_RESPONSE.Success:
 			{
@@ -451,7 +451,7 @@ public class SAUIBoxInfo : GUIBase
 	{
 		NetBase.BoxOpenImmediately.Ack ackPacket = null;
 
-		switch(SAWeb.Response(req, resp, ref ackPacket))
+		switch(SAWeb.Response(req, resp, out ackPacket))
 		{
 			case SAWeb.E_RESPONSE.Success:
 			{

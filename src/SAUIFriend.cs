@@ -189,7 +189,7 @@ public class SAUIFriend : GUIBase
 		item.tmCache.localPosition = Vector3.zero;
 		item.tmCache.localRotation = Quaternion.identity;
 		item.tmCache.localScale = Vector3.one;
-		item.Show(true);
+		item.Show(true, E_POPUP_TYPE.Fixed);
 
 		listItem.Add(item);
 
@@ -307,7 +307,7 @@ public class SAUIFriend : GUIBase
 			item.tmCache.localPosition = Vector3.zero;
 			item.tmCache.localRotation = Quaternion.identity;
 			item.tmCache.localScale = Vector3.one;
-			item.Show(true);
+			item.Show(true, E_POPUP_TYPE.Fixed);
 
 			listItem.Add(item);
 		}
@@ -524,7 +524,7 @@ public class SAUIFriend : GUIBase
 		}
 		else
 		{
-			GSingletonMono<GUIManager>.Inst.Get<SAUIFriendSearch>().Show(true);
+			GSingletonMono<GUIManager>.Inst.Get<SAUIFriendSearch>().Show(true, E_POPUP_TYPE.Popup);
 			GSingletonMono<GSoundManager>.Inst.Add(GSingleton<SACSVManager>.Inst.systemSound.GetData(SACSVSystemSound.E_ID.BASIC_BUTTON));
 
 			if (!string.IsNullOrEmpty(uiInputSearch.value))

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Network;
 
 // 친구, 신청 목록 팝업
 public class SAUIFriendItem : SAUIFriendItemBase {

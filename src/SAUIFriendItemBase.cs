@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network;
 using System;
 
 // 친구 리스트 팝업

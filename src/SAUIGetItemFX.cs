@@ -238,8 +238,8 @@ public class SAUIGetItemFX : GUIBase
                                        Transform src,
                                        Transform dst,
                                        Action callbackChange,
-                                       Action callbackEnd,
-                                       float duration)
+                                       Action callbackEnd = null,
+                                       float duration = 1f)
     {
         // A negative amount creates no effect and returns null, so callers must check the result.
         if (0 > amount)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ZFAccount;
 
 public class SAUILobbyShop : GUIBase
 {
@@ -170,7 +169,7 @@ public class SAUILobbyShop : GUIBase
 		else
 		{
 			CancelInvoke("_OnInvokePieceResetTime");
-			GSingletonMono<GUIManager>.Inst.Get<SAUILobbyShopConfirm>().Show(false);
+			GSingletonMono<GUIManager>.Inst.Get<SAUILobbyShopConfirm>().Show(false, E_POPUP_TYPE.Fixed);
 		}
 		
 		return true;
@@ -245,7 +244,7 @@ public class SAUILobbyShop : GUIBase
 		// still in time and under its buy limit.
 		if(m_hashPackage.TryGetValue(id, out uiCSV))
 		{
-			uiCSV.Show(false);
+			uiCSV.Show(false, E_POPUP_TYPE.Fixed);
 			m_hashPackage.Remove(id);
 
 			uiGrid[_GetSelTab(SACSVShop.E_TAB.Package)].Reposition();
@@ -304,7 +303,7 @@ public class SAUILobbyShop : GUIBase
 				if(0 < listUI.Count)
 				{
 					for(int i = 0, icnt = listUI.Count ; i < icnt ; ++i)
-						listUI[i].Show(false);
+						listUI[i].Show(false, E_POPUP_TYPE.Fixed);
 
 					listUI.Clear();
 				}
@@ -353,7 +352,7 @@ public class SAUILobbyShop : GUIBase
 			if(0 < listUI.Count)
 			{
 				for(int i = 0, icnt = listUI.Count ; i < icnt ; ++i)
-					listUI[i].Show(false);
+					listUI[i].Show(false, E_POPUP_TYPE.Fixed);
 
 				listUI.Clear();
 			}

@@ -154,7 +154,7 @@ public class SAUIMail : GUIBase
 
 		NetBase.MailItemGainAll.Ack ack = null;
 
-		switch ( SAWeb.Response<NetBase.MailItemGainAll.Ack>( req, resp, ref ack ) )
+		switch ( SAWeb.Response<NetBase.MailItemGainAll.Ack>( req, resp, out ack ) )
 		{
 		case SAWeb.E_RESPONSE.Success:
 			// Only the indexes returned in DeleteIdx are removed, so mails the server did not list

@@ -182,7 +182,7 @@ public class SAUIMailItem : GUIBase
 
 		NetBase.MailItemGain.Ack ack = null;
 
-		switch ( SAWeb.Response<NetBase.MailItemGain.Ack>( req, resp, ref ack ) )
+		switch ( SAWeb.Response<NetBase.MailItemGain.Ack>( req, resp, out ack ) )
 		{
 		case SAWeb.E_RESPONSE.Success:
 			// A box mail's grade decides whether rewards open in the box popup or the plain popup.

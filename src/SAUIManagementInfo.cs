@@ -606,7 +606,7 @@ public class SAUIManagementInfo : GUIBase
 		// Every level-up request shares this handler and parses the reply as a CharLevelUp ack.
 		// Local counts as success, and Server, Web and Json errors drop the connection for that
 		// address.
-		switch (SAWeb.Response<NetBase.CharLevelUp.Ack>(req, resp, ref ack))
+		switch (SAWeb.Response<NetBase.CharLevelUp.Ack>(req, resp, out ack))
 		{
 		case SAWeb.E_RESPONSE.Success:
 		case SAWeb.E_RESPONSE.Local:

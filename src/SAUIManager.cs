@@ -137,7 +137,7 @@ public class SAUIManager : GSingletonMono<SAUIManager>
 		}
 	}
 
-	public void Show< T >( T uiBase, bool isShow, GUIBase.E_POPUP_TYPE ePopup, bool useTexture ) where T : GUIBase
+	public void Show< T >( T uiBase, bool isShow, GUIBase.E_POPUP_TYPE ePopup, bool useTexture = false ) where T : GUIBase
 	{
 		if ( true == isShow )
 		{

@@ -20,7 +20,7 @@ public class SAUIObjectProgress : GUIBase
     /// <summary>
     /// Last seen HP, used to spot hits when enableHitReset is set.
     /// </summary>
-    GCryptValue<int>            m_cvHP          = null;
+    GCryptValue<int>            m_cvHP;
     GSound                      m_sound         = null;
 
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PunTeams;
+using static PunTeams;
 
 /// <summary>
 /// Timed match messages: slot 0 holds general notices, slot 1 team or buff lines, slot 2 the

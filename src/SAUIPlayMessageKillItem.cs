@@ -1,5 +1,5 @@
 using UnityEngine;
-using PunTeams;
+using static PunTeams;
 
 /// <summary>
 /// One feed row: left icon is the actor, right icon the target, each framed in its team colour.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PunTeams;
+using static PunTeams;
 
 /// <summary>
 /// Minimap: one pooled sprite per connected player, allies always shown and enemies only when

@@ -263,7 +263,7 @@ public class SAUIPlayResult : GUIBase
 				//포톤 서버 웹 릴레이로 변경 ( 포톤 유료버전 15만원 필요 )
 				var data = sendData;
 
-				GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(true);
+				GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(true, E_POPUP_TYPE.Fixed);
 
 				if (GSingletonMono<SATutorialManager>.Inst.isPlay)
 				{

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BestHTTP;
 using System.Collections;
 using System.Collections.Generic; // KeyValuePair
 
@@ -419,7 +420,7 @@ public class SAUIQuest : GUIBase {
         GUIManager.Inst.Get<SAUIWait>().Show(false, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
 			
 		NetBase.QuestComplete.Ack ack = null;
-        switch(SAWeb.Response<NetBase.QuestComplete.Ack>(req, resp, ref ack))
+        switch(SAWeb.Response<NetBase.QuestComplete.Ack>(req, resp, out ack))
         {
             case SAWeb.E_RESPONSE.Success:
             {

@@ -41,7 +41,7 @@ public class SAUIScreenBlur : GUIBase
         return true;
     }
     
-    public void Show(bool isActive, Camera camera, GUIBase uiParent, bool useTexture, float startDelay)
+    public void Show(bool isActive, Camera camera, GUIBase uiParent = null, bool useTexture = false, float startDelay = 0f)
     {
         // Hiding an already hidden blur is a no-op and never reaches the blur manager.
         if(false == isActive && false == this.isShow)

@@ -1,4 +1,3 @@
-using SAAction;
 using SAData;
 using UnityEngine;
 

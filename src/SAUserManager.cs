@@ -1071,7 +1071,7 @@ private class S_GetItemFX
   /// nothing is lost. Then, for any argument that is not -1, it overwrites the balance with that
   /// exact value. Pass -1 to keep the settled balance.
   /// </summary>
-  public void ReleaseGetItemFX(int gold, int cash)
+  public void ReleaseGetItemFX(int gold = -1, int cash = -1)
   {
     if(0 < m_listUIGetItemFX.Count)
     {
@@ -1079,7 +1079,7 @@ private class S_GetItemFX
       {
         if(m_listUIGetItemFX[i].isShow)
         {
-          m_listUIGetItemFX[i].Show(false);
+          m_listUIGetItemFX[i].Show(false, GUIBase.E_POPUP_TYPE.Fixed);
         } // if
       } // for
 
@@ -1156,7 +1156,7 @@ private class S_GetItemFX
   /// Adds or removes gold. With showGetFX, the balance ticks up over the effect's duration instead
   /// of changing at once. An amount of 0 does nothing.
   /// </summary>
-  public void UpdateGold(int amount, bool showGetFX, Transform tmStartPos = null, Transform tmEndPos = null)
+  public void UpdateGold(int amount, bool showGetFX = false, Transform tmStartPos = null, Transform tmEndPos = null)
   {    
     if(0 == amount)
     {
@@ -1248,7 +1248,7 @@ private class S_GetItemFX
 
 
 
-  public void UpdateCash(int amount, bool showGetFX, Transform tmStartPos = null, Transform tmEndPos = null)
+  public void UpdateCash(int amount, bool showGetFX = false, Transform tmStartPos = null, Transform tmEndPos = null)
   {    
     if(0 == amount)
     {
@@ -1415,7 +1415,7 @@ private class S_GetItemFX
   /// Fills a slot from server data. If the box is opening and time remains, its completion
   /// notification is scheduled. An out-of-range slot returns null.
   /// </summary>
-  public S_Box AddBox(int slot, int arenaGrade, int boxGrade, bool isUse, DateTime dtOpenTime, bool update)
+  public S_Box AddBox(int slot, int arenaGrade, int boxGrade, bool isUse, DateTime dtOpenTime, bool update = false)
   {
     if (0 > slot || m_boxSlot.Length <= slot)
     {

@@ -696,7 +696,7 @@ namespace NetBase
             public string ADIndex;
             public Req(string index)
             {
-                ADIndex = GCrypt.AES_decrypt(index, "");
+                ADIndex = GCrypt.AES_decrypt(index, SAWeb.AES_KEY);
             }
         }
 
@@ -706,6 +706,133 @@ namespace NetBase
             public int Index;
             public DailyQuest DailyQuest;
             public BoxRewards AbortReward;
+        }
+    }
+
+    public enum E_ITEM
+    {
+        Gold = 1,
+        Cash,
+        Char,
+        Costume,
+        Weapon,
+        Box,
+        Package,
+    }
+
+    public enum E_BOX_TYPE
+    {
+        Normal,
+        Daily,
+    }
+
+    public enum E_AD_GROUP
+    {
+        BoxOpen,
+        FreeBox,
+        Quest,
+    }
+
+    /// <summary>
+    /// 클라이언트 로그인 (빈 Uid면 계정 생성 필요)
+    /// </summary>
+    [Serializable]
+    public class ClientLogin
+    {
+        public class Req : ReqBase
+        {
+            public string Ver;
+            public Req() { }
+            public Req(string ver)
+            {
+                Ver = ver;
+            }
+        }
+
+        public class Ack : AckBase
+        {
+            public string Uid;
+            public string SessionKey;
+        }
+    }
+
+    /// <summary>
+    /// 계정 생성
+    /// </summary>
+    [Serializable]
+    public class CreateAccount
+    {
+        public class Req : ReqBase
+        {
+            public string Nick;
+            public Req() { }
+            public Req(string nick)
+            {
+                Nick = nick;
+            }
+        }
+
+        public class Ack : AckBase
+        {
+            public string SessionKey;
+            public string Uid;
+        }
+    }
+
+    /// <summary>
+    /// 하트비트 Event 1:게임 결과, 2:일일 초기화, 3:퀘스트 진행, 4:새 이벤트
+    /// </summary>
+    [Serializable]
+    public class HeartBeat2
+    {
+        public class Req : ReqBase
+        {
+            public Req() { }
+        }
+
+        public class Ack : AckBase
+        {
+            public int[] Event;
+            public DailyReset DailyReset;
+            public InGameReward Reward;
+            public DailyQuest DailyQuest;
+            public List<Event> NewEvent;
+        }
+    }
+
+    /// <summary>
+    /// 출석 체크
+    /// </summary>
+    [Serializable]
+    public class Attend
+    {
+        public class Req : ReqBase
+        {
+            public Req() { }
+        }
+
+        public class Ack : AckBase
+        {
+            public int AttendCycle;
+            public int AttendCount;
+            public BoxRewards AbortReward;
+        }
+    }
+
+    /// <summary>
+    /// 일일 퀘스트 보상
+    /// </summary>
+    [Serializable]
+    public class QuestComplete
+    {
+        public class Req : ReqBase
+        {
+            public Req() { }
+        }
+
+        public class Ack : AckBase
+        {
+            public Rewards Reward;
         }
     }
 }

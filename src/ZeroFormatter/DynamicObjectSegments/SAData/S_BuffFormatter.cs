@@ -64,7 +64,7 @@ namespace ZeroFormatter.DynamicObjectSegments.SAData
             }
 
             /// <summary>Deserialize from binary.</summary>
-            public override global::SAData.S_Buff Deserialize(ref byte[] bytes, int offset, global::ZeroFormatter.Internal.DirtyTracker tracker, out int byteSize)
+            public override global::SAData.S_Buff Deserialize(ref byte[] bytes, int offset, global::ZeroFormatter.DirtyTracker tracker, out int byteSize)
             {
                 byteSize = global::ZeroFormatter.Internal.BinaryUtil.ReadInt32(ref bytes, offset);
                 // -1 is the null marker; only its 4 bytes were read.

@@ -89,7 +89,7 @@ namespace ZeroFormatter.DynamicObjectSegments.SAData
             }
 
             /// <summary>Deserialize from binary.</summary>
-            public override global::SAData.S_Bullet Deserialize(ref byte[] bytes, int offset, global::ZeroFormatter.Internal.DirtyTracker tracker, out int byteSize)
+            public override global::SAData.S_Bullet Deserialize(ref byte[] bytes, int offset, global::ZeroFormatter.DirtyTracker tracker, out int byteSize)
             {
                 byteSize = global::ZeroFormatter.Internal.BinaryUtil.ReadInt32(ref bytes, offset);
                 // A size of -1 is the null marker from Serialize; the marker alone took 4 bytes.
@@ -116,7 +116,7 @@ namespace ZeroFormatter.DynamicObjectSegments.SAData
         /// </summary>
         private static readonly int[] __elementSizes = new int[] { 0, 0, 4, 4, 4, 4, 0, 0, 4, 0, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 1, 0 };
         private readonly global::System.ArraySegment<byte> __originalBytes;
-        private readonly global::ZeroFormatter.Internal.DirtyTracker __tracker;
+        private readonly global::ZeroFormatter.DirtyTracker __tracker;
         private readonly int __binaryLastIndex;
         private readonly byte[] __extraFixedBytes;
 
@@ -128,7 +128,7 @@ namespace ZeroFormatter.DynamicObjectSegments.SAData
         private global::SAData.S_Vector3 _senderPos;
         
         /// <summary>Dynamic generated lazy deserialize object constructor.</summary>
-        public S_BulletObjectSegment(global::ZeroFormatter.Internal.DirtyTracker dirtyTracker, global::System.ArraySegment<byte> originalBytes)
+        public S_BulletObjectSegment(global::ZeroFormatter.DirtyTracker dirtyTracker, global::System.ArraySegment<byte> originalBytes)
         {
             var bytes = originalBytes.Array;
             __originalBytes = originalBytes;

@@ -1,0 +1,135 @@
+// The start: the Unity player's part. It registers each scene the game loads with the game
+// MonoBehaviour that drives it, loads the start scene (SASceneIntro) and runs frames. A line on
+// standard input stands for a touch NGUI would deliver: "click <Screen> <Method> [arg]" calls that
+// screen's method; "wait <seconds>" lets frames run; "quit" (or the end of input) ends it.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Internal;
+using UnityEngine.SceneManagement;
+
+public static class Host
+{
+	const float FRAME = 1f / 30f;
+	static readonly Assembly s_game = Assembly.Load("Assembly-CSharp");
+
+	public static void Main(string[] args)
+	{
+		RegisterScenes();
+		SceneManager.LoadScene("SceneIntro");
+
+		ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+		Thread reader = new Thread(() =>
+		{
+			string line;
+			while (null != (line = Console.In.ReadLine()))
+			{
+				lines.Enqueue(line);
+			}
+			lines.Enqueue("quit");
+		});
+		reader.IsBackground = true;
+		reader.Start();
+
+		Stopwatch clock = Stopwatch.StartNew();
+		double waitUntil = 0;
+		while (false == PlayerLoop.quitRequested)
+		{
+			string line;
+			if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryDequeue(out line))
+			{
+				string[] word = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+				if (0 == word.Length) { }
+				else if ("quit" == word[0]) break;
+				else if ("wait" == word[0] && 2 == word.Length) waitUntil = clock.Elapsed.TotalSeconds + double.Parse(word[1]);
+				else if ("click" == word[0] && 3 <= word.Length) Click(word[1], word[2], 4 == word.Length ? word[3] : null);
+				else Console.WriteLine("? " + line);
+			}
+			PlayerLoop.Step(FRAME);
+			Thread.Sleep(Math.Max(0, (int)(FRAME * 1000 - clock.ElapsedMilliseconds % 33)));
+		}
+		PlayerLoop.Shutdown();
+	}
+
+	// The scenes of the build: their root objects are the driving MonoBehaviour and the UI root.
+	static void RegisterScenes()
+	{
+		Register("SceneIntro", "SASceneIntro");
+		Register("SceneLogin", "SASceneLogin");
+		Register("SceneLobby", "SASceneLobby");
+		Register("SceneLoading", "SASceneLoading");
+		Register("SceneTemp", "SASceneTemp");
+
+		// Each map's scene, from the map table: the play scene and the map's own SAMap.
+		Type mapTable = s_game.GetType("SACSVMap");
+		TextAsset text = Resources.Load<TextAsset>("Data/CSV/SACSVMap");
+		if (null == mapTable || null == text)
+		{
+			Debug.LogWarning("host: no map table, map scenes not registered");
+			return;
+		}
+		object table = Activator.CreateInstance(mapTable);
+		mapTable.GetMethod("LoadString").Invoke(table, new object[] { text.text });
+		foreach (object row in ((System.Collections.IDictionary)mapTable.GetField("m_hashList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table)).Values)
+		{
+			string scene = Value(row, "scene").ToString();
+			Register(scene, "SAScenePlay", "SAMap" + Value(row, "type"));
+		}
+	}
+
+	static object Value(object row, string field)
+	{
+		object crypt = row.GetType().GetField(field).GetValue(row);
+		return crypt.GetType().GetProperty("value").GetValue(crypt);
+	}
+
+	static void Register(string scene, params string[] behaviours)
+	{
+		SceneManager.RegisterScene(scene, () =>
+		{
+			GameObject root = new GameObject("UI Root");
+			root.AddComponent<UIRoot>();
+			foreach (string name in new string[] { "Camera", "Camera_Top" })
+			{
+				GameObject cam = new GameObject(name);
+				cam.transform.SetParent(root.transform, false);
+				cam.AddComponent<Camera>();
+				cam.AddComponent<UICamera>();
+			}
+			foreach (string name in behaviours)
+			{
+				Type type = s_game.GetType(name);
+				if (null == type)
+				{
+					Debug.LogError("host: " + name + " is not in the build");
+					continue;
+				}
+				new GameObject(name).AddComponent(type);
+			}
+		});
+	}
+
+	// A touch: the screen's method, found on the live object of that type.
+	static void Click(string screen, string method, string arg)
+	{
+		Type type = s_game.GetType(screen);
+		UnityEngine.Object target = null == type ? null : UnityEngine.Object.FindObjectOfType(type);
+		MethodInfo info = null == target ? null : type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		if (null == info)
+		{
+			Console.WriteLine("host: no " + screen + "." + method + " on screen");
+			return;
+		}
+		ParameterInfo[] param = info.GetParameters();
+		object[] values = new object[param.Length];
+		if (0 < param.Length && null != arg)
+		{
+			values[0] = param[0].ParameterType.IsEnum ? Enum.Parse(param[0].ParameterType, arg) : Convert.ChangeType(arg, param[0].ParameterType);
+		}
+		info.Invoke(target, values);
+	}
+}

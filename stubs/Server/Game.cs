@@ -1,0 +1,851 @@
+// Stand-in for the game's web API server: answers each NetBase action (src/NetBase) from small in-memory accounts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace SAServer
+{
+	public class Inven { public int Lv; public int Cnt; }
+	public class BoxInven { public int Arena; public int Grade; public int IsUse; public string Tm; }
+	public class SelectReward { public int[] Id; public int[] Cnt; public int Recv; }
+	public class BoxRewards
+	{
+		public int Grade; public int Type; public int Gold; public int Cash;
+		public SelectReward Chars = new SelectReward(); public SelectReward Costumes = new SelectReward(); public SelectReward Weapons = new SelectReward();
+	}
+	public class Item { public int Type; public int Id; public int Amount; }
+	public class Mail { public int Id; public Item Item; public string Tm; }
+	public class Rewards
+	{
+		public int Gold; public int Cash;
+		public Dictionary<string, Item> Chars = new Dictionary<string, Item>();
+		public Dictionary<string, Item> Weapons = new Dictionary<string, Item>();
+		public Dictionary<string, Item> Costumes = new Dictionary<string, Item>();
+	}
+	public class ReqFriend { public string Uid; public string Nick; public string Tm; }
+	public class DailyQuest { public int Id; public int SId; public int Cnt; public int C; public int Recv; public int RecvCnt; }
+	public class S_Attend { public int Cycle; public int Cnt; public DateTime Tm; }
+
+	/// <summary>One account, serialized as the game's NetBase.UserData (plus the server's own fields, not sent).</summary>
+	public class Account
+	{
+		public string Nick = string.Empty;
+		public long Exp = 1;
+		public long Gold;
+		public long Cash;
+		public List<int> BattleRecord = new List<int> { 0, 0, 0 };
+		public int WP;
+		public int BoxGroup = 1;
+		public int BoxTurn;
+		public Dictionary<string, Inven> IChar = new Dictionary<string, Inven>();
+		public Dictionary<string, Inven> ICostume = new Dictionary<string, Inven>();
+		public Dictionary<string, Inven> IWeapon = new Dictionary<string, Inven>();
+		public string DayBoxTm;
+		public int DayBoxCnt;
+		public List<BoxInven> Boxs = new List<BoxInven>();
+		public string TmAcc;
+		public string TmCreate;
+		public int FDel;
+		public Dictionary<int, List<int>> Goods = new Dictionary<int, List<int>>();
+		public BoxRewards AbortReward;
+		public int BlackOutRewardLimit;
+		public int TeamBattleRewardLimit;
+		public float AverageRank;
+		public List<int> TutorialStep = new List<int>();
+		public DailyQuest DailyQuest = new DailyQuest();
+		public S_Attend attend = new S_Attend();
+		public List<object> Event = new List<object>();
+		public int MaxWP;
+		public int ADLimit;
+		public Dictionary<int, List<int>> PackageBuy = new Dictionary<int, List<int>>();
+
+		[JsonIgnore] public string Uid;
+		[JsonIgnore] public string UserId;
+		[JsonIgnore] public string SessionKey;
+		[JsonIgnore] public Dictionary<string, Mail> Mails = new Dictionary<string, Mail>();
+		[JsonIgnore] public int MailSeq;
+		[JsonIgnore] public List<string> Friends = new List<string>();
+		[JsonIgnore] public Dictionary<string, string> Sent = new Dictionary<string, string>();		// uid -> time
+		[JsonIgnore] public Dictionary<string, string> Received = new Dictionary<string, string>();	// uid -> time
+		[JsonIgnore] public List<string> BlockList = new List<string>();
+		[JsonIgnore] public DateTime Day;
+		[JsonIgnore] public bool DailyResetPending;
+		[JsonIgnore] public Dictionary<string, int[]> Ads = new Dictionary<string, int[]>();
+	}
+
+	public class Game
+	{
+		public const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
+		public const int BOX_SLOTS = 4;
+		public const int ITEM_GOLD = 1, ITEM_CASH = 2, ITEM_CHAR = 3, ITEM_COSTUME = 4, ITEM_WEAPON = 5, ITEM_BOX = 6, ITEM_PACKAGE = 7;
+		static readonly string[] ITEM_NAMES = { "Gold", "Cash", "Char", "Costume", "Weapon", "Box", "Package" };
+
+		readonly Tables m_Tables;
+		readonly object m_Lock = new object();
+		readonly Dictionary<string, Account> m_ByUid = new Dictionary<string, Account>();
+		readonly Dictionary<string, Account> m_ByUserId = new Dictionary<string, Account>();
+		readonly Dictionary<string, Tuple<string, DateTime>> m_LinkCodes = new Dictionary<string, Tuple<string, DateTime>>();
+		readonly Random m_Random = new Random(20180719);
+		int m_UidSeq = 1000;
+
+		public Game(Tables tables)
+		{
+			m_Tables = tables;
+		}
+
+		public static string Now { get { return DateTime.Now.ToString(TIME_FORMAT); } }
+
+		public Account FindSession(string uid, string sessionKey)
+		{
+			lock(m_Lock)
+			{
+				Account a;
+				if(null != uid && m_ByUid.TryGetValue(uid, out a) && a.SessionKey == sessionKey)
+					return a;
+				return null;
+			}
+		}
+
+		public Account FindUid(string uid)
+		{
+			lock(m_Lock)
+			{
+				Account a;
+				return null != uid && m_ByUid.TryGetValue(uid, out a) ? a : null;
+			}
+		}
+
+		/// <summary>One web action: the body is the request JSON, AES-encrypted as base64 text (plain JSON is taken too); the answer is encrypted the same way.</summary>
+		public string Web(string action, string body)
+		{
+			object ack;
+			try
+			{
+				string json = body.TrimStart().StartsWith("{") ? body : Crypt.DecryptText(body, Program.WebKey);
+				JObject req = JObject.Parse(json);
+				lock(m_Lock)
+					ack = Dispatch(action, req);
+				Program.Log("web {0} uid={1} -> {2}", action, (string)req["Uid"], ack is JObject j && null != j["Err"] ? (string)j["Err"] : "ok");
+			}
+			catch(Exception e)
+			{
+				Program.Log("web {0}: {1}", action, e.Message);
+				ack = Err("bad_request");
+			}
+			return Crypt.EncryptText(JsonConvert.SerializeObject(ack), Program.WebKey);
+		}
+
+		static JObject Err(string err)
+		{
+			return new JObject { ["Err"] = err };
+		}
+
+		static JObject Ok(object o = null)
+		{
+			JObject j = null == o ? new JObject() : JObject.FromObject(o);
+			j["Date"] = DateTime.Now.ToString(TIME_FORMAT) + " (GMT+0900)";
+			return j;
+		}
+
+		object Dispatch(string action, JObject req)
+		{
+			string uid = (string)req["Uid"];
+			string userId = (string)req["UserId"];
+
+			switch(action)
+			{
+				case "ClientLogin":
+					{
+						Account a;
+						if(string.IsNullOrEmpty(userId) || false == m_ByUserId.TryGetValue(userId, out a))
+							return Ok(new { Uid = string.Empty, SessionKey = string.Empty });
+						a.SessionKey = Guid.NewGuid().ToString("N");
+						a.TmAcc = Now;
+						return Ok(new { a.Uid, a.SessionKey });
+					}
+				case "CreateAccount":
+					{
+						if(string.IsNullOrEmpty(userId))
+							return Err("invalid_userid");
+						Account a;
+						if(false == m_ByUserId.TryGetValue(userId, out a))
+							a = Create(userId, (string)req["Nick"]);
+						a.SessionKey = Guid.NewGuid().ToString("N");
+						return Ok(new { a.SessionKey, a.Uid });
+					}
+			}
+
+			Account me = FindSession(uid, (string)req["SessionKey"]);
+			if(null == me)
+				return Err("invalid_session");
+			_DailyCheck(me);
+
+			switch(action)
+			{
+				case "AccountData":
+					me.TmAcc = Now;
+					return Ok(new { me.Uid, Account = me, IpAddr = Program.WsHost });
+
+				case "NickUpdate":
+					{
+						string nick = ((string)req["Nick"] ?? string.Empty).Trim();
+						if(string.IsNullOrEmpty(nick))
+							return Err("invalid_nickname");
+						if(m_ByUid.Values.Any(o => o != me && string.Equals(o.Nick, nick, StringComparison.OrdinalIgnoreCase)))
+							return Err("duplicate_nickname");
+						me.Nick = nick;
+						return Ok(new { Nick = nick });
+					}
+
+				case "CharLevelUp": return _LevelUp(me, me.IChar, "SACSVCharacterLevel", (int)req["Id"]);
+				case "WeaponLevelUp": return _LevelUp(me, me.IWeapon, "SACSVWeaponLevel", (int)req["Id"]);
+				case "CostumeLevelUp": return _LevelUp(me, me.ICostume, "SACSVCostumeLevel", (int)req["Id"]);
+
+				case "BoxAdd":
+					{
+						int slot = me.Boxs.FindIndex(b => 0 == b.Arena);
+						if(0 > slot)
+							return Err("box_full");
+						me.Boxs[slot] = new BoxInven { Arena = Math.Max(1, me.BoxGroup), Grade = 1 + m_Random.Next(3), IsUse = 0, Tm = Now };
+						return Ok(new { box = me.Boxs[slot], Slot = slot });
+					}
+				case "BoxUse":
+					{
+						BoxInven box = _Box(me, (int)req["Slot"]);
+						if(null == box)
+							return Err("invalid_slot");
+						if(0 == box.IsUse)
+						{
+							box.IsUse = 1;
+							box.Tm = DateTime.Now.AddMinutes(_OpenMinutes(box.Grade)).ToString(TIME_FORMAT);
+						}
+						return Ok();
+					}
+				case "BoxOpen":
+					{
+						int slot = (int)req["Slot"];
+						BoxInven box = _Box(me, slot);
+						if(null == box || 0 == box.IsUse)
+							return Err("invalid_slot");
+						if(_Parse(box.Tm) > DateTime.Now.AddSeconds(5))
+							return Err("box_not_ready");
+						BoxRewards rewards = _OpenBox(me, box.Grade, 0);
+						me.Boxs[slot] = new BoxInven { Tm = Now };
+						return Ok(new { Rewards = rewards });
+					}
+				case "BoxOpenImmediately":
+					{
+						int slot = (int)req["Slot"];
+						BoxInven box = _Box(me, slot);
+						if(null == box)
+							return Err("invalid_slot");
+						double left = 0 == box.IsUse ? _OpenMinutes(box.Grade) * 60.0 : Math.Max(0, (_Parse(box.Tm) - DateTime.Now).TotalSeconds);
+						int cost = (int)Math.Ceiling(left / 60.0 / m_Tables.Config("CRITERIA_MIN", 10f) * m_Tables.Config("CASH_PER_MIN", 6f));
+						if(me.Cash < cost)
+							return Err("lack_cash");
+						me.Cash -= cost;
+						BoxRewards rewards = _OpenBox(me, box.Grade, 0);
+						me.Boxs[slot] = new BoxInven { Tm = Now };
+						return Ok(new { Cash = me.Cash, Rewards = rewards });
+					}
+				case "DailyBoxOpen":
+					{
+						if(_Parse(me.DayBoxTm) > DateTime.Now)
+							return Err("daily_box_not_ready");
+						BoxRewards rewards = _OpenBox(me, (int)m_Tables.Config("DAILY_BOX_GRADE", 1f), 1);
+						me.DayBoxCnt = 0;
+						me.DayBoxTm = DateTime.Now.Date.AddDays(1).ToString(TIME_FORMAT);
+						return Ok(new { Rewards = rewards });
+					}
+				case "RewardSelect":
+				case "DailyBoxRewardSelect":
+					_Grant(me, (int)req["Type"], (int)req["Id"], (int)req["Amount"], null);
+					return Ok();
+
+				case "MailList":
+					return Ok(new { Mails = me.Mails });
+				case "MailItemGain":
+					{
+						string idx = (string)req["Idx"];
+						Mail mail;
+						if(null == idx || false == me.Mails.TryGetValue(idx, out mail))
+							return Err("invalid_mail");
+						me.Mails.Remove(idx);
+						return Ok(new { Rewards = _GrantMail(me, new Mail[] { mail }) });
+					}
+				case "MailItemGainAll":
+					{
+						List<string> del = me.Mails.Where(kv => ITEM_BOX != kv.Value.Item.Type).Select(kv => kv.Key).ToList();
+						List<Mail> mails = new List<Mail>();
+						foreach(string idx in del)
+						{
+							mails.Add(me.Mails[idx]);
+							me.Mails.Remove(idx);
+						}
+						return Ok(new { DeleteIdx = del, Rewards = _GrantMail(me, mails) });
+					}
+
+				case "FriendList":
+					return Ok(new
+					{
+						Friends = me.Friends,
+						ReqList = me.Sent.Select(kv => _ReqFriend(kv.Key, kv.Value)).ToList(),
+						AckList = me.Received.Select(kv => _ReqFriend(kv.Key, kv.Value)).ToList(),
+						BlockList = me.BlockList,
+					});
+				case "FriendRequest":
+					{
+						Account target = FindUid((string)req["TargetUid"]);
+						if(null == target || target == me)
+							return Err("not_found_user");
+						if(me.Friends.Contains(target.Uid))
+							return Err("already_friend");
+						if(target.BlockList.Contains(me.Uid))
+							return Err("blocked");
+						if(me.Sent.Count >= (int)m_Tables.Config("FRIEND_SEND_MAX", 30f))
+							return Err("friend_send_max");
+						string tm = Now;
+						me.Sent[target.Uid] = tm;
+						target.Received[me.Uid] = tm;
+						Program.Relay.Notify(target.Uid, "FriendRequestNotify", new { FriendUid = me.Uid });
+						return Ok(new { TargetUid = target.Uid, target.Nick, Tm = tm });
+					}
+				case "FriendAllow":
+					{
+						Account target = FindUid((string)req["TargetUid"]);
+						if(null == target || false == me.Received.ContainsKey(target.Uid))
+							return Err("not_found_request");
+						if(me.Friends.Count >= (int)m_Tables.Config("FRIEND_MAX", 50f))
+							return Err("friend_max");
+						me.Received.Remove(target.Uid);
+						target.Sent.Remove(me.Uid);
+						if(false == me.Friends.Contains(target.Uid)) me.Friends.Add(target.Uid);
+						if(false == target.Friends.Contains(me.Uid)) target.Friends.Add(me.Uid);
+						Program.Relay.Notify(target.Uid, "FriendAllowNotify", new { FriendUid = me.Uid });
+						return Ok(new { TargetUid = target.Uid, target.Nick });
+					}
+				case "FriendReject":
+					{
+						string t = (string)req["TargetUid"];
+						me.Received.Remove(t ?? string.Empty);
+						Account target = FindUid(t);
+						if(null != target) target.Sent.Remove(me.Uid);
+						return Ok();
+					}
+				case "FriendRequestRemove":
+					{
+						string t = (string)req["TargetUid"];
+						me.Sent.Remove(t ?? string.Empty);
+						Account target = FindUid(t);
+						if(null != target) target.Received.Remove(me.Uid);
+						return Ok();
+					}
+				case "FriendDelete":
+					{
+						string t = (string)req["TargetUid"];
+						if(false == me.Friends.Contains(t))
+							return Err("not_friend");
+						if(me.FDel >= (int)m_Tables.Config("FRIEND_DELETE_MAX", 20f))
+							return Err("friend_delete_max");
+						++me.FDel;
+						_Unfriend(me, t);
+						return Ok();
+					}
+				case "FriendBlock":
+					{
+						string t = (string)req["TargetUid"];
+						if(null == FindUid(t))
+							return Err("not_found_user");
+						if(false == me.BlockList.Contains(t)) me.BlockList.Add(t);
+						_Unfriend(me, t);
+						me.Received.Remove(t);
+						me.Sent.Remove(t);
+						return Ok();
+					}
+				case "FriendBlockRemove":
+					me.BlockList.Remove((string)req["TargetUid"]);
+					return Ok();
+				case "UserSummary":
+					{
+						Account target = FindUid((string)req["TargetUid"]);
+						if(null == target)
+							return Err("not_found_user");
+						return Ok(new { Summary = _Summary(target), FBId = string.Empty });
+					}
+				case "UserSearch":
+					{
+						string nick = (string)req["TargetNick"];
+						Account target = m_ByUid.Values.FirstOrDefault(o => string.Equals(o.Nick, nick, StringComparison.OrdinalIgnoreCase));
+						if(null == target)
+							return Err("not_found_user");
+						return Ok(new { Summary = _Summary(target) });
+					}
+
+				case "AccountLinkCode":
+					{
+						string code;
+						do { code = m_Random.Next(100000, 1000000).ToString(); } while(m_LinkCodes.ContainsKey(code));
+						m_LinkCodes[code] = Tuple.Create(me.Uid, DateTime.Now.AddMinutes(5));
+						return Ok(new { Code = code });
+					}
+				case "AccountLink":
+					{
+						string code = (string)req["Code"];
+						Tuple<string, DateTime> link;
+						if(null == code || false == m_LinkCodes.TryGetValue(code, out link) || link.Item2 < DateTime.Now)
+							return Err("invalid_code");
+						m_LinkCodes.Remove(code);
+						Account target = FindUid(link.Item1);
+						if(null == target || string.IsNullOrEmpty(userId))
+							return Err("invalid_code");
+						// This device's id now signs in to the linked account.
+						m_ByUserId[userId] = target;
+						return Ok();
+					}
+
+				case "ShopBuyGoods": return _Buy(me, (int)req["Id"]);
+				case "AOSInAppValid":
+					return Err("invalid_purchase");	// no store here: a purchase never validates
+				case "InAppPayload":
+					return Ok(new { Payload = Guid.NewGuid().ToString("N") });
+
+				case "TutorialStep":
+					{
+						int step = (int)req["TutorialStep"];
+						if(false == me.TutorialStep.Contains(step))
+							me.TutorialStep.Add(step);
+						return Ok(new { Box = (BoxInven)null, Slot = -1 });
+					}
+
+				case "WPTopRanking":
+					{
+						List<Account> sorted = m_ByUid.Values.OrderByDescending(o => o.WP).ThenBy(o => o.Uid).Take(100).ToList();
+						object[] list = sorted.Select((o, i) => (object)new { Rank = i + 1, Score = o.WP, o.Uid, o.Nick, Lv = 1 }).ToArray();
+						return Ok(new { PreList = new object[0], List = list });
+					}
+
+				case "ADBegin":
+					{
+						string id = Guid.NewGuid().ToString("N");
+						me.Ads[id] = new int[] { (int)req["Group"], (int)req["Index"] };
+						return Ok(new { ADIndex = Crypt.EncryptText(id, Program.WebKey) });
+					}
+				case "ADEnd": return _ADEnd(me, (string)req["ADIndex"]);
+
+				case "HeartBeat2":
+					{
+						List<int> events = new List<int>();
+						object dailyReset = null;
+						if(me.DailyResetPending)
+						{
+							me.DailyResetPending = false;
+							events.Add(2);
+							dailyReset = new { Goods = me.Goods, DailyQuest = me.DailyQuest };
+						}
+						return Ok(new { Event = events.ToArray(), DailyReset = dailyReset, Reward = (object)null, DailyQuest = me.DailyQuest, NewEvent = me.Event });
+					}
+
+				case "Attend":
+					{
+						if(me.attend.Tm.Date == DateTime.Now.Date && 0 < me.attend.Cnt)
+							return Err("already_attend");
+						int cycle = Math.Max(1, me.attend.Cycle);
+						int count = me.attend.Cnt + 1;
+						if(28 < count)
+						{
+							count = 1;
+							++cycle;
+							if(null == m_Tables.Find("SACSVAttend", "cycle", cycle.ToString(), "count", "1"))
+								cycle = 1;
+						}
+						me.attend = new S_Attend { Cycle = cycle, Cnt = count, Tm = DateTime.Now };
+						BoxRewards rewards = new BoxRewards();
+						Dictionary<string, string> row = m_Tables.Find("SACSVAttend", "cycle", cycle.ToString(), "count", count.ToString());
+						if(null != row)
+						{
+							int type = Tables.Enum(row, "reward_type", new string[] { "Gold", "Cash", "Character", "Costume", "Weapon", "Box" }, 1);
+							int value = Tables.Int(row, "reward_value");
+							int amount = Tables.Int(row, "reward_amount");
+							if(ITEM_BOX == type)
+								rewards = _OpenBox(me, Math.Max(1, value), 0);
+							else
+								_Grant(me, type, value, amount, null);
+						}
+						return Ok(new { AttendCycle = cycle, AttendCount = count, AbortReward = rewards });
+					}
+
+				case "QuestComplete":
+					{
+						DailyQuest q = me.DailyQuest;
+						if(0 != q.Recv)
+							return Err("already_received");
+						Rewards reward = new Rewards();
+						Dictionary<string, string> row = m_Tables.Find("SACSVQuest", "id", q.Id.ToString());
+						if(null != row)
+							_Grant(me, Tables.Enum(row, "reward_type", ITEM_NAMES, 1), Tables.Int(row, "reward_value"), Tables.Int(row, "reward_amount"), reward);
+						q.Recv = 1;
+						++q.RecvCnt;
+						return Ok(new { Reward = reward });
+					}
+			}
+
+			return Err("unknown_action");
+		}
+
+		//---------------------------------------------------------------------
+
+		Account Create(string userId, string nick)
+		{
+			Account a = new Account();
+			a.Uid = (++m_UidSeq).ToString();
+			a.UserId = userId;
+			a.Nick = string.IsNullOrEmpty(nick) ? string.Empty : nick;
+			a.Gold = 1000;
+			a.Cash = 100;
+			a.TmCreate = a.TmAcc = Now;
+			a.DayBoxTm = Now;
+			for(int i = 0; i < BOX_SLOTS; ++i)
+				a.Boxs.Add(new BoxInven { Tm = Now });
+			a.Boxs[0] = new BoxInven { Arena = 1, Grade = 1, IsUse = 0, Tm = Now };
+
+			List<int> chars = m_Tables.Ids("SACSVCharacter");
+			List<int> weapons = m_Tables.Ids("SACSVWeapon");
+			a.IChar[(0 < chars.Count ? chars[0] : 1).ToString()] = new Inven { Lv = 1, Cnt = 0 };
+			a.IWeapon[(0 < weapons.Count ? weapons[0] : 1001).ToString()] = new Inven { Lv = 1, Cnt = 0 };
+
+			a.Day = DateTime.Now.Date;
+			_NewDay(a);
+			a.DailyResetPending = false;
+
+			_AddMail(a, ITEM_GOLD, 0, 500);
+			_AddMail(a, ITEM_BOX, 1, 1);
+
+			m_ByUid[a.Uid] = a;
+			m_ByUserId[userId] = a;
+			Program.Log("account {0} created for {1}", a.Uid, userId);
+			return a;
+		}
+
+		void _DailyCheck(Account a)
+		{
+			if(a.Day >= DateTime.Now.Date)
+				return;
+			a.Day = DateTime.Now.Date;
+			_NewDay(a);
+		}
+
+		void _NewDay(Account a)
+		{
+			a.FDel = 0;
+			a.ADLimit = 0;
+			a.BlackOutRewardLimit = 0;
+			a.TeamBattleRewardLimit = 0;
+			a.DailyResetPending = true;
+
+			List<int> chars = m_Tables.Ids("SACSVCharacter");
+			List<int> weapons = m_Tables.Ids("SACSVWeapon");
+			List<int> costumes = m_Tables.Ids("SACSVCostume");
+			a.Goods = new Dictionary<int, List<int>>();
+			a.Goods[0] = new List<int> { ITEM_CHAR, _Pick(chars, 1), 0 };
+			a.Goods[1] = new List<int> { ITEM_BOX, 1, 0 };
+			a.Goods[2] = new List<int> { ITEM_WEAPON, _Pick(weapons, 1001), 0 };
+			a.Goods[3] = new List<int> { 0 < costumes.Count ? ITEM_COSTUME : ITEM_CHAR, 0 < costumes.Count ? _Pick(costumes, 0) : _Pick(chars, 1), 0 };
+
+			int recvCnt = a.DailyQuest.RecvCnt;
+			a.DailyQuest = _NewQuest();
+			a.DailyQuest.RecvCnt = 0;
+		}
+
+		DailyQuest _NewQuest()
+		{
+			List<Dictionary<string, string>> rows = m_Tables.Rows("SACSVQuest");
+			if(0 == rows.Count)
+				return new DailyQuest { Id = 1, SId = 0 };
+			Dictionary<string, string> row = rows[m_Random.Next(rows.Count)];
+			int targets = 0;
+			for(int i = 1; i <= 8; ++i)
+			{
+				if(row.ContainsKey("target_count" + i) && 0 < Tables.Int(row, "target_count" + i))
+					targets = i;
+			}
+			return new DailyQuest { Id = Tables.Int(row, "id"), SId = 0 < targets ? m_Random.Next(targets) : 0 };
+		}
+
+		int _Pick(List<int> list, int def)
+		{
+			return 0 == list.Count ? def : list[m_Random.Next(list.Count)];
+		}
+
+		public void _AddMail(Account a, int type, int id, int amount)
+		{
+			string idx = (++a.MailSeq).ToString();
+			Mail mail = new Mail { Id = 1, Item = new Item { Type = type, Id = id, Amount = amount }, Tm = DateTime.Now.AddDays(7).ToString(TIME_FORMAT) };
+			a.Mails[idx] = mail;
+			Program.Relay.Notify(a.Uid, "MailNotify", new { MailIdx = idx, Mail = mail });
+		}
+
+		static DateTime _Parse(string tm)
+		{
+			DateTime dt;
+			if(DateTime.TryParseExact(tm ?? string.Empty, TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt))
+				return dt;
+			return DateTime.MinValue;
+		}
+
+		static BoxInven _Box(Account a, int slot)
+		{
+			if(0 > slot || a.Boxs.Count <= slot || 0 == a.Boxs[slot].Arena)
+				return null;
+			return a.Boxs[slot];
+		}
+
+		int _OpenMinutes(int grade)
+		{
+			Dictionary<string, string> row = m_Tables.Find("SACSVBoxInfo", "grade", grade.ToString());
+			return null != row ? Tables.Int(row, "open_time") : 10 * Math.Max(1, grade);
+		}
+
+		static Dictionary<string, Inven> _Inven(Account a, int type)
+		{
+			switch(type)
+			{
+				case ITEM_CHAR: return a.IChar;
+				case ITEM_COSTUME: return a.ICostume;
+				case ITEM_WEAPON: return a.IWeapon;
+			}
+			return null;
+		}
+
+		/// <summary>Credits one item; a Rewards (QuestComplete/shape of NetBase.Rewards) records it when given.</summary>
+		void _Grant(Account a, int type, int id, int amount, Rewards record)
+		{
+			switch(type)
+			{
+				case ITEM_GOLD:
+					a.Gold += amount;
+					if(null != record) record.Gold += amount;
+					break;
+				case ITEM_CASH:
+					a.Cash += amount;
+					if(null != record) record.Cash += amount;
+					break;
+				case ITEM_CHAR:
+				case ITEM_COSTUME:
+				case ITEM_WEAPON:
+					{
+						Dictionary<string, Inven> inv = _Inven(a, type);
+						Inven item;
+						if(false == inv.TryGetValue(id.ToString(), out item))
+							inv[id.ToString()] = item = new Inven();
+						item.Cnt += amount;
+						if(null != record)
+						{
+							Dictionary<string, Item> dict = ITEM_CHAR == type ? record.Chars : ITEM_WEAPON == type ? record.Weapons : record.Costumes;
+							dict[id.ToString()] = new Item { Type = type, Id = id, Amount = amount };
+						}
+					}
+					break;
+				case ITEM_BOX:
+					{
+						int slot = a.Boxs.FindIndex(b => 0 == b.Arena);
+						if(0 <= slot)
+							a.Boxs[slot] = new BoxInven { Arena = Math.Max(1, a.BoxGroup), Grade = Math.Max(1, id), IsUse = 0, Tm = Now };
+					}
+					break;
+			}
+		}
+
+		/// <summary>A box's contents, credited: gold by grade, and pieces of one character and one weapon (and a costume when the table has them).</summary>
+		BoxRewards _OpenBox(Account a, int grade, int type)
+		{
+			grade = Math.Max(1, grade);
+			BoxRewards r = new BoxRewards { Grade = grade, Type = type };
+			r.Gold = 20 * grade + m_Random.Next(10 * grade + 1);
+			a.Gold += r.Gold;
+
+			int charId = _Pick(m_Tables.Ids("SACSVCharacter"), 1);
+			int weaponId = _Pick(m_Tables.Ids("SACSVWeapon"), 1001);
+			List<int> costumes = m_Tables.Ids("SACSVCostume");
+			r.Chars = _Pieces(a, ITEM_CHAR, charId, 2 * grade + m_Random.Next(3));
+			r.Weapons = _Pieces(a, ITEM_WEAPON, weaponId, 2 * grade + m_Random.Next(3));
+			if(0 < costumes.Count && 1 < grade)
+				r.Costumes = _Pieces(a, ITEM_COSTUME, _Pick(costumes, 0), grade);
+			return r;
+		}
+
+		SelectReward _Pieces(Account a, int type, int id, int count)
+		{
+			_Grant(a, type, id, count, null);
+			return new SelectReward { Id = new int[] { id }, Cnt = new int[] { count }, Recv = 0 };
+		}
+
+		BoxRewards _GrantMail(Account a, IEnumerable<Mail> mails)
+		{
+			BoxRewards r = new BoxRewards();
+			List<int>[] ids = { new List<int>(), new List<int>(), new List<int>() };
+			List<int>[] cnts = { new List<int>(), new List<int>(), new List<int>() };
+			foreach(Mail m in mails)
+			{
+				Item it = m.Item;
+				switch(it.Type)
+				{
+					case ITEM_GOLD: a.Gold += it.Amount; r.Gold += it.Amount; break;
+					case ITEM_CASH: a.Cash += it.Amount; r.Cash += it.Amount; break;
+					case ITEM_CHAR: case ITEM_WEAPON: case ITEM_COSTUME:
+						{
+							int k = ITEM_CHAR == it.Type ? 0 : ITEM_WEAPON == it.Type ? 1 : 2;
+							_Grant(a, it.Type, it.Id, it.Amount, null);
+							ids[k].Add(it.Id);
+							cnts[k].Add(it.Amount);
+						}
+						break;
+					case ITEM_BOX:
+						{
+							BoxRewards box = _OpenBox(a, Math.Max(1, it.Id), 0);
+							r.Grade = box.Grade;
+							r.Gold += box.Gold;
+							ids[0].AddRange(box.Chars.Id); cnts[0].AddRange(box.Chars.Cnt);
+							ids[1].AddRange(box.Weapons.Id); cnts[1].AddRange(box.Weapons.Cnt);
+							if(null != box.Costumes.Id) { ids[2].AddRange(box.Costumes.Id); cnts[2].AddRange(box.Costumes.Cnt); }
+						}
+						break;
+				}
+			}
+			if(0 < ids[0].Count) r.Chars = new SelectReward { Id = ids[0].ToArray(), Cnt = cnts[0].ToArray() };
+			if(0 < ids[1].Count) r.Weapons = new SelectReward { Id = ids[1].ToArray(), Cnt = cnts[1].ToArray() };
+			if(0 < ids[2].Count) r.Costumes = new SelectReward { Id = ids[2].ToArray(), Cnt = cnts[2].ToArray() };
+			return r;
+		}
+
+		object _LevelUp(Account a, Dictionary<string, Inven> inv, string table, int id)
+		{
+			Inven item;
+			if(false == inv.TryGetValue(id.ToString(), out item))
+				return Err("not_have_item");
+			Dictionary<string, string> row = m_Tables.Find(table, "id", id.ToString(), "level", item.Lv.ToString());
+			int pieces = null != row ? Tables.Int(row, "piece_amount") : 10 * Math.Max(1, item.Lv);
+			int gold = null != row ? Tables.Int(row, "gold_cost") : 100 * Math.Max(1, item.Lv);
+			if(0 < item.Lv && null == m_Tables.Find(table, "id", id.ToString(), "level", (item.Lv + 1).ToString()) && 0 < m_Tables.Rows(table).Count)
+				return Err("max_level");
+			if(item.Cnt < pieces)
+				return Err("lack_piece");
+			if(a.Gold < gold)
+				return Err("lack_gold");
+			item.Cnt -= pieces;
+			a.Gold -= gold;
+			++item.Lv;
+			return Ok(new { Level = item.Lv, Amount = item.Cnt });
+		}
+
+		object _Buy(Account a, int id)
+		{
+			Dictionary<string, string> row = m_Tables.Find("SACSVShop", "id", id.ToString());
+			if(null == row)
+				return Err("unknown_goods");
+			int priceType = Tables.Int(row, "price_type");
+			int price = Tables.Int(row, "price");
+			int itemType = Tables.Enum(row, "item_type", ITEM_NAMES, 1);
+			int value = Tables.Int(row, "item_value");
+			int amount = Math.Max(1, Tables.Int(row, "item_amount"));
+
+			// A daily piece slot of this type that is already bought cannot be bought again.
+			KeyValuePair<int, List<int>> slot = a.Goods.FirstOrDefault(kv => kv.Value[0] == itemType && 0 == kv.Value[2] && (0 == value || ITEM_BOX == itemType || kv.Value[1] == value));
+			if(101 == priceType)
+				return Err("inapp_goods");
+			if(1 == priceType && a.Gold < price) return Err("lack_gold");
+			if(2 == priceType && a.Cash < price) return Err("lack_cash");
+			if(1 == priceType) a.Gold -= price;
+			if(2 == priceType) a.Cash -= price;
+
+			BoxRewards r = new BoxRewards();
+			switch(itemType)
+			{
+				case ITEM_BOX:
+					r = _OpenBox(a, Math.Max(1, value), 0);
+					break;
+				case ITEM_GOLD: a.Gold += amount; r.Gold = amount; break;
+				case ITEM_CASH: a.Cash += amount; r.Cash = amount; break;
+				case ITEM_CHAR:
+				case ITEM_WEAPON:
+				case ITEM_COSTUME:
+					{
+						int pieceId = 0 != value ? value : (null != slot.Value ? slot.Value[1] : 0);
+						SelectReward sr = _Pieces(a, itemType, pieceId, amount);
+						if(ITEM_CHAR == itemType) r.Chars = sr; else if(ITEM_WEAPON == itemType) r.Weapons = sr; else r.Costumes = sr;
+					}
+					break;
+			}
+			if(null != slot.Value)
+				slot.Value[2] = 1;
+			return Ok(new { Rewards = r, Gold = a.Gold, Cash = a.Cash });
+		}
+
+		object _ADEnd(Account a, string adIndex)
+		{
+			int[] ad;
+			if(null == adIndex || false == a.Ads.TryGetValue(adIndex, out ad))
+				return Err("invalid_ad");
+			a.Ads.Remove(adIndex);
+			int group = ad[0], index = ad[1];
+			switch(group)
+			{
+				case 0:	// BoxOpen: the box opens sooner
+					{
+						if(a.ADLimit >= (int)m_Tables.Config("AD_BOX_OPEN_LIMIT", 3f))
+							return Err("ad_limit");
+						BoxInven box = _Box(a, index);
+						if(null == box)
+							return Err("invalid_slot");
+						if(0 == box.IsUse)
+						{
+							box.IsUse = 1;
+							box.Tm = DateTime.Now.AddMinutes(_OpenMinutes(box.Grade)).ToString(TIME_FORMAT);
+						}
+						box.Tm = _Parse(box.Tm).AddMinutes(-m_Tables.Config("AD_BOX_OPEN_DEC_TIME", 30f)).ToString(TIME_FORMAT);
+						++a.ADLimit;
+						return Ok(new { Group = group, Index = index });
+					}
+				case 1:	// FreeBox: the shop's ad box
+					{
+						List<int> goods;
+						if(a.Goods.TryGetValue(index, out goods) && 0 != goods[2])
+							return Err("already_bought");
+						if(null != goods) goods[2] = 1;
+						BoxRewards r = _OpenBox(a, null != goods && ITEM_BOX == goods[0] ? Math.Max(1, goods[1]) : 1, 0);
+						return Ok(new { Group = group, Index = index, AbortReward = r });
+					}
+				case 2:	// Quest: change it, or one more
+					{
+						int recvCnt = a.DailyQuest.RecvCnt;
+						int c = a.DailyQuest.C;
+						a.DailyQuest = _NewQuest();
+						a.DailyQuest.RecvCnt = recvCnt;
+						a.DailyQuest.C = 1 == index ? c : 1;
+						return Ok(new { Group = group, Index = index, DailyQuest = a.DailyQuest });
+					}
+			}
+			return Err("invalid_ad");
+		}
+
+		void _Unfriend(Account me, string uid)
+		{
+			me.Friends.Remove(uid);
+			Account target = FindUid(uid);
+			if(null != target && target.Friends.Remove(me.Uid))
+				Program.Relay.Notify(target.Uid, "FriendDeleteNotify", new { FriendUid = me.Uid });
+		}
+
+		ReqFriend _ReqFriend(string uid, string tm)
+		{
+			Account o = FindUid(uid);
+			return new ReqFriend { Uid = uid, Nick = null == o ? string.Empty : o.Nick, Tm = tm };
+		}
+
+		static object _Summary(Account a)
+		{
+			return new { a.Uid, a.Nick, a.WP, a.TmAcc, Exp = (int)a.Exp };
+		}
+	}
+}
