@@ -56,7 +56,7 @@ public static class Host
 	}
 
 	// The scenes of the build: their root objects are the driving MonoBehaviour and the UI root.
-	static void RegisterScenes()
+	public static void RegisterScenes()
 	{
 		Register("SceneIntro", "SASceneIntro");
 		Register("SceneLogin", "SASceneLogin");

@@ -117,7 +117,7 @@ public class GAssetBundleCSVPatch : GCSVParser
 
             // 파일 기록.
             var buffer = ms.ToArray();
-            var encrypt = GCrypt.AES_encrypt(buffer, "PLACEHOLDER_AES256_KEY_32_CHARS_");
+            var encrypt = GCrypt.AES_encrypt(buffer, GAssetBundleData.CRYTION_DATA_KEY);
             // FileMode.Create cuts an existing file down to empty before writing. Errors are
             // thrown rather than returned as false.
             using (System.IO.FileStream fs = System.IO.File.Open(filePath, FileMode.Create, FileAccess.ReadWrite))

@@ -847,9 +847,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     GameObject go = PhotonNetwork.Instantiate(prefab, Vector3.zero, Quaternion.identity, 0);
     // The local instantiate callback is invoked directly, so the local player is registered right
     // away.
-    PhotonMessageInfo info = new PhotonMessageInfo(localUser, 0, go.GetComponent<PhotonView>());
-
-    OnPhotonInstantiate(info);
+    AddPhotonInstantiate(go.GetComponent<GPhotonObject>());
   }
 
   public void LoadLevel(string scene)

@@ -842,7 +842,7 @@ public class GUIManager : GSingletonMono<GUIManager>
     //------------------------------------------------------------
     /// <summary>
     /// 스크롤 뷰 포지션 설정.
-    public static void SetScrollViewPosRect(UIScrollView uiScrollView, Transform tmItem, Bounds boundsItem, float strength)
+    public static void SetScrollViewPosRect(UIScrollView uiScrollView, Transform tmItem, Bounds boundsItem, float strength = 10f)
     {
         Transform foundationTransform = uiScrollView.panel.cachedTransform;
         Vector3[] corners = uiScrollView.panel.worldCorners;

@@ -56,7 +56,7 @@ public class SAActon
     /// Forwards each action to the tutorial manager, which checks its terms against type, id and
     /// value.
     /// </summary>
-    public static void Log(E_TYPE type, int id, int value)
+    public static void Log(E_TYPE type, int id = 0, int value = 1)
     {
         GSingletonMono<SATutorialManager>.Inst.UpdateTerms(type, id, value);
     }

@@ -11,7 +11,7 @@ public class SABuff
 	// 변수
 	//================================================================================
 	protected SAObject m_objSrc = null;
-	protected SACSVBuff.S_Data m_stCSV = null;
+	protected SACSVBuff.S_Data m_stCSV;
 
 	private GCryptValue<int> m_cvItemID;
 	private GCryptValue<int> m_cvCostumeID;

@@ -13,7 +13,7 @@ public class SABuffDamage : SABuff
 		}
 
 		// The damage value is truncated to an int, and the damage is applied once per second.
-		m_objSrc.SetDamage(SAObject.E_OBJECT.Total, 0, 0, 0, 0, 0, (int)m_stCSV.value.value, 0, true, 0, false);
+		m_objSrc.SetDamage(SAObject.E_OBJECT.Total, 0, 0, 0, 0, 0, (int)m_stCSV.value.value, 0, true, 0, false, 0, 0);
 
 		// A new effect instance is spawned on each tick.
 		SAObjectEffect.Create(prefabEffect, m_objSrc.tmCache);

@@ -24,7 +24,7 @@ public class SABuffHeal : SABuff
 			nValue = (int)m_stCSV.value.value;
 		}
 
-		m_objSrc.SetHeal(SAObject.E_OBJECT.Player, 0, 0, 0, 0, 0, nValue);
+		m_objSrc.SetHeal(SAObject.E_OBJECT.Player, 0, 0, 0, 0, 0, nValue, 0, true, 0, 0);
 
 		SAObjectEffect.Create(prefabEffect, m_objSrc.tmCache);
 

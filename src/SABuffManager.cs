@@ -171,8 +171,8 @@ public class SABuffManager : MonoBehaviour
             // Read before the rebuild, so the HP ratio can be kept if max HP grows.
             int preMaxHP = (null != m_objSrc) ? m_objSrc.maxHP : 0;  // 갱신 전 최대체력
 
-            status.Clear();
-            statusPassive.Clear();
+            status = SACSVBuff.S_Status.zero;
+            statusPassive = SACSVBuff.S_Status.zero;
 
             // 버프
             var iter = m_hashData.GetEnumerator();

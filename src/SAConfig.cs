@@ -333,4 +333,11 @@ public class SAConfig
 	public 	static	int				INGAME_HELPER_LIKE_POINT			= 10;	// 도움 메시지 출력시 보유한 LP.
 	public	static	float			INGAME_HELPER_LIKE_MSG_DELAY		= 6f;	// 6초에 한번씩 체크.
 	public 	static	int				INGAME_HELPER_LIKE_MSG_REPEAT		= 3;	// 3 회 이상시는 출력 안함.
+
+	// 퀘스트 광고 (ADBegin Index, E_AD_GROUP.Quest).
+	public enum E_AD_EVENT
+	{
+		ChangeQuest = 0,	// 퀘스트 변경
+		AddQuest,			// 퀘스트 더하기
+	}
 }

@@ -23,6 +23,14 @@ public sealed class SAItemCountManager : GSingletonMono<SAItemCountManager>
 
         Shop = Char | Costume | 1 << 4,
         Friend = Char | 1 << 4 | 1 << 5,
+
+        // Dirty marks set at login and on the daily reset; no count here reads them yet. Quest
+        // shares bit 4 and FriendCount bit 5 with Shop and Friend, to stay within the byte.
+        Quest = 1 << 4,
+        QuestCount = Quest,
+        FriendCount = 1 << 5,
+        OpenBox = 1 << 6,
+        MailCount = 1 << 7,
         /// <summary>
         /// Total sets every bit a getter checks, so the first read of each count always computes
         /// it.

@@ -67,7 +67,7 @@ public class SAMapObjectColDoor : MonoBehaviour
                         map.CheckCloseRoomCloseDoor(posCenter);
                         // The door close check is run at the push destination before the player is
                         // moved there.
-                        player.SetTargetPos(GPhotonManager.Inst.timeStamp, posCenter, 0.1f);
+                        player.SetTargetPos(GPhotonManager.Inst.timeStamp, posCenter, 0.1f, 0.0f, 2, 0.0f, false);
                     }
                 }
             }

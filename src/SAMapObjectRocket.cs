@@ -284,7 +284,7 @@ public class SAMapObjectRocket : MonoBehaviour
                 GSingletonMono<SAPlayManager>.Inst.csvMap.rockectBulletID.value,
 				null, 
 				vFirePos, vDir.normalized, vDir.magnitude, vTargetPos,
-				playerIndex, SAObject.E_OBJECT.M_Bullet, 0,
+				playerIndex, SAObject.E_OBJECT.Rocket, 0,
 				GSingletonMono<SAPlayManager>.Inst.csvMap.rocketDamage.value + GSingletonMono<SAPlayManager>.Inst.GetCannonIncAttack(team),
 				0, 0, 0, 0, 0, 0,
 				SACSVSkill.E_TARGET.Both, 0, team, vFirePos);

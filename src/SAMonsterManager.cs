@@ -123,7 +123,7 @@ public class SAMonsterManager
         {
             SACSVMonster.S_Data csvMonster = GSingleton<SACSVManager>.Inst.monster.GetData(id);
             // An unknown id creates nothing, and the method returns null.
-            if (null != csvMonster)
+            if (0 != csvMonster.id.value)
             {
                 obj = GSingletonMono<SAPlayManager>.Inst.pool.Add<SAObjectMonster>(csvMonster.prefab.value, false, GSingletonMono<SAPlayManager>.Inst.tmCache);
                 if (null != obj)

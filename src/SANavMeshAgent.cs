@@ -20,7 +20,7 @@ public class SANavMeshAgent : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		m_nColLayerMask = SAObject.layerMask[(int)SAObject.E_LAYEMASK_INDEX.C_NOMOVE] | SAObject.layerMask[(int)SAObject.E_LAYEMASK_INDEX.C_PLAYER];
+		m_nColLayerMask = SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_WallObject] | SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_Character];
 	}
 	public virtual void OnEnable()
 	{

@@ -40,6 +40,7 @@ public class SAObject : MonoBehaviour
         Box,
         BoxOpen,
         Result,
+        Ray_BG,     // floor mask (layer "BG"); last, so the uses by number (layerMask[18] ...) keep their index
 
         Total,
     }
@@ -141,6 +142,7 @@ public class SAObject : MonoBehaviour
                 g_nLayerMask[(int)E_LAYER_MASK.Box] = LayerMask.NameToLayer("Box");
                 g_nLayerMask[(int)E_LAYER_MASK.BoxOpen] = LayerMask.NameToLayer("BoxOpen");
                 g_nLayerMask[(int)E_LAYER_MASK.Result] = LayerMask.NameToLayer("Result");
+                g_nLayerMask[(int)E_LAYER_MASK.Ray_BG] = 1 << LayerMask.NameToLayer("BG");
             }
 
             return g_nLayerMask;

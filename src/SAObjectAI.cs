@@ -1316,7 +1316,7 @@ public class SAObjectAI : SANavMeshAgent
 			// 이동 가능 스킬인 경우 이동 가능한지 확인
 			if (!Mathf.Approximately(stCSVSkill.moveDistance.value, 0))
 			{
-				var isTargetColl = objSrc.IsCollsion(srcPos, vDir, objSrc.tmCache.rotation, distance, SAObject.layerMask[(int)SAObject.E_LAYER.WALL]);
+				var isTargetColl = objSrc.IsCollsion(srcPos, vDir, objSrc.tmCache.rotation, distance, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_WallObject]);
 				if (SAObject.E_COLLISION.Object == isTargetColl || SAObject.E_COLLISION.Wall == isTargetColl)
 				{
 					return false;
@@ -1325,7 +1325,7 @@ public class SAObjectAI : SANavMeshAgent
 			else
 			{
 				float tempDistance = 0;
-				if (GColliderCast.RayCast(srcPos, vDir, out tempDistance, distance, SAObject.layerMask[(int)SAObject.E_LAYER.WALL]))
+				if (GColliderCast.RayCast(srcPos, vDir, out tempDistance, distance, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_WallObject]))
 				{
 					return false;
 				}

@@ -403,7 +403,7 @@ public class SAObjectAIAntenna : SAObjectAI {
 			}
 			break;
 		case E_ACTION.AttackDefence:
-			if( !init && E_DEFENCE_STATE.Use == mapObjDefenceEnemy.state && fAttackDistanceMin > fAttackDistanceDefence){
+			if( !init && SAMapObjectDefence.E_STATE.Hide != mapObjDefenceEnemy.state && fAttackDistanceMin > fAttackDistanceDefence){
 				SetDestination( _GetRandomPos( seed + 11, mapObjDefenceEnemy.objDefence.tmCache.position, fAttackDistanceDefence - 4f, fAttackDistanceDefence - 1f, -90f, 90f));
 			}
 			else{
@@ -420,7 +420,7 @@ public class SAObjectAIAntenna : SAObjectAI {
 			}
 			break;
 		case E_ACTION.AttackAntenna:
-			if( !init && E_DEFENCE_STATE.Use == mapObjDefenceEnemy.state && fAttackDistanceMin > fAttackDistanceDefence){
+			if( !init && SAMapObjectDefence.E_STATE.Hide != mapObjDefenceEnemy.state && fAttackDistanceMin > fAttackDistanceDefence){
 				SetDestination( _GetRandomPos( seed + 11, mapObjDefenceEnemy.objDefence.tmCache.position, fAttackDistanceDefence - 4f, fAttackDistanceDefence - 1f, -90f, 90f));
 			}
 			else{

@@ -95,7 +95,7 @@ public class SAObjectAntenna : SAObject
 		base.Awake();
 
 		// 공격 불가능 레이어
-		GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER.AttackDisable]);
+		GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER_MASK.Default]);
 
 		// 알파 증감 속도 변경(0.3초)
 		alphaSpeed = 1f / 0.3f;

@@ -90,9 +90,9 @@ public class SAObjectBeam : SAObject {
 			GColliderCast.S_Collider stCollider;
 			// The wall ray uses the length found above, so a wall beyond the target or range is
 			// ignored.
-			if( GColliderCast.RayCast( vBulletPos, objBulletPos.tmCache.forward, out stCollider, distance, SAObject.layerMask[ E_SAOBJECT_LAYERMASK.Wall ] ) ) {
+			if( GColliderCast.RayCast( vBulletPos, objBulletPos.tmCache.forward, out stCollider, distance, SAObject.layerMask[ (int)E_LAYER_MASK.Ray_WallObject ] ) ) {
 				// 캐릭터 따라가는 방어벽으로 충돌체크 된 경우
-				if( stCollider.collider.gameObject.layer == SAObject.layerMask[ E_SAOBJECT_LAYERMASK.Defence ] ) {
+				if( stCollider.collider.gameObject.layer == SAObject.layerMask[ (int)E_LAYER_MASK.Object ] ) {
 					// Adding 0.5 lets the beam reach through a defence collider that follows a
 					// character; with a hit at 3.2 the beam becomes 3.7.
 					distance = stCollider.distance + 0.5f;	// object defence collider size가 0.5

@@ -121,7 +121,7 @@ public class SAObjectEffect : SAObject
 	/// <param name="parent"> 부모 오브젝트. </param>
 	/// <param name="isWorldPos"> 월드 좌표 유무. </param>
 	/// <param name="loop"> 루프 유무. </param>
-	public static SAObjectEffect Create(string prefab, Transform parent, bool isWorldPos, bool loop)
+	public static SAObjectEffect Create(string prefab, Transform parent, bool isWorldPos = false, bool loop = false)
 	{
 		if (string.IsNullOrEmpty(prefab))
 		{

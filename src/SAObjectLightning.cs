@@ -84,7 +84,7 @@ public class SAObjectLightning : SAObject {
 		// The segment to each point is cast from the source position; the first wall hit cuts the
 		// chain.
 		for( var i = 0; i < m_listPath.Count; i++ ) {
-			if( Physics.Raycast( vFromPos, ( m_listPath[ i ] - vFromPos ).normalized, out stHit, distance, SAObject.layerMask[ E_SAOBJECT_LAYERMASK.Wall ] ) ) {
+			if( Physics.Raycast( vFromPos, ( m_listPath[ i ] - vFromPos ).normalized, out stHit, distance, SAObject.layerMask[ (int)E_LAYER_MASK.Ray_Wall ] ) ) {
 				// Removes that point and every later one, then appends the wall hit, so the chain
 				// ends at the wall; with 4 points and a hit at i = 1 the path becomes point 0 plus
 				// the hit.

@@ -45,7 +45,7 @@ public class SAObjectMonster : SAObject
   {
     base.Awake();
 
-    GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER.CHAR_GHOST]);
+    GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER_MASK.Monster]);
 
     m_vUIHPPos = SAConfig.UI_MONSTER_NAME_POS;
   }

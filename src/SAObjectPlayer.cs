@@ -556,7 +556,7 @@ public class SAObjectPlayer : SAObject
 		
 		if( null != (objSync) )
 		{
-			if( true == objSync.SetTargetPos(timestamp, GetColliderCastPos(pos, target, rot, charCollision), duration, maxHeight, priority, 0.0f, false) )
+			if( true == objSync.SetTargetPos(timestamp, GetColliderCastPos(pos, target, rot, charCollision, 0.0f < maxHeight), duration, maxHeight, priority, 0.0f, false) )
 			{
 				// The move effect is recreated only if the move was accepted. A previous effect
 				// that is still active is destroyed first.
@@ -569,7 +569,7 @@ public class SAObjectPlayer : SAObject
 		}
 		else
 		{
-			if( true == objectAI.SetTargetPos(GetColliderCastPos(pos, target, rot, charCollision), duration, maxHeight, priority, 0.0f, false ) )
+			if( true == objectAI.SetTargetPos(GetColliderCastPos(pos, target, rot, charCollision, 0.0f < maxHeight), duration, maxHeight, priority, 0.0f, false ) )
 			{
 				if( null != m_objTargetMoveEffect && true == m_objTargetMoveEffect.gameObject.activeSelf )
 				{
@@ -588,7 +588,7 @@ public class SAObjectPlayer : SAObject
 		
 		if( null != (objSync) )
 		{
-			if( true == objSync.SetTargetPos(timestamp, GetColliderCastPos(pos, target, tmCache.rotation, charCollision), duration, maxHeight, priority, 0.0f, false) )
+			if( true == objSync.SetTargetPos(timestamp, GetColliderCastPos(pos, target, tmCache.rotation, charCollision, 0.0f < maxHeight), duration, maxHeight, priority, 0.0f, false) )
 			{
 				if( null != m_objTargetMoveEffect && true == m_objTargetMoveEffect.gameObject.activeSelf )
 				{
@@ -599,7 +599,7 @@ public class SAObjectPlayer : SAObject
 		}
 		else
 		{
-			if( true == objectAI.SetTargetPos(GetColliderCastPos(pos, target, tmCache.rotation, charCollision), duration, maxHeight, priority, 0.0f, false ) )
+			if( true == objectAI.SetTargetPos(GetColliderCastPos(pos, target, tmCache.rotation, charCollision, 0.0f < maxHeight), duration, maxHeight, priority, 0.0f, false ) )
 			{
 				if( null != m_objTargetMoveEffect && true == m_objTargetMoveEffect.gameObject.activeSelf )
 				{
@@ -1416,7 +1416,7 @@ public class SAObjectPlayer : SAObject
 		if( null != objWeaponBullet )
 		{
 			SACSVSkillLevel.S_Data skillLevel = GSingleton<SACSVManager>.Inst.skillLevel.GetData( skillID, 1 );
-			if( 0 != skillLevel.bulletID.value && SABullet.E_STATE.Idle != objWeaponBullet.state )
+			if( 0 != skillLevel.bulletID.value && SAObjectWeaponBullet.E_STATE.Idle != objWeaponBullet.state )
 			{
 				return false;	
 			}
@@ -1575,7 +1575,7 @@ public class SAObjectPlayer : SAObject
 				// 액토로그.
 				if( sendType == SAObject.E_OBJECT.Player && null != GSingletonMono<SAPlayManager>.Inst.myPlayer && sendIndex == GSingletonMono<SAPlayManager>.Inst.myPlayer.index )
 				{
-					SAActon.Log(SAActon.E_TYPE.GameCharDie, csvChar.id.value, 1);
+					SAActon.Log(SAActon.E_TYPE.PlayerKill, csvChar.id.value, 1);
 				}
 				
 				// 이펙트, 아이템, 돌같은거 생성/삭제.

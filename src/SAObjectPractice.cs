@@ -60,9 +60,9 @@ public class SAObjectPractice : SAObject
   {
     base.Awake();
 
-    GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER.CHAR_GHOST]);
+    GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER_MASK.Monster]);
 
-    m_nLayerMask = layerMask[(int)E_LAYER.MAP_SOFT] | layerMask[(int)E_LAYER.MAP_HARD];
+    m_nLayerMask = layerMask[(int)E_LAYER_MASK.Ray_WallObject];
 
     animator.runtimeAnimatorController = GResources.Load("Weapon_Animation/Controllers/c_anim_spinner") as RuntimeAnimatorController;
 
@@ -229,7 +229,7 @@ public class SAObjectPractice : SAObject
 
     // Any collision against map layers cancels the whole step; the position is returned unchanged
     // and isMoving is false.
-    if (E_COLLISION_RESULT.NO_COLLISION != IsCollsion(pos, dirNormal, rotation, movement, m_nLayerMask))
+    if (E_COLLISION.None != IsCollsion(pos, dirNormal, rotation, movement, m_nLayerMask))
     {
       isMoving = false;
     }
@@ -291,7 +291,7 @@ public class SAObjectPractice : SAObject
         // Respawn is scheduled 3000 ms after the current network timestamp.
         respawnTimestamp = GSingletonPun<GPhotonManager>.Inst.timeStamp + Mathf.CeilToInt(3.0f*1000.0f);
 
-        GSingletonMono<SAPlayManager>.Inst.UpdateLikePoint(sendIndex, (int)E_LIKE_POINT.MONSTER_KILL);
+        GSingletonMono<SAPlayManager>.Inst.UpdateLikePoint(sendIndex, SAConfig.PRACTICE_DUMMY_DEATH_LIKE_POINT);
         
         if (null != GSingletonMono<SAPlayManager>.Inst.myPlayer && sendIndex == GSingletonMono<SAPlayManager>.Inst.myPlayer.index)
         {

@@ -890,7 +890,7 @@ public class SAObjectSkill : MonoBehaviour
     /// <param name="inputDir">조이스틱 히든 조이스틱 방향</param>
     /// <param name="isChargeSkill">차지 스킬 판정</param>
     /// <returns>사용 시 true, 실패 시 false</returns>
-    public bool SendSkillReady(int skillID, int skillLevel, Vector3 inputDir, bool isChargeSkill)
+    public bool SendSkillReady(int skillID, int skillLevel, Vector3 inputDir, bool isChargeSkill = false)
     {
         if (null == objSrc)
             return false;
@@ -1285,7 +1285,7 @@ public class SAObjectSkill : MonoBehaviour
 						int nWeaponDelayMs = nDelay;
 						for (var n = 0; n < nCount; ++n)
 						{
-							AddQueueBullet(nWeaponDelayMs, stCSVSkillLevel.bulletID.value, vAttackPos, dir, fDistance, target, senderID, SAObject.E_OBJECT.Player, damage, stCSVSkillLevel.summonDamage.value, heal, seq, listSearch, isDamage, skillID, objSrc.id, costumeBuffID, stCSVSkill.target.value, stCSVSkillLevel.buffID.value, objSrc.team, timestamp, objSrc.tmCache.position, SAObject.layerMask[(int)SAObject.E_LAYERMASK.NOT_MOVE]);
+							AddQueueBullet(nWeaponDelayMs, stCSVSkillLevel.bulletID.value, vAttackPos, dir, fDistance, target, senderID, SAObject.E_OBJECT.Player, damage, stCSVSkillLevel.summonDamage.value, heal, seq, listSearch, isDamage, skillID, objSrc.id, costumeBuffID, stCSVSkill.target.value, stCSVSkillLevel.buffID.value, objSrc.team, timestamp, objSrc.tmCache.position, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_WallObject]);
 							nWeaponDelayMs += Mathf.CeilToInt(stCSVBullet.continuousAttackDelay.value * 1000.0f);
 						}
 					}
@@ -1472,7 +1472,7 @@ public class SAObjectSkill : MonoBehaviour
 		if (null != objTarget)
 		{
 			RaycastHit hitInfo;
-			if (true == Physics.Raycast(targetPos, Vector3.down, out hitInfo, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYERMASK.FLOOR]))
+			if (true == Physics.Raycast(targetPos, Vector3.down, out hitInfo, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_BG]))
 				targetPos = hitInfo.point + (Vector3.up * 0.001f);
 			SACSVSkill.S_Data stCSV = GSingleton<SACSVManager>.Inst.skill.GetData(skillID);
 			if (true == isPush)
@@ -1715,7 +1715,7 @@ public class SAObjectSkill : MonoBehaviour
 		vTarget = objSrc.GetColliderCastPos(vPos, vTarget, qRot, false, false);
 
 		RaycastHit hit;
-		if(UnityEngine.Physics.Raycast(vTarget, Vector3.down, out hit, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYERMASK.FLOOR]))
+		if(UnityEngine.Physics.Raycast(vTarget, Vector3.down, out hit, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_BG]))
 			vTarget = hit.point + (Vector3.up * 0.001f);
 
 		GSingletonMono<SAPlayManager>.Inst.summon.Add(SAObject.E_OBJECT.Player, senderID, summonID, vTarget, qRot, charID, skillID, damage, heal, costumeBuffID, costumeID, costumeLevel);
@@ -1996,7 +1996,7 @@ public class SAObjectSkill : MonoBehaviour
 			++priority;
 		}
         RaycastHit hitInfo;
-        if (true == Physics.Raycast(pos, Vector3.down, out hitInfo, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYERMASK.FLOOR]))
+        if (true == Physics.Raycast(pos, Vector3.down, out hitInfo, float.PositiveInfinity, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_BG]))
             pos = hitInfo.point + (Vector3.up * 0.001f);
 		if (true == objSrc.SetTargetPos(timestamp, pos, fMoveTime, stCSVSkill.moveMaxHeight.value, priority, checkDuration, charCollision))
 		{
@@ -2187,7 +2187,7 @@ public class SAObjectSkill : MonoBehaviour
 			}
 			GSingletonMono<SAPlayManager>.Inst.bullet.Add(bulletID, objFirstTarget, pos, vDir, distance, targetPos, senderID, sendType, layerMask,
 				damage: damage, summonDamage: summonDamage, heal: heal, skillID: skillID, charID: charID, costumeBuffID: costumeBuffID, seq: seq,
-				target: targetType, buffID: buffID, senderTeam: senderTeam, senderPos: senderPos);
+				targetType: targetType, buffID: buffID, senderTeam: senderTeam, senderPos: senderPos);
 			fAngle += stCSVBullet.dirAngle.value;
 		}
 	}

@@ -44,11 +44,11 @@ public class SAObjectSummon : SAObject
       {
         // Without charCollision the object goes on the plain bullet layer; with it, on the layer
         // that asks for character collision.
-        GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER.Bullet]);
+        GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER_MASK.Default]);
       }
       else
       {
-        GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER.BulletColRequest]);
+        GLayer.SetLayer(gameObject, layerMask[(int)E_LAYER_MASK.Object]);
       }
     }
   }
@@ -194,7 +194,7 @@ public class SAObjectSummon : SAObject
       }
 
       // mystic circle is sent to other clients when system object int is disabled. so check the code below.
-      if (E_OBJECT.System == sendType)
+      if (E_OBJECT.Player == sendType)
       {
         // System-sent heals are forwarded only by the client whose player index matches the
         // sender.
@@ -325,12 +325,12 @@ public class SAObjectSummon : SAObject
       // both.
       if (0 < m_cvDamage)
       {
-        objTarget.SetDamage(sendType, senderIndex, charID, skillID, csv.buffID, costumeBuffID, m_cvDamage, 0, true);
+        objTarget.SetDamage(sendType, senderIndex, charID, skillID, csv.buffID, costumeBuffID, m_cvDamage, 0, true, 0, false, 0, 0);
       }
 
       if (0 < m_cvHeal)
       {
-        objTarget.SetHeal(sendType, senderIndex, charID, skillID, csv.buffID, costumeBuffID, m_cvHeal, 0, true);
+        objTarget.SetHeal(sendType, senderIndex, charID, skillID, csv.buffID, costumeBuffID, m_cvHeal, 0, true, 0, 0);
       }
 
       return true;

@@ -207,13 +207,13 @@ public class SAObjectWeaponBullet : SAObject {
 
     void OnTriggerEnter(Collider other) {
         // Tracks wall overlap for callers through isInWall; OnDisable clears it.
-        if(other.gameObject.layer == SAObject.layerMask[(int)SAObject.E_LAYER.Wall]) {
+        if(other.gameObject.layer == SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Wall]) {
             m_IsInWall = true;
         }
     }
 
     void OnTriggerExit(Collider other) {
-        if(other.gameObject.layer == SAObject.layerMask[(int)SAObject.E_LAYER.Wall]) {
+        if(other.gameObject.layer == SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Wall]) {
             m_IsInWall = false;
         }
     }

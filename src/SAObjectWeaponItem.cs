@@ -90,7 +90,7 @@ public class SAObjectWeaponItem : SAObjectItem
     while (false == IsExit)
     {
       //Raycast forest
-      if (Physics.Raycast(tmCache.position + Vector3.up, Vector3.down, out hit, float.PositiveInfinity, layerMask[(int)E_LAYER.FOREST]))
+      if (Physics.Raycast(tmCache.position + Vector3.up, Vector3.down, out hit, float.PositiveInfinity, layerMask[(int)E_LAYER_MASK.Ray_Forest]))
       {
         colliderForest = hit.collider;
       }

@@ -4,25 +4,16 @@ using UnityEngine;
 using ZeroFormatter;
 
 /// <summary>
-/// Raise event codes of the room (GPhotonManager.SendRaiseEvent), read by SAPlayManager.
-/// </summary>
-public static class IDEvent
-{
-	public static class E_TYPE
-	{
-		public const byte RoomJoinBeginTime	= 1;	// server time the room's matching began
-		public const byte MatchSettingEnter	= 2;	// server time the setting room opens
-		public const byte UpdateLevel		= 3;	// AI players' levels are to be worked out
-	}
-}
-
-/// <summary>
 /// Room sync: the S_Room snapshot handed to players who join or rejoin a running match (and kept in
 /// the room properties), the room's raise events, the AI players sent by the master client, and
 /// GPhotonManager's player-connected and master-switched callbacks.
 /// </summary>
 public partial class SAPlayManager
 {
+	// Raise event codes of the room (with IDEvent.E_TYPE.UpdateLevel).
+	public const byte		EVENT_ROOM_JOIN_BEGIN_TIME		= 1;	// server time the room's matching began
+	public const byte		EVENT_MATCH_SETTING_ENTER_TIME	= 2;	// server time the setting room opens
+
 	private bool			m_IsSendAIPlayer;
 	private int				m_nRoomPlayerCount = -1;
 	private SAData.S_Room	m_pendingRoom;
@@ -103,7 +94,7 @@ public partial class SAPlayManager
 	{
 		switch (eventCode)
 		{
-			case IDEvent.E_TYPE.RoomJoinBeginTime:
+			case EVENT_ROOM_JOIN_BEGIN_TIME:
 				// The first one to arrive counts (it is also the one cached in the room).
 				if (0 == roomJoinBeginTime)
 				{
@@ -112,7 +103,7 @@ public partial class SAPlayManager
 				}
 				break;
 
-			case IDEvent.E_TYPE.MatchSettingEnter:
+			case EVENT_MATCH_SETTING_ENTER_TIME:
 				if (0 == matchSettingEnterTime)
 				{
 					matchSettingEnterTime = GValueParse.IntParse(data);
@@ -121,7 +112,7 @@ public partial class SAPlayManager
 				}
 				break;
 
-			case IDEvent.E_TYPE.UpdateLevel:
+			case (byte)IDEvent.E_TYPE.UpdateLevel:
 				if (0 < m_aiPlayer.hashPlayer.Count && false == m_aiPlayer.isUpdateLevel)
 					m_aiPlayer.UpdateLevel();
 				break;

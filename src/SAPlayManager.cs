@@ -56,7 +56,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			m_tmRoot = root;
 		}
 
-		public GameObject Add(string path, bool active, Transform parent)
+		public GameObject Add(string path, bool active = true, Transform parent = null)
 		{
 			if (string.IsNullOrEmpty(path))
 				return null;
@@ -97,7 +97,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		/// The component of type T on the pooled object. A prefab that does not carry it (a plain
 		/// placeholder) gets it added, as the real prefab of that path would have it.
 		/// </summary>
-		public T Add<T>(string path, bool active, Transform parent) where T : Component
+		public T Add<T>(string path, bool active = true, Transform parent = null) where T : Component
 		{
 			GameObject go = Add(path, active, parent);
 			if (null == go)
@@ -144,7 +144,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			stack.Push(go);
 		}
 
-		public void Remove<T>(GameObject go, Transform parent) where T : Component
+		public void Remove<T>(GameObject go, Transform parent = null) where T : Component
 		{
 			Remove(go, parent);
 		}
@@ -483,27 +483,14 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		if (0 == m_hashPlayer.Count)
 			_AddAllPlayer();
 
-		if (null != m_map)
+		// A map whose authored parts are missing must not keep the players from starting.
+		try
 		{
-			m_map.gameObject.SetActive(true);
-			m_map.Init();
-			m_map.MakePlayerRespawnShuffle(roomJoinBeginTime);
-
-			// Start positions: the same slots on every client (SAPlayRespawnPos sorts by user id).
-			if (null == m_pendingRoom)
-			{
-				m_respawnPos.Init();
-				foreach (var pair in m_hashPlayer)
-				{
-					if (null == pair.Value)
-						continue;
-
-					Vector3 pos;
-					Quaternion rot;
-					m_respawnPos.GetPos(pair.Key, out pos, out rot);
-					_SetPlayerPos(pair.Value, pos, rot);
-				}
-			}
+			_InitMap();
+		}
+		catch (System.Exception e)
+		{
+			Debug.LogException(e);
 		}
 
 		ActivePlayer();
@@ -517,6 +504,33 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 
 		// 점수 UI
 		_UpdateScoreUI();
+	}
+
+	private void _InitMap()
+	{
+		if (null == m_map)
+			return;
+
+		m_map.gameObject.SetActive(true);
+		m_map.Init();
+		m_map.MakePlayerRespawnShuffle(roomJoinBeginTime);
+
+		// Start positions: the same slots on every client (SAPlayRespawnPos sorts by user id). A
+		// running match's positions come with its room data instead.
+		if (null != m_pendingRoom)
+			return;
+
+		m_respawnPos.Init();
+		foreach (var pair in m_hashPlayer)
+		{
+			if (null == pair.Value)
+				continue;
+
+			Vector3 pos;
+			Quaternion rot;
+			m_respawnPos.GetPos(pair.Key, out pos, out rot);
+			_SetPlayerPos(pair.Value, pos, rot);
+		}
 	}
 
 	/// <summary>
@@ -773,8 +787,15 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			{
 				Vector3 pos;
 				Quaternion rot;
-				m_map.GetPlayerRespawnPos(obj.team, out pos, out rot, roomJoinBeginTime + index);
-				_SetPlayerPos(obj, pos, rot);
+				try
+				{
+					m_map.GetPlayerRespawnPos(obj.team, out pos, out rot, roomJoinBeginTime + index);
+					_SetPlayerPos(obj, pos, rot);
+				}
+				catch (System.Exception e)
+				{
+					Debug.LogException(e);
+				}
 			}
 			obj.enabled = true;
 			if (null == objSync)

@@ -378,7 +378,7 @@ public class SAPlayerSkillSlot : MonoBehaviour {
 
     private SACSVSkill.E_UI_TYPE		m_eUIType			= SACSVSkill.E_UI_TYPE.Total;
 
-    public void SetUIType(SACSVSkill.S_Data csv, SACSVSkillLevel.S_Data csvLevel, float charSize, float duration, bool check) {
+    public void SetUIType(SACSVSkill.S_Data csv, SACSVSkillLevel.S_Data csvLevel, float charSize, float duration, bool check = false) {
         // With check set, an indicator already shown is kept instead of being rebuilt.
         if(check && null != m_objSelect) {
             return;
@@ -516,7 +516,7 @@ public class SAPlayerSkillSlot : MonoBehaviour {
                 // from 10 units above onto the ground layer.
                 vNewPos = vCharPos + posRate * m_fUseDistance;
                 m_objSelect.tmCache.position = GPosition.GetPos(vNewPos, 10.0f, 0.0f, 
-                    Vector3.down, 0.0f, SAObject.layerMask[(int)SAObject.E_LAYER.Ground]);
+                    Vector3.down, 0.0f, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Ray_BG]);
                 m_objSelect.tmCache.rotation = Quaternion.LookRotation(dir, Vector3.up);
             } break;
         }

@@ -21,7 +21,7 @@ public class SAQuestManager : GSingletonMono<SAQuestManager>
     // reset time
     private System.DateTime m_dtReward = new System.DateTime();
     // csv data
-    private SACSVQuest.S_Data m_stCSV = null;
+    private SACSVQuest.S_Data m_stCSV;
 
     public bool isReq { get; set; }
     public int id

@@ -342,7 +342,7 @@ public class SASceneLoading : MonoBehaviour
 			{
 				switch (GSingletonPun<GPhotonManager>.Inst.GetRoomProperties<SAProperties.E_ROOM_STATE>("RS"))
 				{
-					case SAProperties.E_ROOM_STATE.Waiting:
+					case SAProperties.E_ROOM_STATE.None:
 						GSingletonPun<GPhotonManager>.Inst.recvRoomData = true;
 						break;
 

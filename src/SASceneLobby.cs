@@ -112,13 +112,11 @@ public class SASceneLobby : MonoBehaviour {
 						if(-1 != GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv) {
 							// 일일 상자로 구현된 단일판인 경우
 							if(GSingletonMono<GUIManager>.Inst.Get<SAUIOpenBox>().type == NetBase.E_BOX_TYPE.Daily) {
-								// Weapon pieces are subtracted through UpdateCharPiece, while the
-								// quest amount uses GetWeaponPiece.
-								GSingletonMono<SAUserManager>.Inst.UpdateCharPiece(GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv, -GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Cnt[0]);
+								GSingletonMono<SAUserManager>.Inst.UpdateWeaponPiece(GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv, -GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Cnt[0]);
 								GSingletonMono<SAQuestManager>.Inst.UpdateAmount(SACSVQuest.E_TARGET_TYPE.GetWeaponPiece, 0, -GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Cnt[0]);
 							}
 							else {
-								GSingletonMono<SAUserManager>.Inst.UpdateCharPiece(GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Id[GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv]
+								GSingletonMono<SAUserManager>.Inst.UpdateWeaponPiece(GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Id[GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv]
 																				 , -GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Cnt[GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv]);
 								GSingletonMono<SAQuestManager>.Inst.UpdateAmount(SACSVQuest.E_TARGET_TYPE.GetWeaponPiece, 0, -GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Cnt[GSingletonMono<SAUserManager>.Inst.abortReward.Weapons.Recv]);
 							}

@@ -61,7 +61,7 @@ public class SAScenePlay : MonoBehaviour
 
         GSingletonMono<GUIManager>.Inst.Get<SAUIAnnouncement>().InGame = true;
 
-        SAActon.Log(SAActon.E_TYPE.play_map, GSingletonMono<SAPlayManager>.Inst.csvMap.id.value, 1);
+        SAActon.Log(SAActon.E_TYPE.InGame, GSingletonMono<SAPlayManager>.Inst.csvMap.id.value, 1);
     }
 
     private void OnDisable()

@@ -38,9 +38,9 @@ public class SAUIArenaGradeChange : GUIBase
             if (value == GSingletonMono<SAUIManager>.Inst.tmTop)
             {
                 if (null != m_goText)
-                    GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_LAYER.POPUP]);
+                    GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop]);
                 if (null != m_goEffect)
-                    GLayer.SetLayer(m_goEffect, SAObject.layerMask[(int)SAObject.E_LAYER.POPUP]);
+                    GLayer.SetLayer(m_goEffect, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop]);
             }
         }
     }
@@ -99,7 +99,7 @@ public class SAUIArenaGradeChange : GUIBase
                             tm.localPosition = Vector3.zero;
                             tm.localRotation = Quaternion.identity;
                             tm.localScale    = Vector3.one;
-                            GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_LAYER.POPUP]);
+                            GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop]);
                         }
                     }
 
@@ -111,7 +111,7 @@ public class SAUIArenaGradeChange : GUIBase
                             tm.localPosition = Vector3.zero;
                             tm.localRotation = Quaternion.identity;
                             tm.localScale    = Vector3.one;
-                            GLayer.SetLayer(m_goEffect, SAObject.layerMask[(int)SAObject.E_LAYER.POPUP]);
+                            GLayer.SetLayer(m_goEffect, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop]);
                         }
                     }
 

@@ -226,10 +226,10 @@ public class SAUIBoxInfo : GUIBase
 
 		// On the lobby UI layer the chest is moved to the separate 3D UI layer so the popup's own
 		// camera renders it. On any other layer it is hidden.
-		if(SAObject.layerMask[(int)SAObject.E_MASK.LOBBY_UI] == layer)
+		if(SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop] == layer)
 		{
 			m_objBoxUI.gameObject.SetActive(true);
-			GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)SAObject.E_MASK.LOBBY_3D_UI]);
+			GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Box]);
 		}
 		else
 		{

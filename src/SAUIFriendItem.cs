@@ -404,8 +404,8 @@ public class SAUIFriendItem : SAUIFriendItemBase {
 		// 친구 삭제하면서 닫아줌
 		GUIManager.Inst.Get< SAUIMessageBox >().Show( false, E_POPUP_TYPE.Popup,  E_SHOW_TYPE.Hide );
 
-		NetBase.FriendAllow.Ack ack = null;
-		switch( SAWeb.Response< NetBase.FriendAllow.Ack >( req, resp, out ack ) ) {
+		NetBase.FriendDelete.Ack ack = null;
+		switch( SAWeb.Response< NetBase.FriendDelete.Ack >( req, resp, out ack ) ) {
 		case SAWeb.E_RESPONSE.Local:
 			// 아이템 삭제
             GUIManager.Inst.Get< SAUIFriend >().RemoveItem( E_TYPE.Friend, data.uid );
@@ -625,8 +625,8 @@ public class SAUIFriendItem : SAUIFriendItemBase {
 	public void OnWebResponseFriendBlockReleaseCB( BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp ) {
 		GUIManager.Inst.Get< SAUIWait >().Show( false, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide );
 
-		NetBase.FriendBlock.Ack ack = null;
-		switch( SAWeb.Response< NetBase.FriendBlock.Ack >( req, resp, out ack ) ) {
+		NetBase.FriendBlockRemove.Ack ack = null;
+		switch( SAWeb.Response< NetBase.FriendBlockRemove.Ack >( req, resp, out ack ) ) {
 		case SAWeb.E_RESPONSE.Local:
             // Unblocking removes the Block row by uid in both Local and Success.
             GUIManager.Inst.Get<SAUIFriend>().RemoveItem(E_TYPE.Block, data.uid);

@@ -59,17 +59,17 @@ public class SAUILevelUpFX : GUIBase
 					// level; for level 5 it compares 4 with 5.
 					level = GSingletonMono<SAUserManager>.Inst.GetCharLevel(value);
 
-					m_eLevelUp = SAUISkillDesc.GetCharData(m_listSkillDesc, value, level - 1, level);
+					m_eLevelUp = SAUISkillDesc.GetCharData(m_listSkillDesc, value, level - 1, level, false, true);
 					break;
 				case SACSVArenaUnlock.E_TYPE.Costume:
 					level = GSingletonMono<SAUserManager>.Inst.GetCostumeLevel(value);
 
-					m_eLevelUp = SAUISkillDesc.GetCostumeData(m_listSkillDesc, value, level - 1, level);
+					m_eLevelUp = SAUISkillDesc.GetCostumeData(m_listSkillDesc, value, level - 1, level, false);
 					break;
 				case SACSVArenaUnlock.E_TYPE.Weapon:
 					level = GSingletonMono<SAUserManager>.Inst.GetWeaponLevel(value);
 
-					m_eLevelUp = SAUISkillDesc.GetWeaponData(m_listSkillDesc, value, level - 1, level);
+					m_eLevelUp = SAUISkillDesc.GetWeaponData(m_listSkillDesc, value, level - 1, level, false, true);
 					break;
 			}
 		}

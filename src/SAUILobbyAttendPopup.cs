@@ -21,7 +21,7 @@ public class SAUILobbyAttendPopup : GUIBase
 
 		if ( IsShow )
 		{
-			GLayer.SetLayer( gameObject, SAObject.layerMask[ (int)SAObject.E_Layer.PopupLobby ] );
+			GLayer.SetLayer( gameObject, SAObject.layerMask[ (int)SAObject.E_LAYER_MASK.UITop ] );
 			
 			uiSpriteBtn.gameObject.SetActive( true );
 			goComplete.SetActive( false );

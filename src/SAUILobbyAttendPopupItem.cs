@@ -117,7 +117,7 @@ public class SAUILobbyAttendPopupItem : SAUIOpenBoxItem
 
 		if ( IsShow )
 		{
-			GLayer.SetLayer( gameObject, SAObject.layerMask[ (int)SAObject.E_Layer.PopupLobby ] );
+			GLayer.SetLayer( gameObject, SAObject.layerMask[ (int)SAObject.E_LAYER_MASK.UITop ] );
 			
 			uiValueAniPieceAmount.target				= 0.0f;
 			uiProgressPieceAmount.value					= 0.0f;

@@ -292,18 +292,16 @@ public class SAUIMail : GUIBase
 			GSingletonMono<GUIManager>.Inst.Get<SAUIMailGetItem>().AddItem(NetBase.E_ITEM.Cash, 0, rewards.Cash);
 			if (null != rewards.Chars.Id && null != rewards.Chars.Cnt)
 			{
-				GSingletonMono<GUIManager>.Inst.Get<SAUIOpenBox>().AddBoxItem(NetBase.E_ITEM.Char, rewards.Chars.Id, rewards.Chars.Cnt, rewards.Chars.Recv);
+				for (int i = 0; i < rewards.Chars.Id.Length; ++i) GSingletonMono<GUIManager>.Inst.Get<SAUIMailGetItem>().AddItem(NetBase.E_ITEM.Char, rewards.Chars.Id[i], rewards.Chars.Cnt[i]);
 			}
 			if (null != rewards.Weapons.Id && null != rewards.Weapons.Cnt)
 			{
-				GSingletonMono<GUIManager>.Inst.Get<SAUIOpenBox>().AddBoxItem(NetBase.E_ITEM.Weapon, rewards.Weapons.Id, rewards.Weapons.Cnt, rewards.Weapons.Recv);
+				for (int i = 0; i < rewards.Weapons.Id.Length; ++i) GSingletonMono<GUIManager>.Inst.Get<SAUIMailGetItem>().AddItem(NetBase.E_ITEM.Weapon, rewards.Weapons.Id[i], rewards.Weapons.Cnt[i]);
 			}
 			if (null != rewards.Costumes.Id && null != rewards.Costumes.Cnt)
 			{
-				GSingletonMono<GUIManager>.Inst.Get<SAUIOpenBox>().AddBoxItem(NetBase.E_ITEM.Costume, rewards.Costumes.Id, rewards.Costumes.Cnt, rewards.Costumes.Recv);
+				for (int i = 0; i < rewards.Costumes.Id.Length; ++i) GSingletonMono<GUIManager>.Inst.Get<SAUIMailGetItem>().AddItem(NetBase.E_ITEM.Costume, rewards.Costumes.Id[i], rewards.Costumes.Cnt[i]);
 			}
-
-			GSingletonMono<GUIManager>.Inst.Get<SAUIOpenBox>().AddBoxFinalizer();
 			GSingletonMono<GUIManager>.Inst.Get<SAUIMailGetItem>().Show(true, GUIBase.E_POPUP_TYPE.Popup);
 		}
 	}

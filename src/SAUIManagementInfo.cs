@@ -98,12 +98,12 @@ public class SAUIManagementInfo : GUIBase
 			// level's cost. Otherwise the current row is reused, so the display shows no change
 			// instead of a level the player cannot reach yet.
 			SACSVCharacterLevel.S_Data chNextLevelData = chNowLevelData.pieceAmount.value <= nNowPiece ? GSingleton<SACSVManager>.Inst.characterLevel.GetData(value, nNowLevel + 1) : chNowLevelData;
-			SAUISkillDesc.GetCharData(m_listSkillDesc, value, nNowLevel, chNowLevelData.pieceAmount.value <= nNowPiece ? (nNowLevel + 1) : nNowLevel, true);
+			SAUISkillDesc.GetCharData(m_listSkillDesc, value, nNowLevel, chNowLevelData.pieceAmount.value <= nNowPiece ? (nNowLevel + 1) : nNowLevel, true, false);
 			m_uiSkillDescChar.SetData(chData.skillID.value, chNowLevelData.skillLevel.value, chNextLevelData.skillLevel.value);
 			// Index 0 of the skill list holds HP and index 1 holds move speed. Only HP gets the
 			// level-up arrow, tween and highlight.
 			SAUISkillDesc.SetValue(m_listSkillDesc[0].now[0], m_listSkillDesc[0].next[0], uiLabelCharHP, uiSpriteLevelUpCharHP, tweenPosCharUpHP, string.Empty, uiSpriteCharHPBG, goCharHPLight);
-			SAUISkillDesc.SetValue(m_listSkillDesc[1].now[0], m_listSkillDesc[1].next[0], uiLabelCharMoveSpeed);
+			SAUISkillDesc.SetValue(m_listSkillDesc[1].now[0], m_listSkillDesc[1].next[0], uiLabelCharMoveSpeed, null, null, string.Empty, null, null);
 
 			// At max level the price and piece fields are not updated, and the button state alone
 			// hides the upgrade button.
@@ -141,13 +141,13 @@ public class SAUIManagementInfo : GUIBase
 			SACSVWeaponLevel.S_Data weaponNowLevelData = GSingleton<SACSVManager>.Inst.weaponLevel.GetData(value, nNowLevel);
 			SACSVWeaponLevel.S_Data weaponNextLevelData = weaponNowLevelData.pieceAmount.value <= nNowPiece ? GSingleton<SACSVManager>.Inst.weaponLevel.GetData(value, nNowLevel + 1) : weaponNowLevelData;
 			SACSVSkill.S_Data weaponSkillData = GSingleton<SACSVManager>.Inst.skill.GetData(weaponData.defaultAttackID.value);
-			SAUISkillDesc.GetWeaponData(m_listSkillDesc, value, nNowLevel, weaponNowLevelData.pieceAmount.value <= nNowPiece ? (nNowLevel + 1) : nNowLevel, true);
+			SAUISkillDesc.GetWeaponData(m_listSkillDesc, value, nNowLevel, weaponNowLevelData.pieceAmount.value <= nNowPiece ? (nNowLevel + 1) : nNowLevel, true, false);
 			m_uiSkillDescWeapon[0].SetData(weaponData.skillID.value, weaponNowLevelData.skillLevel.value, weaponNextLevelData.skillLevel.value);
 			m_uiSkillDescWeapon[1].SetData(weaponSkillData.pressSkillID.value, weaponNowLevelData.chargeSkillLevel.value, weaponNextLevelData.chargeSkillLevel.value);
 			SAUISkillDesc.SetValue(m_listSkillDesc[0].now[0], m_listSkillDesc[0].next[0], uiLabelWeaponAttack, uiSpriteLevelUpWeaponAttack, tweenPosWeaponUpAttack, string.Empty, uiSpriteWeaponAttackBG, goWeaponAttackLight);
 			// The second weapon stat is cast to int and shown as a percentage with no level-up
 			// marker.
-			SAUISkillDesc.SetValue((int)m_listSkillDesc[1].now[0], (int)m_listSkillDesc[1].next[0], uiLabelWeaponMoveSpeed, null, null, "%");
+			SAUISkillDesc.SetValue((int)m_listSkillDesc[1].now[0], (int)m_listSkillDesc[1].next[0], uiLabelWeaponMoveSpeed, null, null, "%", null, null);
 
 			// The second weapon skill block is moved below the first by the first block's current
 			// height, so the layout follows the length of the first description.
@@ -196,7 +196,7 @@ public class SAUIManagementInfo : GUIBase
 			if(value != 0)
 				m_nCostumePrevID = value;
 
-			if(nNowLevel >= GSingleton<SACSVManager>.Inst.costumeLevel.GetMaxLevel(value))
+			if(nNowLevel >= GSingleton<SACSVManager>.Inst.costumeLevel.GetMaxLevel(nCostumeID))
 			{
 				buttonState = E_BUTTON_STATE.MaxLevel;
 			}
@@ -472,7 +472,7 @@ public class SAUIManagementInfo : GUIBase
 		// effect and voice play at once. A failed response only disconnects and does not roll
 		// these back.
 		GSingletonMono<GUIManager>.Inst.Get<SAUISceneLobby>().playUserExpInc = false;
-		GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Character;
+		GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Char;
 		GSingletonMono<SAUserManager>.Inst.UpdateGold(-chLevelData.goldCost.value);
 		GSingletonMono<SAUserManager>.Inst.UpdateCharPiece(id, -chLevelData.pieceAmount.value);
 		GSingletonMono<SAUserManager>.Inst.SetCharLevelUp(id, chLevelData.level.value + 1);
@@ -586,7 +586,7 @@ public class SAUIManagementInfo : GUIBase
 				int nRandom = Random.Range(0, characterVoiceData.charLevelUp.Length);
 				GSingletonMono<GUIManager>.Inst.Get<SAUISceneLobby>().PlayVoice(characterVoiceData.charLevelUp[nRandom].value);
 			}
-			GSingletonMono<GUIManager>.Inst.Get<SAUISceneLobby>().LoadChar(nCharID, id);
+			GSingletonMono<GUIManager>.Inst.Get<SAUISceneLobby>().LoadChar(nCharID, id, 0, true);
 		}
 
 		SAActon.Log(SAActon.E_TYPE.CostumeLevelUp, id, 1);

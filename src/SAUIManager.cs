@@ -43,7 +43,7 @@ public class SAUIManager : GSingletonMono<SAUIManager>
 				// Assumes at least one UIRoot exists; UIRoot.list being empty throws here.
 				if ( null != (m_tmTop = UIRoot.list[ 0 ].transform.Find( "Camera_Top" )) )
 				{
-					m_tmTop.gameObject.layer = SAObject.layerMask[ (int)SAObject.eLayer.UITop ];
+					m_tmTop.gameObject.layer = SAObject.layerMask[ (int)SAObject.E_LAYER_MASK.UITop ];
 				}
 			}
 			return m_tmTop;
@@ -121,7 +121,7 @@ public class SAUIManager : GSingletonMono<SAUIManager>
 			// otherwise it asks to quit.
 			if ( GSingletonMono< GUIManager >.Inst.IsEmptyList() == true )
 			{
-				if ( SAUISceneLobby.E_MENU.Total != GSingletonMono< GUIManager >.Inst.Get< SAUISceneLobby >().menu && SAUISceneLobby.E_MENU.None != GSingletonMono< GUIManager >.Inst.Get< SAUISceneLobby >().menu )
+				if ( SAUISceneLobby.E_MENU.Total != GSingletonMono< GUIManager >.Inst.Get< SAUISceneLobby >().menu && SAUISceneLobby.E_MENU.Lobby != GSingletonMono< GUIManager >.Inst.Get< SAUISceneLobby >().menu )
 				{
 					if ( 3 != GSingletonMono< GUIManager >.Inst.Get< SAUITeamMakePopup >().mapID )
 						GSingletonMono< GUIManager >.Inst.Get< SAUILobbyState >().OnClickBack();

@@ -480,7 +480,7 @@ public class SAUIOpenBox : GUIBase
 					m_uiTween[j].ResetToBeginning();
 					m_uiTween[j].PlayForward();
 				}
-				// In a Daily box the popup's selectIndex is taken as the item id itself, not as an
+				// In a Daily box the entry's selectIndex (Recv) is taken as the item id itself, not as an
 				// index into data.id.
 				if (type == NetBase.E_BOX_TYPE.Daily)
 				{

@@ -12,6 +12,7 @@ public class SAUIOpenBoxSelect : GUIBase
     private SAUIOpenBox.S_Data  m_stData;
 
     private List<SAUIOpenBoxItem>   m_listItem = new List<SAUIOpenBoxItem>();
+    private List<int>               m_listDataIndex = new List<int>();  // data index of each cell (empty slots have no cell)
 
     public int  selectIndex { get; set; }
     public SAUIOpenBox.S_Data   data
@@ -31,6 +32,7 @@ public class SAUIOpenBoxSelect : GUIBase
                     continue;
                 }
 
+                m_listDataIndex.Add(i);
                 _AddItem(m_stData.type.value, m_stData.id[i].value, m_stData.amount[i].value);
             }
         }
@@ -69,6 +71,7 @@ public class SAUIOpenBoxSelect : GUIBase
                 }
 
                 m_listItem.Clear();
+                m_listDataIndex.Clear();
             }
         }
 
@@ -115,8 +118,6 @@ public class SAUIOpenBoxSelect : GUIBase
             return;
         }
 
-        // selectIndex is a position in the cell list but indexes the data arrays here; the two
-        // line up only when no empty slot was skipped in data.
         SAWeb.Request<NetBase.RewardSelect.Req>(SAWeb.OnWebResponseCB, new NetBase.RewardSelect.Req((int)m_stData.type.value, m_stData.id[selectIndex].value, m_stData.amount[selectIndex].value));
 
         Show(false, E_POPUP_TYPE.Total);
@@ -135,7 +136,7 @@ public class SAUIOpenBoxSelect : GUIBase
         {
             if ( m_listItem[i] == uiItem )
             {
-                selectIndex         = i;
+                selectIndex         = m_listDataIndex[i];
                 m_listItem[i].selected = true;
 
                 continue;

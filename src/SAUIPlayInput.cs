@@ -382,7 +382,7 @@ public class SAUIPlayInput : GUIBase
 						}
 						
 						if (GSingletonMono<SAUserManager>.Inst.autoTargetType
-						        == E_AUTO_TARGET.NearEnemy)
+						        == SAUserManager.E_AUTO_TARGET.Enemy)
 						{
 							SAObject.E_OBJECT useObj_type = SAObject.E_OBJECT.Player;
 							

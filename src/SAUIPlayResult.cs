@@ -14,7 +14,7 @@ public class SAUIPlayResult : GUIBase
 		get
 		{
 			SACSVMap.S_Data csvMap = GSingletonMono<SAPlayManager>.Inst.csvMap;
-			switch(csvMap.type)
+			switch(csvMap.type.value)
 			{
 			case SACSVMap.E_TYPE.Blackout:
 				return GSingletonMono<GUIManager>.Inst.Get<SAUIPlayResultBattleSchool>().sendData;
@@ -35,7 +35,7 @@ public class SAUIPlayResult : GUIBase
 			GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(false, E_POPUP_TYPE.Total, E_SHOW_TYPE.Hide);
 
 			SACSVMap.S_Data csvMap = GSingletonMono<SAPlayManager>.Inst.csvMap;
-			switch(csvMap.type)
+			switch(csvMap.type.value)
 			{
 			case SACSVMap.E_TYPE.Blackout:
 				GSingletonMono<GUIManager>.Inst.Get<SAUIPlayResultBattleSchool>().recvData = value;
@@ -103,7 +103,7 @@ public class SAUIPlayResult : GUIBase
 				m_objChar.tmCache.localScale = Vector3.one;
 
 				// 무기 로드
-				m_objChar.LoadWeapon();
+				m_objChar.LoadWeapon(-1);
 
 				// 레이어 지정
 				GLayer.SetLayer(m_objChar.gameObject, tmChar.gameObject.layer);
@@ -164,7 +164,7 @@ public class SAUIPlayResult : GUIBase
 				case SAPlayManager.E_RESULT.Draw:
 					{
 						SACSVMap.S_Data csvMap = GSingletonMono<SAPlayManager>.Inst.csvMap;
-						switch(csvMap.type)
+						switch(csvMap.type.value)
 						{
 						case SACSVMap.E_TYPE.Blackout:
 							{
@@ -216,7 +216,7 @@ public class SAUIPlayResult : GUIBase
 
 			// 전체 게임 종료 UI 출력
 			SACSVMap.S_Data csvMap2 = GSingletonMono<SAPlayManager>.Inst.csvMap;
-			switch(csvMap2.type)
+			switch(csvMap2.type.value)
 			{
 			case SACSVMap.E_TYPE.Blackout:
 				GSingletonMono<GUIManager>.Inst.Get<SAUIPlayResultBattleSchool>().parent = tmCache;
@@ -286,7 +286,7 @@ public class SAUIPlayResult : GUIBase
 						reward.Slot = -1;
 
 						SACSVMap.S_Data csvMap = GSingletonMono<SAPlayManager>.Inst.csvMap;
-						switch (csvMap.type)
+						switch (csvMap.type.value)
 						{
 							case SACSVMap.E_TYPE.Blackout:
 								reward.DailyBoxCnt = 0;
@@ -341,7 +341,7 @@ public class SAUIPlayResult : GUIBase
 				GSingletonMono<SAQuestManager>.Inst.UpdateAmount(SACSVQuest.E_TARGET_TYPE.GetWeaponItem, 0, GSingletonMono<SAPlayManager>.Inst.myPlayer.getWeaponChangeItemCount);
 
 				SACSVMap.S_Data csvMap2 = GSingletonMono<SAPlayManager>.Inst.csvMap;
-				switch(csvMap2.type)
+				switch(csvMap2.type.value)
 				{
 				case SACSVMap.E_TYPE.Blackout:
 					GSingletonMono<SAQuestManager>.Inst.UpdateAmount(SACSVQuest.E_TARGET_TYPE.Rank, (int)data["Rank"]);

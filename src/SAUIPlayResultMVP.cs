@@ -77,7 +77,7 @@ public class SAUIPlayResultMVP : GUIBase
 							tm.localRotation = Quaternion.identity;
 							tm.localScale = Vector3.one;
 							
-							GLayer.SetLayer(m_goWinEffect, SAObject.layerMask[(int)SAObject.E_MASK.Interface_UI]);
+							GLayer.SetLayer(m_goWinEffect, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Result]);
 						}
 					}
 
@@ -129,7 +129,7 @@ public class SAUIPlayResultMVP : GUIBase
 						tm.localRotation = Quaternion.identity;
 						tm.localScale = Vector3.one;
 
-						GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_MASK.Interface_UI]);
+						GLayer.SetLayer(m_goText, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Result]);
 					}
 				}
 

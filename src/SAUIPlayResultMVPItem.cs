@@ -122,11 +122,11 @@ public class SAUIPlayResultMVPItem : GUIBase
 
 			// The layer is set after the weapon loads, and the bullet object is changed separately
 			// because it may not be a child of the player.
-			GLayer.SetLayer(m_objPlayer.gameObject, SAObject.layerMask[(int)SAObject.E_MASK.Interface_UI]);
+			GLayer.SetLayer(m_objPlayer.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Result]);
 
 			if(null != m_objPlayer.objWeaponBullet)
 			{
-				GLayer.SetLayer(m_objPlayer.objWeaponBullet.gameObject, SAObject.layerMask[(int)SAObject.E_MASK.Interface_UI]);
+				GLayer.SetLayer(m_objPlayer.objWeaponBullet.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Result]);
 			}
 
 			// 코스튬 Decorator 설정.
@@ -174,7 +174,7 @@ public class SAUIPlayResultMVPItem : GUIBase
 				m_goPodium.transform.localRotation = Quaternion.identity;
 				m_goPodium.transform.localScale = Vector3.one;
 						
-				GLayer.SetLayer(m_goPodium, SAObject.layerMask[(int)SAObject.E_MASK.Interface_UI]);
+				GLayer.SetLayer(m_goPodium, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Result]);
 			}
 		}
 	}

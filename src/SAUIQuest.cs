@@ -448,7 +448,7 @@ public class SAUIQuest : GUIBase {
                     {
                         GSingletonMono<SAUserManager>.Inst.UpdateCharPiece(e.Value.Id, e.Value.Amount);
                     }
-					GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Character;
+					GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Char;
                 }
 
                 if( 0 < ack.Reward.Weapons.Count )

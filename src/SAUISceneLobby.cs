@@ -721,7 +721,7 @@ public class SAUISceneLobby : GUIBase
                 m_objChar.tmCache.localPosition = Vector3.zero;
                 m_objChar.tmCache.localRotation = Quaternion.identity;
                 m_objChar.tmCache.localScale = Vector3.one;
-                GLayer.SetLayer( m_objChar.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER.CHARACTER] );
+                GLayer.SetLayer( m_objChar.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Character] );
                 _LoadWeapon( charID, weaponID, playAnimation );
                 m_objChar.SetCostumeDecoUI( true );
             }

@@ -269,7 +269,7 @@ public class SAUISceneLogin : GUIBase
 
 	public void OnClickLoginTouch()
 	{
-		if(SAUserData.E_TUTORIAL.None == sceneLogin.state && E_STATE.LoginTouch == state)
+		if(SASceneLogin.E_STATE.None == sceneLogin.state && E_STATE.LoginTouch == state)
 		{
 			state = E_STATE.Login;
 		}

@@ -88,10 +88,10 @@ public class SAUISimpleBoxInfo : GUIBase
 
         // The model is shown and moved to ARENA_BOX only under the ARENA_BACKGROUND layer. Any
         // other layer hides it.
-        if (SAObject.layerMask[(int)SAObject.E_LAYER.ARENA_BACKGROUND] == layer)
+        if (SAObject.layerMask[(int)SAObject.E_LAYER_MASK.UITop] == layer)
         {
             m_objBoxUI.gameObject.SetActive(true);
-            GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER.ARENA_BOX]);
+            GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER_MASK.Box]);
         }
         else
         {

@@ -633,7 +633,7 @@ public class SAUISkillDesc : GUIBase
 
 		if( false == string.IsNullOrEmpty(sacsvBulletSkillDesc.buffExtTextID.value) )
 		{
-			SACSVSkillDesc.E_ID_TYPE	factorType	= costumeType ? SACSVSkillDesc.E_ID_TYPE.Total : SACSVSkillDesc.E_ID_TYPE.Self;
+			SACSVSkillDesc.E_ID_TYPE	factorType	= costumeType ? SACSVSkillDesc.E_ID_TYPE.Total : SACSVSkillDesc.E_ID_TYPE.Ext;
 			
 			bool		isUp			= false;
 			for( int i = 0 ; i < sacsvBulletSkillDesc.buffExtFactor.Length ; ++i )
@@ -679,7 +679,7 @@ public class SAUISkillDesc : GUIBase
 		if( false == string.IsNullOrEmpty(sacsvBulletSkillDesc.summonTextID.value) )
 		{
 			// The summon values are read per bullet only when this skill level has a bullet id.
-			SACSVSkillDesc.E_ID_TYPE	factorType	= (sacsvBulletSkillLevel.bulletID.value == 0) ? SACSVSkillDesc.E_ID_TYPE.Default : SACSVSkillDesc.E_ID_TYPE.SummonBullet;
+			SACSVSkillDesc.E_ID_TYPE	factorType	= (sacsvBulletSkillLevel.bulletID.value == 0) ? SACSVSkillDesc.E_ID_TYPE.Default : SACSVSkillDesc.E_ID_TYPE.BulletSummon;
 
 			data	= null;
 			if( isAll || (!isAll && nowLevel < nextLevel) )

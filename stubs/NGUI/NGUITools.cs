@@ -165,3 +165,10 @@ public static class NGUIText
 		return true;
 	}
 }
+
+// NGUI's time source that ignores the time scale.
+public static class RealTime
+{
+	public static float time { get { return Time.unscaledTime; } }
+	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
+}

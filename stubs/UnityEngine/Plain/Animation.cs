@@ -99,6 +99,8 @@ namespace UnityEngine
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime) { Advance(); m_state = stateName ?? ""; m_stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime; }
+		// By hash: the current state again (the hashes of other states have no name here).
+		public void Play(int stateNameHash, int layer, float normalizedTime) { if (stateNameHash == StringToHash(m_state) || stateNameHash == StringToHash("Base Layer." + m_state)) Play(m_state, layer, normalizedTime); }
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
 		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, 0f); }
 		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
