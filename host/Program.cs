@@ -108,7 +108,8 @@ public static class Host
 					Debug.LogError("host: " + name + " is not in the build");
 					continue;
 				}
-				new GameObject(name).AddComponent(type);
+				// As the scene has it: the behaviour with its serialized references set (blank parts).
+				UnityEngine.Object.Instantiate(Placeholders.CreatePrefab(name)).name = name;
 			}
 		});
 	}

@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 /// and registers itself with GUIManager in Awake.
 /// </summary>
 [ExecuteInEditMode]
+[RequireComponent(typeof(UIPanel))] // every screen prefab draws through its own panel
 public class GUIBase : MonoBehaviour
 {
     #region enums

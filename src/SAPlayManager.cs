@@ -105,9 +105,47 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 
 			T comp = go.GetComponent<T>();
 			if (null == comp)
+			{
 				comp = go.AddComponent<T>();
+				_AddModelParts(comp as SAObject);
+			}
 
 			return comp;
+		}
+
+		/// <summary>
+		/// What a real object prefab holds and a blank placeholder lacks: the model's Animator, its
+		/// body collider and the attach points (hit, attack, block, bullet; a character's weapon hands).
+		/// </summary>
+		private static void _AddModelParts(SAObject obj)
+		{
+			if (null == obj)
+				return;
+
+			if (null == obj.GetComponentInChildren<Animator>())
+				obj.gameObject.AddComponent<Animator>();
+			if (null == obj.GetComponentInChildren<Collider>())
+				obj.gameObject.AddComponent<CapsuleCollider>();
+
+			if (null == obj.tmHitPos)		obj.tmHitPos = _AddPart(obj, "tmHitPos");
+			if (null == obj.tmBlockPos)		obj.tmBlockPos = _AddPart(obj, "tmBlockPos");
+			if (null == obj.tmBullet)		obj.tmBullet = _AddPart(obj, "tmBullet");
+			if (null == obj.tmAttackPos || 0 == obj.tmAttackPos.Length)
+				obj.tmAttackPos = new Transform[] { _AddPart(obj, "tmAttackPos") };
+
+			SAObjectPlayer player = obj as SAObjectPlayer;
+			if (null != player)
+			{
+				if (null == player.tmWeaponLeft)	player.tmWeaponLeft = _AddPart(obj, "tmWeaponLeft");
+				if (null == player.tmWeaponRight)	player.tmWeaponRight = _AddPart(obj, "tmWeaponRight");
+			}
+		}
+
+		private static Transform _AddPart(SAObject obj, string name)
+		{
+			Transform tm = new GameObject(name).transform;
+			tm.SetParent(obj.transform, false);
+			return tm;
 		}
 
 		public void Remove(GameObject go)
@@ -729,7 +767,11 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		obj.index = index;
 		obj.objSync = objSync;
 		if (null != objSync)
+		{
 			objSync.objSrc = obj;
+			// The sync object moves the character: its position and rotation drive this transform.
+			objSync.tmTarget = obj.tmCache;
+		}
 		obj.team = GetTeam(index);
 
 		SAAIPlayerManager.S_Data aiData = m_aiPlayer.Find(index);

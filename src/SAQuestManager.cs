@@ -189,14 +189,6 @@ public class SAQuestManager : GSingletonMono<SAQuestManager>
                 return;
             }
         }
-        else if (type == SACSVQuest.E_TARGET_TYPE.Rank)
-        {
-            // Rank quests pass the finishing rank as targetId; only ranks within the first value count.
-            if (m_stCSV.targetCount[0].value < targetId)
-            {
-                return;
-            }
-        }
 
         // A non-zero target mode requires the current map type to match; maps other than Antenna
         // and Blackout never match.

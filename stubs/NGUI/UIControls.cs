@@ -383,6 +383,8 @@ public class UISlider : UIProgressBar
 	}
 }
 
+// The game's chat list takes its scroll area's BoxCollider from the list's own object (SAUILobbyChat.extend).
+[RequireComponent(typeof(BoxCollider))]
 public class UITextList : MonoBehaviour
 {
 	public enum Style { Text, Chat }

@@ -67,8 +67,8 @@ public static class PhotonNetwork
 	public static bool StandInMaxCcuReached = false;
 	/// <summary>Time one server round trip takes (connect, join, leave steps), in ms; 0 = the next frame.</summary>
 	public static int StandInStepMs = 30;
-	/// <summary>Base URL of the web service that WebRpc calls reach (POST {base}/{name}); null answers every WebRpc with an error.</summary>
-	public static string WebRpcBaseUrl = null;
+	/// <summary>Base URL of the web service that WebRpc calls reach (POST {base}/{name}), as the app's web hook setting on Photon's side; env SA_WEBRPC_URL at start; null answers every WebRpc with an error.</summary>
+	public static string WebRpcBaseUrl = Environment.GetEnvironmentVariable("SA_WEBRPC_URL");
 
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
 	public static EventCallback OnEventCall;

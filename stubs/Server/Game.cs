@@ -72,13 +72,16 @@ namespace SAServer
 		[JsonIgnore] public List<string> BlockList = new List<string>();
 		[JsonIgnore] public DateTime Day;
 		[JsonIgnore] public bool DailyResetPending;
+		[JsonIgnore] public bool QuestChanged;		// daily quest progress not yet told by a heartbeat
 		[JsonIgnore] public Dictionary<string, int[]> Ads = new Dictionary<string, int[]>();
+		[JsonIgnore] public object GameReward;		// match result credited by GameUpdate, told by the next heartbeat (event 1)
 	}
 
 	public class Game
 	{
 		public const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
 		public const int BOX_SLOTS = 4;
+		public const int QUEST_RANK = 10, QUEST_OPEN_BOX = 12;	// SACSVQuest.E_TARGET_TYPE.Rank, OpenBox
 		public const int ITEM_GOLD = 1, ITEM_CASH = 2, ITEM_CHAR = 3, ITEM_COSTUME = 4, ITEM_WEAPON = 5, ITEM_BOX = 6, ITEM_PACKAGE = 7;
 		static readonly string[] ITEM_NAMES = { "Gold", "Cash", "Char", "Costume", "Weapon", "Box", "Package" };
 
@@ -137,6 +140,53 @@ namespace SAServer
 			return Crypt.EncryptText(JsonConvert.SerializeObject(ack), Program.WebKey);
 		}
 
+		/// <summary>
+		/// Photon's web hook "GameUpdate": one player's match result (UserId, Victory = win 0 / lose 1 /
+		/// draw 2, Gold, Kill, Like) credited to the account; the reward waits for the next heartbeat.
+		/// </summary>
+		public string GameUpdate(string body)
+		{
+			try
+			{
+				JObject req = JObject.Parse(body);
+				lock(m_Lock)
+				{
+					Account me = FindUid((string)req["UserId"]);
+					if(null == me)
+						return JsonConvert.SerializeObject(new { ResultCode = 1, Message = "unknown_user" });
+
+					int victory = (int?)req["Victory"] ?? 2;
+					int gold = Math.Max(0, (int?)req["Gold"] ?? 0);
+					int winPoint = 0 == victory ? 30 : (1 == victory ? -30 : 0);
+					int point = ((int?)req["Like"] ?? 0) + ((int?)req["Kill"] ?? 0) * (int)m_Tables.Config("DAILY_BOX_KILL_GAUGE", 0f);
+					float rate = 0 == victory ? m_Tables.Config("DAILY_BOX_WIN_GAUGE_PERCENT", 1f) : (1 == victory ? m_Tables.Config("DAILY_BOX_LOSE_GAUGE_PERCENT", 1f) : 1f);
+					int dailyBox = 0 < gold ? 0 : (int)(point * rate + 0.5f);
+					int slot = -1;
+					BoxInven box = null;
+					if(0 == victory)
+					{
+						slot = me.Boxs.FindIndex(b => 0 == b.Arena);
+						if(0 <= slot)
+							me.Boxs[slot] = box = new BoxInven { Arena = Math.Max(1, me.BoxGroup), Grade = 1, IsUse = 0, Tm = Now };
+					}
+					me.WP = Math.Max(0, me.WP + winPoint);
+					me.MaxWP = Math.Max(me.MaxWP, me.WP);
+					me.Gold += gold;
+					me.DayBoxCnt += dailyBox;
+					if(0 <= victory && victory < me.BattleRecord.Count)
+						me.BattleRecord[victory]++;
+					me.GameReward = new { Box = box, Slot = slot, WinPoint = winPoint, DailyBoxCnt = dailyBox, Gold = gold };
+					Program.Log("GameUpdate uid={0} victory={1} wp={2} gold={3}", me.Uid, victory, me.WP, gold);
+					return JsonConvert.SerializeObject(new { ResultCode = 0, Message = "ok" });
+				}
+			}
+			catch(Exception e)
+			{
+				Program.Log("GameUpdate: {0}", e.Message);
+				return JsonConvert.SerializeObject(new { ResultCode = 1, Message = "bad_request" });
+			}
+		}
+
 		static JObject Err(string err)
 		{
 			return new JObject { ["Err"] = err };
@@ -175,6 +225,23 @@ namespace SAServer
 						a.SessionKey = Guid.NewGuid().ToString("N");
 						return Ok(new { a.SessionKey, a.Uid });
 					}
+			}
+
+			// A device link is made from the login screen, before this device has a session: it
+			// goes by the device's user id.
+			if("AccountLink" == action)
+			{
+				string code = (string)req["Code"];
+				Tuple<string, DateTime> link;
+				if(null == code || false == m_LinkCodes.TryGetValue(code, out link) || link.Item2 < DateTime.Now)
+					return Err("invalid_code");
+				Account target = FindUid(link.Item1);
+				if(null == target || string.IsNullOrEmpty(userId))
+					return Err("invalid_code");
+				m_LinkCodes.Remove(code);
+				// This device's id now signs in to the linked account.
+				m_ByUserId[userId] = target;
+				return Ok();
 			}
 
 			Account me = FindSession(uid, (string)req["SessionKey"]);
@@ -387,22 +454,8 @@ namespace SAServer
 					{
 						string code;
 						do { code = m_Random.Next(100000, 1000000).ToString(); } while(m_LinkCodes.ContainsKey(code));
-						m_LinkCodes[code] = Tuple.Create(me.Uid, DateTime.Now.AddMinutes(5));
+						m_LinkCodes[code] = Tuple.Create(me.Uid, DateTime.Now.AddSeconds(m_Tables.Config("LINK_DEVICE_CODE_EXPIRE_TIME", 300f)));
 						return Ok(new { Code = code });
-					}
-				case "AccountLink":
-					{
-						string code = (string)req["Code"];
-						Tuple<string, DateTime> link;
-						if(null == code || false == m_LinkCodes.TryGetValue(code, out link) || link.Item2 < DateTime.Now)
-							return Err("invalid_code");
-						m_LinkCodes.Remove(code);
-						Account target = FindUid(link.Item1);
-						if(null == target || string.IsNullOrEmpty(userId))
-							return Err("invalid_code");
-						// This device's id now signs in to the linked account.
-						m_ByUserId[userId] = target;
-						return Ok();
 					}
 
 				case "ShopBuyGoods": return _Buy(me, (int)req["Id"]);
@@ -444,7 +497,18 @@ namespace SAServer
 							events.Add(2);
 							dailyReset = new { Goods = me.Goods, DailyQuest = me.DailyQuest };
 						}
-						return Ok(new { Event = events.ToArray(), DailyReset = dailyReset, Reward = (object)null, DailyQuest = me.DailyQuest, NewEvent = me.Event });
+						if(me.QuestChanged)
+						{
+							me.QuestChanged = false;
+							events.Add(3);
+						}
+						object reward = me.GameReward;
+						if(null != reward)
+						{
+							me.GameReward = null;
+							events.Add(1);
+						}
+						return Ok(new { Event = events.ToArray(), DailyReset = dailyReset, Reward = reward, DailyQuest = me.DailyQuest, NewEvent = me.Event });
 					}
 
 				case "Attend":
@@ -526,6 +590,34 @@ namespace SAServer
 			m_ByUserId[userId] = a;
 			Program.Log("account {0} created for {1}", a.Uid, userId);
 			return a;
+		}
+
+		/// <summary>The day turns over for every account now (the console's "newday").</summary>
+		public void NewDay()
+		{
+			lock(m_Lock)
+			{
+				foreach(Account a in m_ByUid.Values)
+				{
+					a.Day = DateTime.Now.Date;
+					_NewDay(a);
+				}
+			}
+			Program.Log("new day for {0} accounts", m_ByUid.Count);
+		}
+
+		/// <summary>Daily quest progress of the given target type (SACSVQuest.E_TARGET_TYPE), up to its target count, until its reward is taken.</summary>
+		void _Quest(Account a, int targetType, int amount)
+		{
+			DailyQuest q = a.DailyQuest;
+			Dictionary<string, string> row = m_Tables.Find("SACSVQuest", "id", q.Id.ToString());
+			if(null == row || 0 != q.Recv || targetType != Tables.Int(row, "target_type"))
+				return;
+			int target = Tables.Int(row, QUEST_RANK == targetType ? "target_count2" : "target_count1");
+			if(q.Cnt >= target)
+				return;
+			q.Cnt = Math.Min(target, q.Cnt + amount);
+			a.QuestChanged = true;
 		}
 
 		void _DailyCheck(Account a)
@@ -662,6 +754,7 @@ namespace SAServer
 		{
 			grade = Math.Max(1, grade);
 			BoxRewards r = new BoxRewards { Grade = grade, Type = type };
+			_Quest(a, QUEST_OPEN_BOX, 1);
 			r.Gold = 20 * grade + m_Random.Next(10 * grade + 1);
 			a.Gold += r.Gold;
 

@@ -19,6 +19,8 @@ namespace SAServer
 	///   --uploads / SA_UPLOAD_DIR      folder for S3 PUT uploads
 	///   SA_WEB_KEY                     AES key shared with the client (16, 24 or 32 bytes)
 	///   SA_CLIENT_VER                  "ver" of the client config (default 1.0.0)
+	///   SA_CLIENT_CRASH                "crash" of the client config: 1 has the game keep and upload crash logs (default 0)
+	/// Console: "newday" turns the day over for every account (daily reset on the next heartbeat); "quit" ends.
 	///   SA_WS_HOST                     host the game is told to open its web socket on (default 127.0.0.1)
 	/// </summary>
 	public static class Program
@@ -77,6 +79,8 @@ namespace SAServer
 				{
 					if("quit" == line.Trim())
 						break;
+					if("newday" == line.Trim())
+						Game.NewDay();	// operator: the day turns over for every account
 				}
 				if(Console.IsInputRedirected && null == line)
 					return; // stdin closed: keep running until killed
@@ -161,7 +165,8 @@ namespace SAServer
 					int slash = action.LastIndexOf('/');
 					if(0 <= slash)
 						action = action.Substring(slash + 1);
-					string answer = Game.Web(action, body);
+					// Photon's web hook (WebRpc): plain JSON both ways, the answer {ResultCode, Message, Data}.
+					string answer = "GameUpdate" == action ? Game.GameUpdate(body) : Game.Web(action, body);
 					Reply(ctx, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
 					return;
 				}
@@ -190,7 +195,7 @@ namespace SAServer
 		{
 			return Newtonsoft.Json.JsonConvert.SerializeObject(new
 			{
-				crash = 0,
+				crash = "1" == Environment.GetEnvironmentVariable("SA_CLIENT_CRASH") ? 1 : 0,
 				ver = ClientVersion,
 				begin = Environment.GetEnvironmentVariable("SA_DOWN_BEGIN") ?? string.Empty,
 				end = Environment.GetEnvironmentVariable("SA_DOWN_END") ?? string.Empty,

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (AndroidJavaClass/AndroidJavaObject/AndroidJavaProxy): the device's side of the game's own Android SDK calls (connectivity, free disk space, country, toast and message box to the log); unknown calls log and return default.
+// Stand-in for the Unity engine (AndroidJavaClass/AndroidJavaObject/AndroidJavaProxy): the device's side of the game's own Android SDK calls (connectivity, free disk space, country, toast to the log, a message box whose one button the user presses, permissions the user grants); unknown calls log and return default.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,15 +20,47 @@ namespace UnityEngine
 			const string net = "com.taltevik.unitysdk.NetworkUtil.";
 			const string common = "com.taltevik.unitysdk.CommonUtil.";
 			const string sharing = "com.taltevik.unitysdk.Sharing.";
+			const string permission = "com.taltevik.unitysdk.PermissionUtil.";
 			SetAnswer(net + "getConnectivityStatus", a => Connectivity());
 			SetAnswer(net + "getMACAddress", a => MacAddress(a.Length > 0 ? a[0] as string : null));
 			SetAnswer(common + "_GetCountry", a => Country());
 			SetAnswer(common + "_ToastMessage", a => { Debug.Log("[Toast] " + Arg(a, 0)); return null; });
-			SetAnswer(common + "_ShowMessageBox", a => { Debug.Log("[MessageBox] " + Arg(a, 0) + ": " + Arg(a, 1) + " [" + Arg(a, 2) + "]"); return null; });
+			SetAnswer(common + "_ShowMessageBox", a => { Debug.Log("[MessageBox] " + Arg(a, 0) + ": " + Arg(a, 1) + " [" + Arg(a, 2) + "]"); PressButton(Arg(a, 3), Arg(a, 4), Arg(a, 2)); return null; });
 			SetAnswer(common + "_CloseMessageBox", a => { Debug.Log("[MessageBox] closed"); return null; });
 			SetAnswer(common + "_GetAvailableInternalMemorySize", a => FreeSpace());
 			SetAnswer(sharing + "Send", a => { Debug.Log("[Share] " + Arg(a, 0) + ": " + Arg(a, 1) + " " + Arg(a, 2)); return null; });
 			SetAnswer(sharing + "GetDirectory", a => Application.temporaryCachePath);
+			SetAnswer(permission + "_HasPermission", a => { lock (granted) return granted.Contains(Arg(a, 0)); });
+			SetAnswer(permission + "_RequestPermissions", a => RequestPermissions(Arg(a, 0)));
+		}
+
+		/// <summary>Permissions the device's user has granted; the user grants each one the game asks for.</summary>
+		public static readonly HashSet<string> granted = new HashSet<string>();
+
+		/// <summary>_RequestPermissions: the names joined with ','; the user allows each; the answer is "name=granted" for each, joined with ','.</summary>
+		static string RequestPermissions(string names)
+		{
+			List<string> result = new List<string>();
+			foreach (string name in names.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				lock (granted)
+					granted.Add(name.Trim());
+				result.Add(name.Trim() + "=granted");
+			}
+			return string.Join(",", result.ToArray());
+		}
+
+		/// <summary>The user presses the message box's one button: the SDK sends its label to the named object's method on the next frame (UnitySendMessage).</summary>
+		static void PressButton(string objectName, string method, string button)
+		{
+			if (string.IsNullOrEmpty(objectName) || string.IsNullOrEmpty(method))
+				return;
+			Internal.PlayerLoop.Post(() =>
+			{
+				GameObject target = GameObject.Find(objectName);
+				if (target != null)
+					target.SendMessage(method, button, SendMessageOptions.DontRequireReceiver);
+			});
 		}
 
 		public static void SetAnswer(string classAndMethod, Func<object[], object> answer)

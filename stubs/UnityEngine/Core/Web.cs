@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (WWW, WWWForm, UnityEngine.Networking.UnityWebRequest, HostMap): HTTP through HttpClient on a background task; HostMap (env SA_HOSTMAP) points the hosts the code names at this machine.
+// Stand-in for the Unity engine (WWW, WWWForm, UnityEngine.Networking.UnityWebRequest, HostMap): HTTP through HttpClient on a background task; HostMap (env SA_HOSTMAP) points the hosts the code names at this machine; WWW and UnityWebRequest refuse (as BestHTTP does) an address that does not then point at it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -177,7 +177,7 @@ namespace UnityEngine
 			HttpRequestMessage req;
 			try
 			{
-				req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, HostMap.Map(url));
+				req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, BestHTTP.HTTPHostMap.Map(url) ?? throw new HttpRequestException("host not reachable from this machine: " + url));
 			}
 			catch (Exception e)
 			{
@@ -500,7 +500,7 @@ namespace UnityEngine.Networking
 			HttpRequestMessage req;
 			try
 			{
-				req = new HttpRequestMessage(new HttpMethod(method), HostMap.Map(url));
+				req = new HttpRequestMessage(new HttpMethod(method), BestHTTP.HTTPHostMap.Map(url) ?? throw new HttpRequestException("host not reachable from this machine: " + url));
 			}
 			catch (Exception e)
 			{
