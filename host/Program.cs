@@ -64,7 +64,8 @@ public static class Host
 		Register("SceneLoading", "SASceneLoading");
 		Register("SceneTemp", "SASceneTemp");
 
-		// Each map's scene, from the map table: the play scene and the map's own SAMap.
+		// Each map's scene, from the map table: the play scene (its SAMap comes from the map's prefab,
+		// which SAPlayManager.LoadMap pools during loading).
 		Type mapTable = s_game.GetType("SACSVMap");
 		TextAsset text = Resources.Load<TextAsset>("Data/CSV/SACSVMap");
 		if (null == mapTable || null == text)
@@ -77,7 +78,7 @@ public static class Host
 		foreach (object row in ((System.Collections.IDictionary)mapTable.GetField("m_hashList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table)).Values)
 		{
 			string scene = Value(row, "scene").ToString();
-			Register(scene, "SAScenePlay", "SAMap" + Value(row, "type"));
+			Register(scene, "SAScenePlay", "SACamera");
 		}
 	}
 
@@ -109,7 +110,20 @@ public static class Host
 					continue;
 				}
 				// As the scene has it: the behaviour with its serialized references set (blank parts).
-				UnityEngine.Object.Instantiate(Placeholders.CreatePrefab(name)).name = name;
+				// The play camera rig holds the main camera, high above and looking down on the field.
+				GameObject main = null;
+				if ("SACamera" == name)
+				{
+					main = new GameObject("Main Camera");
+					main.tag = "MainCamera";
+					main.AddComponent<Camera>();
+					main.transform.localPosition = new Vector3(0f, 15f, -10f);
+					main.transform.localRotation = Quaternion.Euler(55f, 0f, 0f);
+				}
+				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Placeholders.CreatePrefab(name));
+				go.name = name;
+				if (null != main)
+					main.transform.SetParent(go.transform, false);
 			}
 		});
 	}

@@ -13,7 +13,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
       
   const float MAX_EMPTY_TTL_TIME = 300f;
 
-  const string CRYPT_KEY = "YOUR_EVENT_CRYPT_KEY";
+  const string CRYPT_KEY = "YOUR_EVENT_CRYPT_KEY_PLACEHOLDER"; // AES-256: 32 bytes
 
   Transform m_tmCache;
   

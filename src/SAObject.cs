@@ -167,7 +167,8 @@ public class SAObject : MonoBehaviour
         {
             if (null == m_animator)
             {
-                m_animator = GetComponentInChildren<Animator>();
+                // Also while the object waits inactive in the pool (its hp may be set before it is shown).
+                m_animator = GetComponentInChildren<Animator>(true);
             }
 
             return m_animator;

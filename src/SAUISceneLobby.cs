@@ -500,6 +500,8 @@ public class SAUISceneLobby : GUIBase
         m_tpList[2] = tpLeft;
         m_tpList[3] = tpRight;
         m_tpList[4] = taCenter;
+        // The prefab's top tween reports the end of each slide (one callback for the set).
+        tpTop.AddOnFinished( OnEndTweenPosition );
     }
 
     public override bool Show( bool IsShow, E_POPUP_TYPE ePopup, E_SHOW_TYPE eType = E_SHOW_TYPE.Hide )

@@ -189,7 +189,8 @@ public class SAUserManager : GSingletonMono<SAUserManager>
         int nMinute = 0;
         int nSecond = 0;
             
-        if (0 >= nHour)
+        // Hour 0 (a reset at 09 KST) stays 0: 24 is no hour of a DateTime. As SAQuestManager.resetUTC.
+        if (0 > nHour)
         {
           nHour += 24;    // 한국시간 09에 초기화 될 경우를 대비해서 징검다리로 사용함
         } // if

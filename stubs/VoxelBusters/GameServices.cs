@@ -1,4 +1,4 @@
-// Stand-in for VoxelBusters NativePlugins (GameServices, LocalUser, Achievement, AchievementDescription): sign-in succeeds with a local id kept in PlayerPrefs; no achievement is set up or reported on this machine, so the lists load empty.
+// Stand-in for VoxelBusters NativePlugins (GameServices, LocalUser, Achievement, AchievementDescription): sign-in succeeds with a local id kept in PlayerPrefs (a test may have the user cancel it); no achievement is set up or reported on this machine, so the lists load empty.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,9 +20,31 @@ namespace VoxelBusters.NativePlugins
 			Name = string.Empty;
 		}
 
+		/// <summary>Tests only: the user's answer to the sign-in sheet (true signs in, false cancels it).</summary>
+		public static bool StandInAccept = true;
+
+		/// <summary>Tests only: a fresh device, signed out, whose user signs in when asked.</summary>
+		public void StandInReset()
+		{
+			Identifier = string.Empty;
+			Name = string.Empty;
+			IsAuthenticated = false;
+			StandInAccept = true;
+		}
+
 		/// <summary>Signs in (answer next frame) with this machine's local player id.</summary>
 		public void Authenticate(Action<bool, string> onCompletion)
 		{
+			if(false == StandInAccept)
+			{
+				Debug.Log("[NativePlugins] game services: sign-in cancelled by the user");
+				BestHTTP.FrameQueue.Post(() =>
+				{
+					if(null != onCompletion)
+						onCompletion(false, "sign-in cancelled");
+				}, true);
+				return;
+			}
 			string id = PlayerPrefs.GetString(PREF_ID, string.Empty);
 			if(string.IsNullOrEmpty(id))
 			{
