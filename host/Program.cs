@@ -78,8 +78,49 @@ public static class Host
 		foreach (object row in ((System.Collections.IDictionary)mapTable.GetField("m_hashList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table)).Values)
 		{
 			string scene = Value(row, "scene").ToString();
+			if ("Blackout" == Value(row, "type").ToString())
+				s_roomScenes.Add(scene);
 			Register(scene, "SAScenePlay", "SACamera");
 		}
+	}
+
+	static readonly HashSet<string> s_roomScenes = new HashSet<string>();
+
+	// Blackout's scene content that SAScenePlay points at and SAMapBlackout reads: per room x + y * 3
+	// (3 x 2, 10 apart) its floor (a collider on the "Room" layer, found by a ray down), its background and its hiding cover, and the doors between rooms
+	// ("x_y_r" to the right, "x_y_b" below) under the "[Door]" root.
+	static void Rooms(GameObject play)
+	{
+		Type hideType = s_game.GetType("SAObject");
+		GameObject[] room = new GameObject[6], bg = new GameObject[6];
+		Array hide = Array.CreateInstance(hideType, 6);
+		List<GameObject> door = new List<GameObject>();
+		GameObject doorRoot = new GameObject("[Door]");
+		for (int i = 0; i < 6; ++i)
+		{
+			int x = i % 3, y = i / 3;
+			room[i] = new GameObject(x + "_" + y + "_room");
+			room[i].transform.position = new Vector3(x * 10f, 0f, -y * 10f);
+			room[i].layer = LayerMask.NameToLayer("Room");
+			BoxCollider floor = room[i].AddComponent<BoxCollider>();
+			floor.center = new Vector3(0f, -0.5f, 0f);
+			floor.size = new Vector3(10f, 1f, 10f);
+			bg[i] = new GameObject(x + "_" + y + "_bg");
+			bg[i].transform.position = room[i].transform.position;
+			hide.SetValue(new GameObject(x + "_" + y + "_hide").AddComponent(hideType), i);
+			if (x < 2)
+				door.Add(new GameObject(x + "_" + y + "_r"));
+			if (y < 1)
+				door.Add(new GameObject(x + "_" + y + "_b"));
+		}
+		foreach (GameObject d in door)
+			d.transform.SetParent(doorRoot.transform, false);
+		Type type = play.GetComponent(s_game.GetType("SAScenePlay")).GetType();
+		Component c = play.GetComponent(type);
+		type.GetField("goRoom").SetValue(c, room);
+		type.GetField("goBG").SetValue(c, bg);
+		type.GetField("objHide").SetValue(c, hide);
+		type.GetField("goDoor").SetValue(c, door.ToArray());
 	}
 
 	static object Value(object row, string field)
@@ -98,7 +139,8 @@ public static class Host
 			{
 				GameObject cam = new GameObject(name);
 				cam.transform.SetParent(root.transform, false);
-				cam.AddComponent<Camera>();
+				// The UI cameras draw only their UI layer (GUIManager.uiCameraMain is the one culling exactly "UI").
+				cam.AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Camera" == name ? "UI" : "UI_Top");
 				cam.AddComponent<UICamera>();
 			}
 			foreach (string name in behaviours)
@@ -124,6 +166,8 @@ public static class Host
 				go.name = name;
 				if (null != main)
 					main.transform.SetParent(go.transform, false);
+				if ("SAScenePlay" == name && s_roomScenes.Contains(scene))
+					Rooms(go);
 			}
 		});
 	}

@@ -35,7 +35,7 @@ public class SAObjectBoxUI : MonoBehaviour {
 	/// Lazy caches; animator is looked up in children on first use.
 	/// </summary>
 	public Transform tmCache { get { if( null == m_tmCache ) { m_tmCache = transform; } return m_tmCache; } }
-	public Animator animator { get { if( null == m_animator ) { m_animator = GetComponentInChildren<Animator>(); } return m_animator; } }
+	public Animator animator { get { if( null == m_animator ) { m_animator = GetComponentInChildren<Animator>( true ); } return m_animator; } }	// also while the box waits inactive (SAUIOpenBox takes it from the pool hidden)
 	public E_ACTION action { 
 		get { return m_eAction; } 
 		set { 

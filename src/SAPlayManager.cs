@@ -106,6 +106,14 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			T comp = go.GetComponent<T>();
 			if (null == comp)
 			{
+				// The model first: an active object's OnEnable already runs in AddComponent.
+				if (typeof(SAObject).IsAssignableFrom(typeof(T)))
+				{
+					if (null == go.GetComponentInChildren<Animator>())
+						go.AddComponent<Animator>();
+					if (null == go.GetComponentInChildren<Collider>())
+						go.AddComponent<CapsuleCollider>();
+				}
 				comp = go.AddComponent<T>();
 				_AddModelParts(comp as SAObject);
 			}
@@ -114,18 +122,14 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		}
 
 		/// <summary>
-		/// What a real object prefab holds and a blank placeholder lacks: the model's Animator, its
-		/// body collider and the attach points (hit, attack, block, bullet; a character's weapon hands).
+		/// What a real object prefab holds and a blank placeholder lacks: the model's Animator and
+		/// body collider (added above) and the attach points (hit, attack, block, bullet; a
+		/// character's weapon hands).
 		/// </summary>
 		private static void _AddModelParts(SAObject obj)
 		{
 			if (null == obj)
 				return;
-
-			if (null == obj.GetComponentInChildren<Animator>())
-				obj.gameObject.AddComponent<Animator>();
-			if (null == obj.GetComponentInChildren<Collider>())
-				obj.gameObject.AddComponent<CapsuleCollider>();
 
 			if (null == obj.tmHitPos)		obj.tmHitPos = _AddPart(obj, "tmHitPos");
 			if (null == obj.tmBlockPos)		obj.tmBlockPos = _AddPart(obj, "tmBlockPos");
@@ -622,7 +626,11 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 				continue;
 
 			if (false == obj.gameObject.activeSelf)
+			{
 				obj.gameObject.SetActive(true);
+				// Hidden while loading: the skill list that its OnDisable dropped comes back.
+				obj.skill.Init(obj.csvWeapon.defaultAttackID.value, obj.csvWeapon.skillID.value, obj.csvChar.skillID.value);
+			}
 
 			obj.enabled = true;
 			obj.team = GetTeam(pair.Key);

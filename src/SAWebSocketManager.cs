@@ -421,6 +421,8 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 						break;
 
 					friendManager.AddList(friendManager.listResponse, ack.FriendUid);
+					// As the login's FriendList does: the request time, the summary asked for anew.
+					friendManager.AddData(ack.FriendUid, ack.Nick, -1, 0, ack.Tm, GDateTime.Now);
 					friendManager.FindData(ack.FriendUid);
 					_UpdateFriend(SAUIFriendItem.E_TYPE.Response);
 				}

@@ -17,6 +17,7 @@ public static class Game
 		PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "SA-tests", "prefs.json");
 		PlayerPrefs.DeleteAll();
 		PhotonNetwork.StandInReset();
+		Localization.language = null;
 		SAWeb.Reset();
 		SAWeb.USERID = string.Empty;
 		SAConfig.DEV = false;
@@ -114,7 +115,8 @@ public static class Game
 		GSingletonMono<GUIManager>.Inst.Get<SAUIWaitRoomPlayerList>().OnClickReady();
 		string scene = GSingletonMono<SAPlayManager>.Inst.csvMap.scene.value;
 		Assert.True(Wait(() => scene == SceneManager.GetActiveScene().name && null != SAScenePlay.g_inst
-			&& null != GSingletonMono<SAPlayManager>.Inst.myPlayer && GSingletonMono<GUIManager>.Inst.Get<SAUIPlayInput>().isShow, 60), "play not started on " + scene);
+			&& null != GSingletonMono<SAPlayManager>.Inst.myPlayer && GSingletonMono<GUIManager>.Inst.Get<SAUIPlayInput>().isShow, 60),
+			"play not started on " + scene + ": scene " + SceneManager.GetActiveScene().name + ", players " + GSingletonMono<SAPlayManager>.Inst.hashPlayer.Count + ", my player " + (null != GSingletonMono<SAPlayManager>.Inst.myPlayer));
 	}
 
 	static System.Diagnostics.Process s_server = null;
@@ -129,9 +131,8 @@ public static class Game
 	/// </summary>
 	public static int Server()
 	{
-		if (null != s_server && false == s_server.HasExited)
-			return s_serverPort;
-		s_server = StartServer(out s_serverPort);
+		if (null == s_server || s_server.HasExited)
+			s_server = StartServer(out s_serverPort);
 		HostMap.Set("*", "127.0.0.1:" + s_serverPort);
 		return s_serverPort;
 	}

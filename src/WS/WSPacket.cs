@@ -441,6 +441,8 @@ namespace WS
         public class Ack : NetBase.AckBase
         {
             public string FriendUid;
+            public string Nick;     // 요청한 사람 (FriendList 의 AckList 와 같이)
+            public string Tm;       // 요청 시각: 받은 요청은 이때부터 FRIEND_RECV_DURATION 동안 유효
         }
     }
 

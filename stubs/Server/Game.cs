@@ -376,7 +376,7 @@ namespace SAServer
 						string tm = Now;
 						me.Sent[target.Uid] = tm;
 						target.Received[me.Uid] = tm;
-						Program.Relay.Notify(target.Uid, "FriendRequestNotify", new { FriendUid = me.Uid });
+						Program.Relay.Notify(target.Uid, "FriendRequestNotify", new { FriendUid = me.Uid, me.Nick, Tm = tm });
 						return Ok(new { TargetUid = target.Uid, target.Nick, Tm = tm });
 					}
 				case "FriendAllow":
@@ -414,7 +414,7 @@ namespace SAServer
 						string t = (string)req["TargetUid"];
 						if(false == me.Friends.Contains(t))
 							return Err("not_friend");
-						if(me.FDel >= (int)m_Tables.Config("FRIEND_DELETE_MAX", 20f))
+						if(me.FDel >= (int)m_Tables.Config("FRIEND_DEL_MAX_DAILY", 20f))
 							return Err("friend_delete_max");
 						++me.FDel;
 						_Unfriend(me, t);

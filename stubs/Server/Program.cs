@@ -166,7 +166,7 @@ namespace SAServer
 					if(0 <= slash)
 						action = action.Substring(slash + 1);
 					// Photon's web hook (WebRpc): plain JSON both ways, the answer {ResultCode, Message, Data}.
-					string answer = "GameUpdate" == action ? Game.GameUpdate(body) : Game.Web(action, body);
+					string answer = "GameUpdate" == action ? Game.GameUpdate(body) : "GameMatch" == action ? Relay.GameMatchHook(body) : Game.Web(action, body);
 					Reply(ctx, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
 					return;
 				}

@@ -263,19 +263,33 @@ namespace SAServer
 					break;
 
 				case "GameMatch":
-					{
-						// The party is told the room to meet in (the owner's party key).
-						string[] uids = body["Uids"] is JArray arr ? arr.Select(t => (string)t).ToArray() : new string[] { c.Uid };
-						string gameId = "game-" + c.Uid + "-" + DateTime.Now.Ticks;
-						foreach(string u in uids.Union(new string[] { c.Uid }))
-							_SendTo(u, "GameMatchNotify", new { GameId = gameId });
-					}
+					GameMatch(c.Uid, body["Uids"]);
 					break;
 
 				default:
 					Program.Log("ws {0}: unknown action {1}", c.Uid, action);
 					break;
 			}
+		}
+
+		/// <summary>A match asked for (on the socket, or by the client's WebRpc through Photon's web hook): the party is told the room to meet in (the owner's party key).</summary>
+		public void GameMatch(string uid, JToken members)
+		{
+			string[] uids = members is JArray arr ? arr.Select(t => (string)t).ToArray() : new string[] { uid };
+			string gameId = "game-" + uid + "-" + DateTime.Now.Ticks;
+			foreach(string u in uids.Union(new string[] { uid }))
+				_SendTo(u, "GameMatchNotify", new { GameId = gameId });
+		}
+
+		/// <summary>Photon's web hook GameMatch: the WebRpc's parameters {Uid, UserId, MapId, Uids, Count}; the answer {ResultCode, Message}.</summary>
+		public string GameMatchHook(string body)
+		{
+			JObject req = JObject.Parse(body);
+			string uid = (string)req["Uid"];
+			if(string.IsNullOrEmpty(uid))
+				return JsonConvert.SerializeObject(new { ResultCode = 1, Message = "no_uid" });
+			GameMatch(uid, req["Uids"]);
+			return JsonConvert.SerializeObject(new { ResultCode = 0, Message = string.Empty });
 		}
 
 		/// <summary>A notice from the web actions (mail, friends) to every socket of the uid.</summary>

@@ -137,6 +137,13 @@ namespace UnityEngine.Internal
 		public static void Reset()
 		{
 			Shutdown();
+			// objects made while the old ones were torn down (a singleton asked for from OnDestroy) are gone too
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				foreach (Component c in go.m_components)
+					c.m_destroyed = true;
+				go.m_destroyed = true;
+			}
 			s_objects.Clear();
 			s_behaviours.Clear();
 			quitRequested = false;

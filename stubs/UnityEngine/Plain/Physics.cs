@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine physics): colliders and rigidbodies keep what is set on them; the physics queries find no hits (there is no collision world).
+// Stand-in for the Unity engine (UnityEngine physics): colliders and rigidbodies keep what is set on them; Physics.Raycast tests the ray against the live colliders' world bounds (a slab test against the axis-aligned box, no exact shapes); the other queries find no hits.
 using System;
 using System.Collections.Generic;
 
@@ -163,27 +163,63 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; internal set; }
 	}
 
-	// No collision world: every query answers no hit.
+	// Raycast: the live colliders' world bounds (AABB slab test), nearest first; the other queries answer no hit.
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers { get; set; } = true;
 		static bool Miss(out RaycastHit hit) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction) => false;
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => false;
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Miss(out hitInfo);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Miss(out hitInfo);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Miss(out hitInfo);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) => Miss(out hitInfo);
-		public static bool Raycast(Ray ray) => false;
-		public static bool Raycast(Ray ray, float maxDistance) => false;
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask) => false;
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Miss(out hitInfo);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Miss(out hitInfo);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Miss(out hitInfo);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) => Miss(out hitInfo);
+		// The nearest enabled collider of an active object on a layer of the mask whose bounds the ray enters
+		// within maxDistance; as in Unity, a collider the ray starts inside is not hit.
+		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
+		{
+			hit = new RaycastHit();
+			if (direction.sqrMagnitude < 1E-12f) return false;
+			Vector3 dir = direction.normalized;
+			bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+			bool found = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+				Bounds b = c.bounds;
+				if (b.extents == Vector3.zero || !Slab(b, origin, dir, out float d, out Vector3 n) || d > maxDistance || (found && d >= hit.distance)) continue;
+				hit = new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = c };
+				found = true;
+			}
+			return found;
+		}
+		static bool Slab(Bounds b, Vector3 o, Vector3 d, out float dist, out Vector3 normal)
+		{
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity, sign = 0f; int axis = -1;
+			Vector3 lo = b.min, hi = b.max;
+			dist = 0f; normal = Vector3.zero;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1E-12f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
+				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i], s = -1f;
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; s = 1f; }
+				if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
+				tmax = Math.Min(tmax, t2);
+			}
+			if (axis < 0 || tmin < 0f || tmax < tmin) return false;
+			dist = tmin; normal[axis] = sign;
+			return true;
+		}
+		public static bool Raycast(Vector3 origin, Vector3 direction) => Cast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Cast(origin, direction, out _, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => Cast(origin, direction, out _, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Cast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Cast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(origin, direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) => Cast(origin, direction, out hitInfo, maxDistance, layerMask, q);
+		public static bool Raycast(Ray ray) => Cast(ray.origin, ray.direction, out _, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, float maxDistance) => Cast(ray.origin, ray.direction, out _, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask) => Cast(ray.origin, ray.direction, out _, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Cast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, q);
 		public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) => new RaycastHit[0];

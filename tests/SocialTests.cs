@@ -1,0 +1,449 @@
+// Jobs J20-J25: friends, rank, daily quests, management, chat, profile views.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SocialTests
+{
+	static SAFriendManager Friends { get { return GSingletonMono<SAFriendManager>.Inst; } }
+	static SAUserManager User { get { return GSingletonMono<SAUserManager>.Inst; } }
+	static T UI<T>() where T : GUIBase { return GSingletonMono<GUIManager>.Inst.Get<T>(); }
+	static int Config(SACSVConfig.E_TYPE e) { return (int)GSingleton<SACSVManager>.Inst.config.GetData(e); }
+
+	/// <summary>The lobby as a guest of the server stand-in: the login screen's server choice on Dev (its host mapped to the stand-in).</summary>
+	static string ServerLobby()
+	{
+		int port = Game.Server();
+		Game.Start("SceneIntro");
+		SAConfig.DEV = true;
+		SAConfig.TUTORIAL_MODE = false;
+		SAConfig.PATCH_VERSION_URL = string.Empty;
+		Assert.True(Game.Wait(() => null != Game.Find<SAUISceneLogin>() && SAUISceneLogin.E_STATE.LoginInput == Game.Find<SAUISceneLogin>().state));
+		Game.Find<SAUISceneLogin>().serverURL = SAUISceneLogin.E_SERVER_URL.Dev;
+		Game.Find<SAUISceneLogin>().OnClickLoginGuest();
+		Assert.True(Game.Wait(() => null != Game.Find<SAUISceneLogin>() && SAUISceneLogin.E_STATE.LoginTouch == Game.Find<SAUISceneLogin>().state), "no touch to start");
+		Game.Find<SAUISceneLogin>().OnClickLoginTouch();
+		bool ok = Game.Wait(() => "SceneLobby" == SceneManager.GetActiveScene().name && null != Game.Find<SASceneLobby>() && GSingletonMono<SAWebSocketManager>.Inst.connected);
+		Assert.True(ok, "server lobby not reached");
+		Game.Run(() => false, 10);
+		return "http://127.0.0.1:" + port + "/";
+	}
+
+	static SAUILobbyMenu Menu()
+	{
+		Assert.True(Game.Wait(() => false == UI<SAUISceneLobby>().isTweening, 10));
+		return UI<SAUILobbyMenu>();
+	}
+
+	static SAUIFriendItem Row(UIGrid grid, string uid)
+	{
+		foreach (SAUIFriendItem item in grid.GetComponentsInChildren<SAUIFriendItem>())
+		{
+			if (item.isShow && uid == item.uid && null != item.data) return item;
+		}
+		return null;
+	}
+
+	static SAUIFriendItem Search(string nick)
+	{
+		UI<SAUIFriend>().uiInputSearch.value = nick;
+		UI<SAUIFriend>().OnClickSearch();
+		SAUIFriendItem found = null;
+		Assert.True(Game.Wait(() => null != (found = UI<SAUIFriendSearch>().tmItem.GetComponentInChildren<SAUIFriendItem>()) && found.visible && null != found.data && nick == found.data.nickName));
+		return found;
+	}
+
+	// J20: a player found by nickname is asked; once they accept the game hears it on the web
+	// socket and lists them; deleting counts toward the day's limit.
+	[Fact]
+	public void FriendRequestAcceptedThenDeleted()
+	{
+		string server = ServerLobby();
+		using (Peer bob = new Peer(server, "Bob" + Environment.TickCount % 100000))
+		{
+			Menu().OnClickFriend();
+			Assert.True(Game.Wait(() => UI<SAUIFriend>().isShow));
+
+			Search(bob.Nick).OnClickRequest();
+			Assert.True(Game.Wait(() => Friends.listRequest.Contains(bob.Uid)));
+			Assert.False(UI<SAUIFriendSearch>().isShow);
+
+			Assert.Null(bob.Call("FriendAllow", new JObject { ["TargetUid"] = SAWeb.UID })["Err"]);
+			Assert.True(Game.Wait(() => Friends.listFriend.Contains(bob.Uid) && false == Friends.listRequest.Contains(bob.Uid)));
+
+			UI<SAUIFriend>().UpdateList(SAUIFriendItem.E_TYPE.Friend);
+			SAUIFriendItem row = null;
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridList, bob.Uid))));
+			row.OnClickDelete();
+			UI<SAUIMessageBox>().OnClickYes();
+			Assert.True(Game.Wait(() => 1 == Friends.deleteCount));
+			Assert.DoesNotContain(bob.Uid, Friends.listFriend);
+			Assert.Empty((JArray)bob.Call("FriendList", new JObject())["Friends"]);
+		}
+	}
+
+	// J20: a received request can be refused or accepted; at the day's delete limit the delete
+	// never reaches the server; a blocked player is listed until unblocked.
+	[Fact]
+	public void IncomingRequestsDeleteLimitAndBlock()
+	{
+		string server = ServerLobby();
+		using (Peer bob = new Peer(server, "Rob" + Environment.TickCount % 100000))
+		using (Peer carol = new Peer(server, "Cat" + Environment.TickCount % 100000))
+		{
+			Menu().OnClickFriend();
+			Assert.True(Game.Wait(() => UI<SAUIFriend>().isShow));
+			UI<SAUIFriend>().OnClickResponse();
+
+			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
+			SAUIFriendItem row = null;
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			row.OnClickRefuse();
+			Assert.True(Game.Wait(() => false == Friends.listResponse.Contains(bob.Uid)));
+			Assert.Empty((JArray)bob.Call("FriendList", new JObject())["ReqList"]);
+
+			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			row.OnClickAgree();
+			Assert.True(Game.Wait(() => Friends.listFriend.Contains(bob.Uid)));
+			Assert.Contains(SAWeb.UID, (JArray)bob.Call("FriendList", new JObject())["Friends"]);
+
+			Friends.deleteCount = Config(SACSVConfig.E_TYPE.FRIEND_DEL_MAX_DAILY);
+			UI<SAUIFriend>().OnClickList();
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridList, bob.Uid))));
+			row.OnClickDelete();
+			Assert.False(UI<SAUIMessageBox>().isShow);
+			Game.Wait(() => false, 1);
+			Assert.Contains(bob.Uid, Friends.listFriend);
+			Assert.Contains(SAWeb.UID, (JArray)bob.Call("FriendList", new JObject())["Friends"]);
+
+			Search(carol.Nick).OnClickBlock();
+			Assert.True(Game.Wait(() => Friends.listBlock.Contains(carol.Uid)));
+			UI<SAUIFriend>().OnClickBlock();
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridBlock, carol.Uid))));
+			row.OnClickBlockRelease();
+			Assert.True(Game.Wait(() => false == Friends.listBlock.Contains(carol.Uid)));
+		}
+	}
+
+	// J21: the rank popup asks for both lists; the top list is ranked by win points (ties by
+	// the lower previous points) and the friend list holds the player.
+	[Fact]
+	public void RankListsFillOnShow()
+	{
+		Game.Lobby();
+		Menu().OnClickRankSelect();
+		SAUILobbyRank rank = UI<SAUILobbyRank>();
+		Assert.True(Game.Wait(() => rank.isShow && 0 < rank.uiGridFriend.GetComponentsInChildren<SAUILobbyRankFriendItem>().Length));
+		List<SARankManager.S_Data> top = GSingletonMono<SARankManager>.Inst.listRank;
+		Assert.Equal(9, rank.uiGridTop100.GetComponentsInChildren<SAUILobbyRankItem>().Length);
+		foreach (SARankManager.S_Data d in top)
+			Assert.Equal(10 - d.currWinPoint, d.rank);
+		SARankManager.S_Data me = GSingletonMono<SARankManager>.Inst.listFriend.Find(d => d.uid == SAWeb.UID);
+		Assert.Equal(1, me.rank);
+		Assert.Equal(User.nickName, me.nickName);
+	}
+
+	// J22: progress counts only the quest's own target and stops at its count; the reward is
+	// claimed once; "one more" by ad brings a new quest.
+	[Fact]
+	public void QuestProgressRewardAndMoreByAd()
+	{
+		Game.Lobby();
+		SAQuestManager quest = GSingletonMono<SAQuestManager>.Inst;
+		quest.Change(2, 0);	// kill 5, 150 gold
+		quest.UpdateAmount(SACSVQuest.E_TARGET_TYPE.Gold, 0, 3);
+		Assert.Equal(0, quest.progress);
+		quest.UpdateAmount(SACSVQuest.E_TARGET_TYPE.Kill, 0, 3);
+		quest.UpdateAmount(SACSVQuest.E_TARGET_TYPE.Kill, 0, 3);
+		Assert.Equal(5, quest.progress);
+		Game.Run(() => quest.enableReward, 5);
+		Assert.True(quest.enableReward);
+
+		Menu().OnClickQuest();
+		SAUIQuest ui = UI<SAUIQuest>();
+		Assert.True(ui.isShow && ui.goButtonGet.activeSelf);
+		User.UpdateGold(-1000);	// below the purse's cap
+		int gold = User.gold;
+		ui.OnClickGetReward();
+		Assert.True(Game.Wait(() => 1 == quest.recv));
+		Assert.True(Game.Wait(() => gold + 150 == User.gold, 10));
+		Assert.Equal(1, quest.recvCount);
+		Assert.False(ui.goButtonGet.activeSelf);
+
+		ui.OnClickMore();
+		UI<SAUIMessageBox>().OnClickYes();
+		Assert.True(Game.Wait(() => 0 == quest.recv && 0 == quest.progress));
+		Assert.NotEqual(0, quest.id);
+	}
+
+	// J22: on the server the change goes ADBegin -> rewarded ad -> ADEnd, and the claim is paid
+	// from the server's answer.
+	[Fact]
+	public void QuestChangeByAdAndClaimOnServer()
+	{
+		string server = ServerLobby();
+		SAQuestManager quest = GSingletonMono<SAQuestManager>.Inst;
+		Menu().OnClickQuest();
+		SAUIQuest ui = UI<SAUIQuest>();
+		Assert.True(quest.enableChange);
+		ui.OnClickQuestChange();
+		UI<SAUIMessageBox>().OnClickYes();
+		Assert.True(Game.Wait(() => false == quest.enableChange));
+		Assert.Equal(0, SAWeb.REQ_AD_INDEX);
+
+		int gold = User.gold;
+		int reward = GSingleton<SACSVManager>.Inst.quest.GetData(quest.id).rewardAmount.value;
+		bool isGold = NetBase.E_ITEM.Gold == quest.csv.rewardType.value;
+		ui.OnClickGetReward();
+		Assert.True(Game.Wait(() => 1 == quest.recv));
+		if (isGold) Assert.True(Game.Wait(() => gold + reward == User.gold, 10));
+	}
+
+	// J23: selecting an owned character keeps it; a level-up takes the row's pieces and gold and
+	// is refused when pieces are short or at max level.
+	[Fact]
+	public void ManagementSelectAndLevelUp()
+	{
+		Game.Lobby();
+		// The lobby scene's own 3D camera (tagged MainCamera), which the host's scene does not build
+		// yet: the level-up effect copies its pose.
+		if (null == Camera.main) new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		Menu().OnClickCharacter();
+		SAUIManagementList list = UI<SAUIManagementList>();
+		Assert.True(Game.Wait(() => list.isShow));
+		int id = User.charID;
+		list.selectID = id;
+
+		SAUIManagementInfo info = UI<SAUIManagementInfo>();
+		UI<SAUISceneLobby>().menu = SAUISceneLobby.E_MENU.CharLevelUp;
+		Assert.True(Game.Wait(() => info.isShow));
+		int level = User.GetCharLevel(id);
+		SACSVCharacterLevel.S_Data row = GSingleton<SACSVManager>.Inst.characterLevel.GetData(id, level);
+		User.SetCharPiece(id, row.pieceAmount.value - 1);
+		info.id = id;
+		Assert.Equal(SAUIManagementInfo.E_BUTTON_STATE.PieceLack, info.buttonState);
+		info.OnClickCharLevelUp();
+		Assert.Equal(level, User.GetCharLevel(id));
+
+		User.SetCharPiece(id, row.pieceAmount.value + 3);
+		User.UpdateGold(row.goldCost.value);
+		int gold = User.gold;
+		info.id = id;
+		Assert.Equal(SAUIManagementInfo.E_BUTTON_STATE.Enable, info.buttonState);
+		info.OnClickCharLevelUp();
+		Assert.Equal(level + 1, User.GetCharLevel(id));
+		Assert.Equal(3, User.GetCharPieceAmount(id));
+		Assert.Equal(gold - row.goldCost.value, User.gold);
+
+		int max = GSingleton<SACSVManager>.Inst.characterLevel.GetMaxLevel(id);
+		User.SetCharLevelUp(id, max);
+		User.SetCharPiece(id, 9999);
+		info.id = id;
+		Assert.Equal(SAUIManagementInfo.E_BUTTON_STATE.MaxLevel, info.buttonState);
+		info.OnClickCharLevelUp();
+		Assert.Equal(max, User.GetCharLevel(id));
+		Assert.Equal(9999, User.GetCharPieceAmount(id));
+	}
+
+	// J24: a lobby message loses its markup and bad words before the other player gets it; a
+	// repeated message mutes the sender; a channel change moves the talk.
+	[Fact]
+	public void ChatFilteredRelayedMutedAndChannel()
+	{
+		string server = ServerLobby();
+		using (Peer bob = new Peer(server, "Eve" + Environment.TickCount % 100000))
+		{
+			bob.Connect();
+			Assert.True(Game.Wait(() => null != bob.Body("SocketLogin")));
+			SAUILobbyChat chat = UI<SAUILobbyChat>();
+			chat.ChatUnlock();
+
+			chat.uiInput.value = "[ff0000]you fool[-]";
+			chat.OnSubmitNormal();
+			Assert.True(Game.Wait(() => null != bob.Body("ChannelMsgRecv")));
+			Assert.Equal("you ****", (string)bob.Body("ChannelMsgRecv")["Msg"]);
+
+			for (int i = 0; i < SAConfig.CHAT_SAME_CONV_COUNT + 1; ++i)
+			{
+				chat.uiInput.value = 3 > i ? "again" : "last";
+				chat.OnSubmitNormal();
+			}
+			Game.Wait(() => false, 1);
+			Assert.Equal(SAConfig.CHAT_SAME_CONV_COUNT, bob.Count("ChannelMsgRecv") - 1);
+			Assert.DoesNotContain(bob.All("ChannelMsgRecv"), b => "last" == (string)b["Msg"]);
+			chat.ChatUnlock();
+
+			chat.OnClickChannelChange();
+			SAUIChatChangeChannel change = UI<SAUIChatChangeChannel>();
+			Assert.True(change.isShow);
+			change.uiLabelInput.text = "7";
+			change.OnClickChangeChannel();
+			Assert.True(Game.Wait(() => 7 == GSingletonMono<SAWebSocketManager>.Inst.channelIndex));
+			bob.Send("ChannelMove", new JObject { ["Idx"] = 7 });
+			Game.Wait(() => false, 0.5);
+			chat.uiInput.value = "on seven";
+			chat.OnSubmitNormal();
+			Assert.True(Game.Wait(() => bob.All("ChannelMsgRecv").Exists(b => "on seven" == (string)b["Msg"])));
+
+			bob.Send("SendMessage", new JObject { ["Nick"] = bob.Nick, ["Msg"] = "hello back" });
+			Assert.True(Game.Wait(() => string.Join("\n", chat.uiTextList.paragraphs).Contains("hello back")));
+		}
+	}
+
+	// J25: profile, arena grade and event views show the player's data; the level-up badge
+	// counts again only when its flag is raised.
+	[Fact]
+	public void ProfileArenaGradeEventAndBadges()
+	{
+		Game.Lobby();
+		Menu();
+		UI<SAUILobbyState>().OnClickUserInfo();
+		SAUIUserInfo info = UI<SAUIUserInfo>();
+		Assert.True(info.isShow);
+		Assert.Equal(User.nickName, info.uiLabelNickName.text);
+		Assert.Equal("Lv." + GSingleton<SACSVManager>.Inst.userLevel.GetLevel(User.exp), info.uiLabelLevel.text);
+		info.OnClickClose();
+
+		UI<SAUILobbyState>().OnClickArenaGrade();
+		Assert.True(Game.Wait(() => UI<SAUILobbyArenaGrade>().isShow));
+		Assert.Equal(GSingleton<SACSVManager>.Inst.arenaGrade.hashList.Count, UI<SAUILobbyArenaGrade>().uiGrid.GetComponentsInChildren<SAUILobbyArenaGradeItem>(true).Length);
+
+		NetBase.Event ev = new NetBase.Event();
+		ev.Group = (int)SACSVEvent.E_GROUP.BattleSchool;
+		ev.Value = 2;
+		ev.Begin = DateTime.Now.AddHours(-1).ToString("yyyy/MM/dd HH:mm:ss");
+		ev.End = DateTime.Now.AddHours(1).ToString("yyyy/MM/dd HH:mm:ss");
+		GSingletonMono<SAEventManager>.Inst.SetEvent(new List<NetBase.Event> { ev });
+		Assert.True(GSingletonMono<SAEventManager>.Inst.IsValidEvent(SACSVEvent.E_GROUP.BattleSchool));
+		SAUIEventProgress progress = UI<SAUIModeSelectSurvival>().tmEvent.GetComponentInChildren<SAUIEventProgress>(true);
+		Assert.NotNull(progress);
+		Assert.True(progress.isShow, "event progress hidden");
+		Game.Run(() => false, 40);
+		Assert.InRange(progress.uiProgressBar.value, 0.45f, 0.55f);
+
+		int id = User.charID;
+		User.SetCharPiece(id, 0);
+		GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Char;
+		int before = GSingletonMono<SAItemCountManager>.Inst.levelUpCharCount;
+		User.SetCharPiece(id, 9999);
+		Assert.Equal(before, GSingletonMono<SAItemCountManager>.Inst.levelUpCharCount);
+		GSingletonMono<SAItemCountManager>.Inst.updateFlags |= SAItemCountManager.E_FLAG.Char;
+		Assert.Equal(before + 1, GSingletonMono<SAItemCountManager>.Inst.levelUpCharCount);
+
+	}
+
+	// J25: a pending abort reward is replayed once in the box popup, the currencies and pieces
+	// taken back first so the popup's credit leaves the totals as they were.
+	[Fact]
+	public void AbortRewardReplayedOnce()
+	{
+		Game.Lobby();
+		int id = User.charID;
+		NetBase.BoxRewards reward = new NetBase.BoxRewards();
+		reward.Grade = 1;
+		reward.Gold = 40;
+		reward.Chars = new NetBase.SelectReward { Id = new int[] { id }, Cnt = new int[] { 5 }, Recv = 0 };
+		User.abortReward = reward;
+		int gold = User.gold;
+		int pieces = User.GetCharPieceAmount(id);
+		SceneManager.LoadScene("SceneLobby");
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && UI<SAUIOpenBox>().isShow, 5));
+		Assert.Null(User.abortReward);
+		Assert.Equal(gold - 40, User.gold);
+		Assert.Equal(pieces - 5, User.GetCharPieceAmount(id));
+	}
+
+	// Another player on the server stand-in: plain web calls and its own web socket.
+	sealed class Peer : IDisposable
+	{
+		public string Uid, SessionKey, Nick;
+		readonly string m_base;
+		ClientWebSocket m_ws;
+		readonly List<JObject> m_received = new List<JObject>();
+
+		public Peer(string baseUrl, string nick)
+		{
+			m_base = baseUrl;
+			Nick = nick;
+			JObject ack = Call("CreateAccount", new JObject { ["UserId"] = "peer-" + Guid.NewGuid().ToString("N"), ["Nick"] = nick });
+			Uid = (string)ack["Uid"];
+			SessionKey = (string)ack["SessionKey"];
+		}
+
+		public JObject Call(string action, JObject req)
+		{
+			req["Uid"] = Uid;
+			req["SessionKey"] = SessionKey;
+			using (HttpClient http = new HttpClient())
+			{
+				string text = http.PostAsync(m_base + action, new StringContent(req.ToString())).Result.Content.ReadAsStringAsync().Result;
+				return JObject.Parse(GCrypt.AES_decrypt(text, SAWeb.AES_KEY));
+			}
+		}
+
+		public void Connect()
+		{
+			m_ws = new ClientWebSocket();
+			m_ws.ConnectAsync(new Uri(m_base.Replace("http://", "ws://") + "ws"), CancellationToken.None).Wait();
+			Task.Run(async () =>
+			{
+				byte[] buffer = new byte[65536];
+				while (WebSocketState.Open == m_ws.State)
+				{
+					WebSocketReceiveResult r;
+					try { r = await m_ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None); } catch (Exception) { return; }
+					if (WebSocketMessageType.Close == r.MessageType) return;
+					JObject p = JObject.Parse(Encoding.UTF8.GetString(buffer, 0, r.Count));
+					lock (m_received) m_received.Add(p);
+				}
+			});
+			Send("SocketLogin", new JObject { ["Nick"] = Nick });
+		}
+
+		public void Send(string action, JObject body)
+		{
+			body["Uid"] = Uid;
+			body["SessionKey"] = SessionKey;
+			string text = new JObject { ["Action"] = action, ["Body"] = body.ToString(Newtonsoft.Json.Formatting.None) }.ToString(Newtonsoft.Json.Formatting.None);
+			m_ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+		}
+
+		public List<JObject> All(string action)
+		{
+			List<JObject> list = new List<JObject>();
+			lock (m_received)
+			{
+				foreach (JObject p in m_received)
+				{
+					if (action == (string)p["Action"]) list.Add(JObject.Parse((string)p["Body"]));
+				}
+			}
+			return list;
+		}
+
+		public int Count(string action) { return All(action).Count; }
+
+		public JObject Body(string action)
+		{
+			List<JObject> list = All(action);
+			return 0 == list.Count ? null : list[0];
+		}
+
+		public void Dispose()
+		{
+			if (null != m_ws && WebSocketState.Open == m_ws.State)
+			{
+				try { m_ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None).Wait(2000); } catch (Exception) { }
+			}
+		}
+	}
+}
