@@ -576,7 +576,8 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 
 		SAUITeamMakePopup uiPopup = GSingletonMono<GUIManager>.Inst.Get<SAUITeamMakePopup>();
 		GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(true, GUIBase.E_POPUP_TYPE.Fixed);
-		GSingletonPun<GPhotonManager>.Inst.JoinRoom(roomName, GSingletonMono<SAPlayManager>.Inst.csvMap.maxUser.value, uiPopup.OnPhotonJoinCB, uiPopup.roomProperties);
+		// The first of the party to arrive makes the room the server named.
+		GSingletonPun<GPhotonManager>.Inst.JoinOrCreateRoom(roomName, GSingletonMono<SAPlayManager>.Inst.csvMap.maxUser.value, uiPopup.OnPhotonJoinCB, uiPopup.roomProperties, true, GSingletonMono<SAPlayManager>.Inst.csvMap.limitTime.value, 0f);
 	}
 
 	private void _UpdateFriend(SAUIFriendItem.E_TYPE eType)

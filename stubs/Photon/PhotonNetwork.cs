@@ -65,6 +65,8 @@ public static class PhotonNetwork
 	public static int StandInPing = 0;
 	/// <summary>When true, the server refuses connections as Photon does when the app's CCU limit is reached.</summary>
 	public static bool StandInMaxCcuReached = false;
+	/// <summary>User ids of other players connected to the Photon server, in its lobby (another client, as a test's peer would be): FindFriends reports them online and in no room.</summary>
+	public static readonly HashSet<string> StandInOnline = new HashSet<string>();
 	/// <summary>Time one server round trip takes (connect, join, leave steps), in ms; 0 = the next frame.</summary>
 	public static int StandInStepMs = 30;
 	/// <summary>Base URL of the web service that WebRpc calls reach (POST {base}/{name}), as the app's web hook setting on Photon's side; env SA_WEBRPC_URL at start; null answers every WebRpc with an error.</summary>
@@ -338,6 +340,7 @@ public static class PhotonNetwork
 		AuthValues = null;
 		isMessageQueueRunning = true;
 		StandInMaxCcuReached = false;
+		StandInOnline.Clear();
 	}
 
 	// ================================================================== callbacks
@@ -1223,8 +1226,8 @@ public static class PhotonNetwork
 			{
 				FriendInfo f = new FriendInfo();
 				f.UserId = id;
-				f.IsOnline = connected && id == player.UserId;
-				f.Room = (f.IsOnline && null != s_room) ? s_room.Name : string.Empty;
+				f.IsOnline = connected && (id == player.UserId || StandInOnline.Contains(id));
+				f.Room = (f.IsOnline && id == player.UserId && null != s_room) ? s_room.Name : string.Empty;
 				list.Add(f);
 			}
 			Friends = list;

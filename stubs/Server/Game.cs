@@ -319,11 +319,14 @@ namespace SAServer
 					}
 				case "DailyBoxOpen":
 					{
-						if(_Parse(me.DayBoxTm) > DateTime.Now)
+						// DayBoxTm is when it was last opened (the client reads it so): once a day, with the gauge full
+						if(_Parse(me.DayBoxTm).Date == DateTime.Now.Date)
 							return Err("daily_box_not_ready");
+						if(me.DayBoxCnt < (int)m_Tables.Config("DAILY_BOX_OPEN_GAUGE", 100f))
+							return Err("lack_gauge");
 						BoxRewards rewards = _OpenBox(me, (int)m_Tables.Config("DAILY_BOX_GRADE", 1f), 1);
 						me.DayBoxCnt = 0;
-						me.DayBoxTm = DateTime.Now.Date.AddDays(1).ToString(TIME_FORMAT);
+						me.DayBoxTm = Now;
 						return Ok(new { Rewards = rewards });
 					}
 				case "RewardSelect":
@@ -569,7 +572,7 @@ namespace SAServer
 			a.Gold = 1000;
 			a.Cash = 100;
 			a.TmCreate = a.TmAcc = Now;
-			a.DayBoxTm = Now;
+			a.DayBoxTm = DateTime.Now.AddDays(-2).ToString(TIME_FORMAT);	// when the daily box was last opened: not yet
 			for(int i = 0; i < BOX_SLOTS; ++i)
 				a.Boxs.Add(new BoxInven { Tm = Now });
 			a.Boxs[0] = new BoxInven { Arena = 1, Grade = 1, IsUse = 0, Tm = Now };
@@ -638,12 +641,10 @@ namespace SAServer
 
 			List<int> chars = m_Tables.Ids("SACSVCharacter");
 			List<int> weapons = m_Tables.Ids("SACSVWeapon");
-			List<int> costumes = m_Tables.Ids("SACSVCostume");
 			a.Goods = new Dictionary<int, List<int>>();
 			a.Goods[0] = new List<int> { ITEM_CHAR, _Pick(chars, 1), 0 };
 			a.Goods[1] = new List<int> { ITEM_BOX, 1, 0 };
 			a.Goods[2] = new List<int> { ITEM_WEAPON, _Pick(weapons, 1001), 0 };
-			a.Goods[3] = new List<int> { 0 < costumes.Count ? ITEM_COSTUME : ITEM_CHAR, 0 < costumes.Count ? _Pick(costumes, 0) : _Pick(chars, 1), 0 };
 
 			int recvCnt = a.DailyQuest.RecvCnt;
 			a.DailyQuest = _NewQuest();
@@ -843,8 +844,22 @@ namespace SAServer
 			int value = Tables.Int(row, "item_value");
 			int amount = Math.Max(1, Tables.Int(row, "item_amount"));
 
-			// A daily piece slot of this type that is already bought cannot be bought again.
-			KeyValuePair<int, List<int>> slot = a.Goods.FirstOrDefault(kv => kv.Value[0] == itemType && 0 == kv.Value[2] && (0 == value || ITEM_BOX == itemType || kv.Value[1] == value));
+			// A daily piece row (shop category 2) sells the day's goods of the slot its item_value names
+			// (the client maps slot to row the same way); a slot already bought cannot be bought again.
+			bool piece = 2 == Tables.Int(row, "category");
+			KeyValuePair<int, List<int>> slot = piece ? a.Goods.FirstOrDefault(kv => kv.Key == value) : default(KeyValuePair<int, List<int>>);
+			if(piece && (null == slot.Value || 0 != slot.Value[2]))
+				return Err("already_bought");
+			if(piece)
+			{
+				// amount and gold price as the client shows them: SHOP_PIECE_<CHAR|WEAPON>_AMOUNT pieces at _PRICE each (a free row costs nothing)
+				itemType = slot.Value[0];
+				value = slot.Value[1];
+				string kind = ITEM_CHAR == itemType ? "CHAR" : "WEAPON";
+				amount = (int)m_Tables.Config("SHOP_PIECE_" + kind + "_AMOUNT", amount);
+				if(0 < price)
+					price = amount * (int)m_Tables.Config("SHOP_PIECE_" + kind + "_PRICE", price);
+			}
 			if(101 == priceType)
 				return Err("inapp_goods");
 			if(1 == priceType && a.Gold < price) return Err("lack_gold");
@@ -864,8 +879,7 @@ namespace SAServer
 				case ITEM_WEAPON:
 				case ITEM_COSTUME:
 					{
-						int pieceId = 0 != value ? value : (null != slot.Value ? slot.Value[1] : 0);
-						SelectReward sr = _Pieces(a, itemType, pieceId, amount);
+						SelectReward sr = _Pieces(a, itemType, value, amount);
 						if(ITEM_CHAR == itemType) r.Chars = sr; else if(ITEM_WEAPON == itemType) r.Weapons = sr; else r.Costumes = sr;
 					}
 					break;

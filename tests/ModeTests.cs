@@ -1,0 +1,289 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+public class ModeTests
+{
+	readonly ITestOutputHelper m_out;
+	public ModeTests(ITestOutputHelper output) { m_out = output; }
+
+	static SAPlayManager PM { get { return GSingletonMono<SAPlayManager>.Inst; } }
+	static GPhotonManager Photon { get { return GSingletonPun<GPhotonManager>.Inst; } }
+
+	/// <summary>A match of the map on the Photon stand-in: room, the local player's object and setting, AI players, room clock, the map's scene.</summary>
+	static void Play(int mapId, params PunTeams.Team[] ai)
+	{
+		Game.Start();
+		GSingletonMono<GUIManager>.Inst.resPath = "UI/Prefabs";
+		SACSVManager csv = GSingleton<SACSVManager>.Inst;
+		int guard = 0;
+		while (csv.csv.Load() && ++guard < 100) { }
+		SAConfig.TUTORIAL_MODE = false;
+		GSingletonMono<SAPlayFuncManager>.Inst.Reset();	// the play switches as the login leaves them
+		bool connected = false, joined = false;
+		Photon.Connect("1.0.0", (e, c) => connected = !e);
+		Assert.True(Game.Wait(() => connected, 10), "photon connect");
+		PM.csvMap = csv.map.GetData(mapId);
+		Photon.CreateRoom(string.Empty, PM.csvMap.maxUser.value, (e, m) => joined = !e);
+		Assert.True(Game.Wait(() => joined, 10), "room");
+		Photon.Instantiate("Prefabs/SAObjectSync");
+		SAObjectSync sync = Photon.objMyPlayer as SAObjectSync;
+		Assert.NotNull(sync);
+		PM.SetTeam(sync.photonView.ownerId, PunTeams.Team.blue);
+		foreach (PunTeams.Team team in ai)
+			PM.aiPlayer.Add(team);
+		sync.SendSettingRoomData(1, 1, 0, 0, 1001, 1, true);
+		Photon.UpdateRoomStartTimestamp(false);
+		Assert.True(Game.Wait(() => 0 != sync.settingRoomCharID.value && 0 != Photon.roomUpdateTimestamp, 10), "setting");
+		sync.enabledSync = true;	// as SceneLoading leaves it when the map starts
+		SceneManager.LoadScene(PM.csvMap.scene.value);
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && null != PM.myPlayer, 10), "scene");
+	}
+
+	static int AiIndex(PunTeams.Team team)
+	{
+		foreach (var pair in PM.aiPlayer.hashPlayer)
+			if (team == PM.GetTeam(pair.Key))
+				return pair.Key;
+		return -1;
+	}
+
+	/// <summary>
+	/// J37: each team's antenna scores view points every view period; like points put in at one's own
+	/// antenna go to the team's score; an antenna brought down by an enemy waits its repair time,
+	/// batteries cut it, and it comes back with full HP. (The like place is found by distance; the
+	/// put-in and battery are the RPCs the progress bars end in.)
+	/// </summary>
+	[Fact]
+	public void Antenna_ViewPointsLikeInputDestroyAndRepair()
+	{
+		Play(2, PunTeams.Team.red);
+		SAMapAntenna map = PM.map as SAMapAntenna;
+		SACSVMap.S_Data csvMap = PM.csvMap;
+		int viewMs = (int)(csvMap.viewPeriod.value * 1000f);
+
+		// view points: both antennas score alike, one viewPoint per period from the start delay on
+		Assert.True(Game.Run(() => 2 <= PM.GetScore(PunTeams.Team.blue), 600), "antenna gave no view points");
+		Assert.Equal(PM.GetScore(PunTeams.Team.blue), PM.GetScore(PunTeams.Team.red));
+		Assert.Equal(map.antennaBlue.objAntenna.createTimestamp + PM.GetScore(PunTeams.Team.blue) / csvMap.viewPoint.value * viewMs, map.antennaBlue.objAntenna.updateTimestamp);
+
+		// like points at one's own antenna
+		SAObjectPlayer my = PM.myPlayer;
+		my.tmCache.position = map.antennaBlue.tmCache.position;
+		Assert.Equal(2, map.GetEnableLikePlace(my));
+		Assert.Equal(-1, map.GetEnableBatteryPlaceAntenna(my));
+		PM.UpdateLikePoint(my.index, 10);
+		Assert.Equal(10, my.likePoint);
+		int blue = PM.GetScore(PunTeams.Team.blue), red = PM.GetScore(PunTeams.Team.red);
+		my.SendLikeInput(my.index, map.GetEnableLikePlace(my));
+		Assert.True(Game.Run(() => 0 == my.likePoint, 30), "like points not put in");
+		Assert.InRange(PM.GetScore(PunTeams.Team.blue) - blue, 10, 10 + csvMap.viewPoint.value);
+		Assert.Equal(10, PM.GetCountInfo(PM.hashLikeInputCount, my.index));
+
+		// the enemy antenna brought down: no more view points for red, repair time set
+		SAMapObjectAntenna antRed = map.antennaRed;
+		antRed.objAntenna.SetDamage(SAObject.E_OBJECT.Player, my.index, 0, 0, 0, 0, 1000000, 0, false, Photon.timeStamp, false, 0, 0);
+		Assert.Equal(1, PM.GetCountInfo(PM.hashDestroyAntennaCount, my.index));
+		int repairEnd = antRed.repairEndTimestamp;
+		Assert.True(0 < repairEnd);
+		Assert.True(Game.Run(() => null == antRed.objAntenna, 60), "destroyed antenna not removed");
+		red = PM.GetScore(PunTeams.Team.red);
+		int redIndex = AiIndex(PunTeams.Team.red);
+		Assert.Equal(-1, map.GetEnableLikePlace(PM.FindObjectPlayer(redIndex)));
+
+		// a battery cuts the repair time; the antenna comes back with full HP
+		my.SendBatteryInputAntenna(redIndex, 1, 5f);
+		Assert.True(Game.Run(() => repairEnd - 5000 == antRed.repairEndTimestamp, 30), "battery did not cut the repair time");
+		Assert.True(Game.Run(() => null != antRed.objAntenna, 450), "antenna not rebuilt");
+		Assert.Equal(red, PM.GetScore(PunTeams.Team.red));
+		Assert.Equal(csvMap.atennaHP.value + PM.GetAntennaIncHP(PunTeams.Team.red), antRed.objAntenna.hp);
+		Assert.Equal(repairEnd - 5000 + 300, antRed.objAntenna.createTimestamp);
+	}
+
+	/// <summary>
+	/// J37: a defence tower wakes for an enemy in its search range, attacks it after its wake delay
+	/// (the attack RPC sets its attack time), and once brought down waits its regen time before it
+	/// stands again with full HP. A rocket is unusable until the room's start delay and active time
+	/// have passed; a ride (the RPC the rocket's progress bar ends in) seats the rider, picks the
+	/// landing point from the room's seed, fires at the countdown's end and frees the rocket at the
+	/// respawn time. (The enemy is placed at the tower; the search is by distance.)
+	/// </summary>
+	[Fact]
+	public void DefenceWakesAttacksAndRepairs_RocketRidesAndFires()
+	{
+		Game.Match(2);
+		SAMapAntenna map = PM.map as SAMapAntenna;
+		SACSVMap.S_Data csvMap = PM.csvMap;
+		SAObjectPlayer enemy = PM.FindObjectPlayer(AiIndex(PunTeams.Team.red));
+		SAMapObjectDefence tower = map.defenceBlue[0];
+		Assert.Equal(SAMapObjectDefence.E_STATE.Hide, tower.state);
+		Assert.True(Game.Run(() => 0 < enemy.hp, 300), "enemy not alive");
+		int hp = enemy.hp;
+
+		// rocket: not usable before the start delay and active time
+		SAMapObjectRocket rocket = map.rocketBlue[0];
+		int active = Photon.roomUpdateTimestamp + Mathf.CeilToInt(csvMap.startDelay.value * 1000f) + Mathf.CeilToInt(csvMap.rocketActiveTime.value * 1000f);
+		Assert.True(Game.Run(() => 0 != rocket.activeTimestamp, 300), "rocket never timed");
+		Assert.Equal(active, rocket.activeTimestamp);
+		Assert.False(rocket.enableUse);
+
+		// the enemy at the tower: wake, attack
+		Assert.True(Game.Run(() =>
+		{
+			enemy.tmCache.position = tower.tmCache.position + new Vector3(1f, 0f, 0f);
+			return 0 != tower.attackTimestamp;
+		}, 300), "tower did not attack: " + tower.state + " en " + tower.enabled + " act " + tower.gameObject.activeInHierarchy + " hp " + enemy.hp + " pos " + enemy.tmCache.position + " tower " + tower.tmCache.position + " dist " + tower.objDefence.csv.searchDistance + " func " + GSingletonMono<SAPlayFuncManager>.Inst.enableDefenceAttack + " found " + PM.Search(tower.tmCache.position, tower.tmCache.forward, tower.tmCache.rotation, 360, tower.objDefence.csv.searchDistance, 0, tower.index, tower.objDefence.type, tower.team, SACSVSkill.E_TARGET.Enemy, true, false).Count);
+		Assert.True(tower.attackIndex >= 1);
+		Assert.True(Game.Run(() => enemy.hp < hp, 300), "tower attack did no damage");
+
+		// brought down: repair time from the hit's time, then back with full HP
+		int now = Photon.timeStamp;
+		tower.objDefence.SetDamage(SAObject.E_OBJECT.Player, enemy.index, 0, 0, 0, 0, 1000000, 0, false, now, false, 0, 0);
+		Assert.Equal(now + (int)(tower.objDefence.csv.regenTime * 1000), tower.repairEndTimestamp);
+		Assert.True(tower.enabledBattery);
+		enemy.tmCache.position = new Vector3(0f, 0f, 20f);
+		Assert.True(Game.Run(() => 0 == tower.repairEndTimestamp, (int)(tower.objDefence.csv.regenTime * 30) + 60), "tower not repaired");
+		Assert.True(Photon.timeStamp >= now + (int)(tower.objDefence.csv.regenTime * 1000));
+		Game.Run(() => false, 2);	// the tower's state machine enters Hide on its next update
+		Assert.Equal(tower.objDefence.maxHP, tower.objDefence.hp);
+
+		// rocket: usable at its active time; a ride seats the rider and fires
+		Assert.True(Game.Run(() => rocket.enableUse, (int)(csvMap.rocketActiveTime.value * 30) + 300), "rocket never usable");
+		SAObjectPlayer my = PM.myPlayer;
+		my.SendRocketRideTime(PunTeams.Team.blue, my.index, rocket.index);
+		Assert.True(Game.Run(() => my.index == rocket.playerIndex, 30), "ride not taken");
+		Assert.True(my.ride);
+		Assert.False(rocket.enableUse);
+		int respawn = rocket.respawnTimestamp;
+		Assert.InRange(respawn - Photon.timeStamp, 0, 2000 + (int)(csvMap.rocketRespawnTime.value * 1000f));
+		Assert.Equal(1, PM.GetCountInfo(PM.hashUseRocketCount, my.index));
+		Assert.True(Game.Run(() => null != rocket.objBullet, 120), "rocket did not fire");
+		Assert.True(Photon.timeStamp >= rocket.countdownEndTimestamp);
+		Assert.True(Game.Run(() => 0 == rocket.respawnTimestamp, (int)(csvMap.rocketRespawnTime.value * 30) + 120), "rocket not freed");
+		Assert.True(Photon.timeStamp >= respawn);
+	}
+
+	/// <summary>
+	/// J38: in Blackout each room starts with a weapon item; every 25-34 s (drawn from the room's
+	/// seed) a door closes, of a room with the fewest open doors (picked from the room's seed); a
+	/// room with all doors closed loses its item and kills the AI players standing in it, in the
+	/// order of death; once all rooms are sealed everyone loses 1% of max HP a second. (The rooms
+	/// are found by the ray down onto the room floors of the host's Blackout scene.)
+	/// </summary>
+	[Fact]
+	public void Blackout_RoomsCloseInSeededOrderAndKillInOrder()
+	{
+		Game.Match(1);
+		SAMapBlackout map = PM.map as SAMapBlackout;
+		for (int i = 0; i < 6; ++i)
+			Assert.NotNull(PM.weaponItem.Find(i));
+		int seedBase = Photon.roomUpdateTimestamp;
+		// the local player is kept out of it: full HP, in a room that is neither sealed nor picked
+		s_keep = () =>
+		{
+			SAObjectPlayer my = PM.myPlayer;
+			if (0 < my.hp)
+				my.hp = my.maxHP;
+			int at = map.GetRoomIndex(my.tmCache.position);
+			if (0 > at || map.room[at].allCloseDoor || at == map.selectRoomIndex)
+				for (int i = 5; i >= 0; --i)
+					if (false == map.room[i].allCloseDoor && i != map.selectRoomIndex)
+					{
+						my.tmCache.position = new Vector3(i % 3 * 10f + 3f, 0f, -(i / 3) * 10f + 3f);
+						break;
+					}
+		};
+
+		int closes = 0, lastClose = 0;
+		while (false == map.allCloseRoom)
+		{
+			// the pick: rooms with the fewest open doors, one of them from the seed; the close time from seed + 1
+			int open = map.openDoorCount;
+			int[] doors = new int[6];
+			int min = int.MaxValue;
+			for (int i = 0; i < 6; ++i)
+			{
+				doors[i] = map.room[i].openDoorCount;
+				if (0 < doors[i] && doors[i] < min)
+					min = doors[i];
+			}
+			System.Collections.Generic.List<int> fewest = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < 6; ++i)
+				if (doors[i] == min)
+					fewest.Add(i);
+			Assert.True(PlayerLoop(() => -1 != map.selectRoomIndex || map.allCloseRoom, 300), "no room picked after " + closes + ": my hp " + PM.myPlayer.hp + " over " + PM.gameOver + " deaths " + PM.deathTimeCount + " open " + map.openDoorCount);
+			if (map.allCloseRoom)
+				break;
+			UnityEngine.Random.InitState(seedBase + open * 2);
+			Assert.Equal(fewest[UnityEngine.Random.Range(0, fewest.Count)], map.selectRoomIndex);
+			UnityEngine.Random.InitState(seedBase + open * 2 + 1);
+			Assert.Equal(lastClose + UnityEngine.Random.Range(25, 35) * 1000, map.closeRoomTimestamp);
+
+			int room = map.selectRoomIndex;
+			bool seals = 1 == map.room[room].openDoorCount;
+			// an AI player put in the room that is about to be sealed dies with it
+			int victim = -1;
+			if (seals)
+				foreach (var pair in PM.aiPlayer.hashPlayer)
+				{
+					SAObjectPlayer ai = PM.FindObjectPlayer(pair.Key);
+					if (-1 == victim && null != ai && 0 < ai.hp)
+						victim = pair.Key;
+				}
+			int close = map.closeRoomTimestamp;
+			Assert.True(PlayerLoop(() =>
+			{
+				if (-1 != victim)
+					PM.FindObjectPlayer(victim).tmCache.position = new Vector3(room % 3 * 10f, 0f, -(room / 3) * 10f);
+				return -1 == map.selectRoomIndex;
+			}, 1200), "door not closed");
+			Assert.True(Photon.timeStamp >= close);
+			Assert.Equal(room, map.lastRoomIndex);
+			Assert.Equal(open - 2, map.openDoorCount);	// each door is counted by both its rooms
+			lastClose = close;
+			++closes;
+			if (seals)
+			{
+				Assert.True(map.room[room].allCloseDoor);
+				Assert.Equal(close, map.room[room].closeRoomTimestamp);
+				Assert.Null(PM.weaponItem.Find(room));
+				if (-1 != victim)
+				{
+					PlayerLoop(() => false, 2);
+					Assert.Equal(0, PM.FindObjectPlayer(victim).hp);
+					SAData.S_DeathTime death = PM.FindDeathTimestamp(victim);
+					Assert.NotNull(death);
+					Assert.Equal(close, death.timestamp);
+				}
+			}
+		}
+		s_keep = null;
+		Assert.Equal(7, closes);
+		for (int i = 1; i < PM.listDeathTime.Count; ++i)
+			Assert.True(PM.listDeathTime[i - 1].timestamp <= PM.listDeathTime[i].timestamp, "death order");
+
+		// all sealed: 10 s notice, then 1% of max HP a second
+		Assert.Equal(lastClose + 11000, map.damageDebuffTimestamp);
+		SAObjectPlayer alive = null;
+		foreach (var pair in PM.hashPlayer)
+			if (null == alive && 0 < pair.Value.hp && 100 <= pair.Value.maxHP && null != PM.aiPlayer.hashPlayer && PM.aiPlayer.hashPlayer.ContainsKey(pair.Key))
+				alive = pair.Value;
+		if (null != alive)
+		{
+			Assert.True(PlayerLoop(() => Photon.timeStamp >= lastClose + 10000, 400));
+			int hp = alive.hp;
+			PlayerLoop(() => Photon.timeStamp >= lastClose + 13500, 200);
+			Assert.InRange(hp - alive.hp, 2 * (int)(alive.maxHP * 0.01f), 4 * (int)(alive.maxHP * 0.01f));
+		}
+	}
+
+	/// <summary>Frames of 0.1 s (Blackout's timers run in tens of seconds).</summary>
+	static bool PlayerLoop(Func<bool> until, int frames)
+	{
+		return UnityEngine.Internal.PlayerLoop.RunUntil(() => { if (null != s_keep) s_keep(); return until(); }, frames, 0.1f);
+	}
+
+	static Action s_keep;
+}
