@@ -133,15 +133,26 @@ public static class Host
 	{
 		SceneManager.RegisterScene(scene, () =>
 		{
-			GameObject root = new GameObject("UI Root");
-			root.AddComponent<UIRoot>();
-			foreach (string name in new string[] { "Camera", "Camera_Top" })
+			// One UI root (its cameras and the screens put under Camera_Top) lives on across scenes, as the
+			// game's screens do when its GUIManager hands them to the next scene: a screen kept by
+			// GUIManager is never destroyed with a scene (GUIManager.Add drops a second one of its type).
+			GameObject root = null;
+			foreach (UIRoot live in UIRoot.list)
+				if (null == root && null != live)
+					root = live.gameObject;
+			if (null == root)
 			{
-				GameObject cam = new GameObject(name);
-				cam.transform.SetParent(root.transform, false);
-				// The UI cameras draw only their UI layer (GUIManager.uiCameraMain is the one culling exactly "UI").
-				cam.AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Camera" == name ? "UI" : "UI_Top");
-				cam.AddComponent<UICamera>();
+				root = new GameObject("UI Root");
+				UnityEngine.Object.DontDestroyOnLoad(root);
+				root.AddComponent<UIRoot>();
+				foreach (string name in new string[] { "Camera", "Camera_Top" })
+				{
+					GameObject cam = new GameObject(name);
+					cam.transform.SetParent(root.transform, false);
+					// The UI cameras draw only their UI layer (GUIManager.uiCameraMain is the one culling exactly "UI").
+					cam.AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Camera" == name ? "UI" : "UI_Top");
+					cam.AddComponent<UICamera>();
+				}
 			}
 			foreach (string name in behaviours)
 			{

@@ -8,13 +8,30 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: FreshDevice]
+
+/// <summary>Before each test: Game.NewDevice (a device the game has never run on).</summary>
+[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
+public sealed class FreshDeviceAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+{
+	public override void Before(System.Reflection.MethodInfo methodUnderTest)
+	{
+		Game.NewDevice();
+	}
+}
 
 public static class Game
 {
+	/// <summary>
+	/// Starts the game as a new process on the same device (the files of Application.dataRoot stay; the
+	/// prefs are wiped): the old player's objects, timers and callbacks are gone, the game's statics are
+	/// back to what a new process starts with, then the settings below.
+	/// </summary>
 	public static void Start(string scene = null)
 	{
 		PlayerLoop.Reset();
-		PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "SA-tests", "prefs.json");
+		ResetStatics();
+		PlayerPrefs.filePath = Path.Combine(Application.dataRoot, "prefs.json");
 		PlayerPrefs.DeleteAll();
 		PhotonNetwork.StandInReset();
 		Localization.language = null;
@@ -31,6 +48,92 @@ public static class Game
 		if (null != scene)
 		{
 			SceneManager.LoadScene(scene);
+		}
+	}
+
+	static int s_device = 0;
+	static readonly string s_version = Application.version;
+	static readonly SystemLanguage s_language = Application.systemLanguage;
+
+	/// <summary>
+	/// A device the game has never run on, as each test starts (FreshDevice): an empty data folder of
+	/// its own (Application.dataRoot: persistentDataPath, the cache, the prefs file; so no crash logs,
+	/// downloaded bundles or prefs of earlier tests, and none shared with other test processes), no
+	/// Android calls recorded, the app's version and the device's language as the process began.
+	/// </summary>
+	public static void NewDevice()
+	{
+		string root = Path.Combine(Path.GetTempPath(), "SA-tests", "device-" + Environment.ProcessId);
+		if (0 == s_device)
+		{
+			// folders of earlier test processes that have ended
+			foreach (string old in Directory.Exists(Path.GetDirectoryName(root)) ? Directory.GetDirectories(Path.GetDirectoryName(root), "device-*") : new string[0])
+			{
+				int pid;
+				if (int.TryParse(Path.GetFileName(old).Substring("device-".Length), out pid) && false == IsRunning(pid))
+					try { Directory.Delete(old, true); } catch (Exception) { }
+			}
+		}
+		else
+		{
+			try { Directory.Delete(Application.dataRoot, true); } catch (Exception) { }
+		}
+		Application.dataRoot = Path.Combine(root, (++s_device).ToString());
+		Directory.CreateDirectory(Application.dataRoot);
+		PlayerPrefs.filePath = Path.Combine(Application.dataRoot, "prefs.json");
+		lock (AndroidDevice.calls)
+			AndroidDevice.calls.Clear();
+		Application.version = s_version;
+		Application.systemLanguage = s_language;
+	}
+
+	static bool IsRunning(int pid)
+	{
+		try
+		{
+			using (System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(pid))
+				return false == p.HasExited;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+	}
+
+	static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object>> s_statics;
+
+	/// <summary>
+	/// The game's static fields (src/, not readonly) as a new process has them, taken when this test
+	/// assembly loads, before any test runs: singletons' instances, once-per-process flags
+	/// (SALoading.init), callbacks to managers (GPhotonManager.callbackRPC*), locks (SAUIArenaGradeChange.KeyLock),
+	/// time scales; the collections among them (caches keyed by old cameras and panels) are emptied.
+	/// (ZeroFormatter's registration is the runtime's, made once per process: left.)
+	/// </summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void TakeStatics()
+	{
+		s_statics = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object>>();
+		foreach (Type type in typeof(SAWeb).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters || type.Name.Contains("<") || (null != type.Namespace && type.Namespace.StartsWith("ZeroFormatter")))
+				continue;
+			foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+			{
+				if (field.IsInitOnly || field.IsLiteral)
+					continue;
+				s_statics.Add(new System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object>(field, field.GetValue(null)));
+			}
+		}
+	}
+
+	static void ResetStatics()
+	{
+		foreach (System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object> pair in s_statics)
+		{
+			pair.Key.SetValue(null, pair.Value);
+			System.Reflection.MethodInfo clear = null == pair.Value || pair.Value is string || pair.Value is Array || null == pair.Value.GetType().GetProperty("Count") ? null : pair.Value.GetType().GetMethod("Clear", Type.EmptyTypes);
+			if (null != clear)
+				clear.Invoke(pair.Value, null);
 		}
 	}
 
@@ -66,12 +169,12 @@ public static class Game
 	/// complete, so the lobby does not start the practice tutorial. The client config still comes
 	/// from the stand-in server (Game.Server). Returns once SceneLobby is up with the user's data.
 	/// </summary>
-	public static void Lobby()
+	public static void Lobby(bool tutorial = false)
 	{
 		Server();
 		Start("SceneIntro");
 		SAConfig.DEV = true;
-		SAConfig.TUTORIAL_MODE = false;
+		SAConfig.TUTORIAL_MODE = tutorial;	// tutorial: a new account's tutorials stay to play
 		SAConfig.PATCH_VERSION_URL = string.Empty;
 		Assert.True(Wait(() => null != Find<SAUISceneLogin>() && SAUISceneLogin.E_STATE.LoginInput == Find<SAUISceneLogin>().state), "login screen did not offer the login");
 		Find<SAUISceneLogin>().OnClickLoginGuest();

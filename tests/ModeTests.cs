@@ -197,7 +197,8 @@ public class ModeTests
 		};
 
 		int closes = 0, lastClose = 0;
-		while (false == map.allCloseRoom)
+		bool killed = false;
+		while (0 < map.openDoorCount)
 		{
 			// the pick: rooms with the fewest open doors, one of them from the seed; the close time from seed + 1
 			int open = map.openDoorCount;
@@ -225,7 +226,7 @@ public class ModeTests
 			bool seals = 1 == map.room[room].openDoorCount;
 			// an AI player put in the room that is about to be sealed dies with it
 			int victim = -1;
-			if (seals)
+			if (seals && false == killed)
 				foreach (var pair in PM.aiPlayer.hashPlayer)
 				{
 					SAObjectPlayer ai = PM.FindObjectPlayer(pair.Key);
@@ -251,6 +252,7 @@ public class ModeTests
 				Assert.Null(PM.weaponItem.Find(room));
 				if (-1 != victim)
 				{
+					killed = true;
 					PlayerLoop(() => false, 2);
 					Assert.Equal(0, PM.FindObjectPlayer(victim).hp);
 					SAData.S_DeathTime death = PM.FindDeathTimestamp(victim);
@@ -264,7 +266,12 @@ public class ModeTests
 		for (int i = 1; i < PM.listDeathTime.Count; ++i)
 			Assert.True(PM.listDeathTime[i - 1].timestamp <= PM.listDeathTime[i].timestamp, "death order");
 
-		// all sealed: 10 s notice, then 1% of max HP a second
+		Assert.True(killed);
+
+		// all sealed: 10 s notice, then 1% of max HP a second (unless the match is already down to one)
+		PlayerLoop(() => map.allCloseRoom || PM.gameOver, 20);
+		if (false == map.allCloseRoom)
+			return;
 		Assert.Equal(lastClose + 11000, map.damageDebuffTimestamp);
 		SAObjectPlayer alive = null;
 		foreach (var pair in PM.hashPlayer)
@@ -286,4 +293,144 @@ public class ModeTests
 	}
 
 	static Action s_keep;
+
+	static T UI<T>() where T : GUIBase { return GSingletonMono<GUIManager>.Inst.Get<T>(); }
+
+	/// <summary>
+	/// J40: the play HUD of a Blackout match: status, room minimap and controls up once the ready
+	/// countdown ends; a hit shows its damage number, a kill the kill line; the local player's death
+	/// puts up the watch mode.
+	/// </summary>
+	[Fact]
+	public void PlayHud_StatusDamageKillAndWatchMode()
+	{
+		Game.Match(1);
+		Assert.True(UI<SAUIPlayStatus>().isShow, "status");
+		Assert.True(UI<SAUIPlayMinimapRoom>().isShow, "room minimap");
+		Assert.True(UI<SAUIPlayInput>().isShow, "controls");
+		Assert.False(UI<SAUIPlayCountDown>().isShow, "countdown still up");
+
+		SAObjectPlayer my = PM.myPlayer, ai = null;
+		foreach (var pair in PM.aiPlayer.hashPlayer)
+			if (null == ai && 0 < PM.FindObjectPlayer(pair.Key).hp)
+				ai = PM.FindObjectPlayer(pair.Key);
+		int damages = UnityEngine.Object.FindObjectsOfType<SAUIPlayDamage>().Length;
+		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 10, 0, true, Photon.timeStamp, false, 0, 0);
+		Game.Run(() => false, 3);
+		Assert.True(UnityEngine.Object.FindObjectsOfType<SAUIPlayDamage>().Length > damages, "no damage number");
+		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
+		Assert.True(Game.Run(() => UI<SAUIPlayMessageKill>().isShow, 60), "no kill line");
+		Assert.Equal(1, PM.GetCountInfo(PM.hashKillCount, my.index));
+
+		my.SetDamage(SAObject.E_OBJECT.Player, ai.index, 0, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
+		Assert.True(Game.Run(() => UI<SAUIPlayWatchMode>().isShow || UI<SAUIPlayResult>().isShow, 150), "no watch mode after death");
+	}
+
+	/// <summary>
+	/// J41: the local player's death ends its Blackout match: the result screen comes up, the
+	/// result goes out as the "GameUpdate" web RPC once, and Exit leaves the room through SceneTemp
+	/// back to the lobby.
+	/// </summary>
+	[Fact]
+	public void Result_GameUpdateThenSceneTempToLobby()
+	{
+		Game.Match(1);
+		SAObjectPlayer my = PM.myPlayer;
+		my.SetDamage(SAObject.E_OBJECT.Total, 0, 0, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
+		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 300), "no result screen");
+		Assert.False(UI<SAUIPlayInput>().isShow);
+		SAObjectSync sync = Photon.objMyPlayer as SAObjectSync;
+		Assert.True(Game.Run(() => sync.inGameReward, 60), "result not sent");
+		UI<SAUIPlayResult>().OnClickExit();
+		Assert.True(Game.Wait(() => "SceneTemp" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, 30), "SceneTemp not reached");
+		Assert.True(Game.Wait(() => "SceneLobby" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name && null != Game.Find<SASceneLobby>(), 60), "lobby not reached");
+		Assert.False(Photon.inRoom);
+	}
+
+	static SATutorialManager Tutorial { get { return GSingletonMono<SATutorialManager>.Inst; } }
+
+	/// <summary>The tutorial's progress line as its screen shows it, waited for over frames.</summary>
+	static bool Progress(string key, string count, int frames = 150)
+	{
+		SAUITutorialProgress ui = UI<SAUITutorialProgress>();
+		return Game.Run(() => ui.isShow && Localization.Get(key) == ui.uiLabelText.text && count == ui.uiLabelCount.text, frames);
+	}
+
+	/// <summary>
+	/// J39: a new account with the tutorial on starts tutorial 1 on its first lobby entry: it joins
+	/// practice map 3 by itself, and each step moves on from the SAActon.Log the game makes when the
+	/// player does it (three normal attacks, a charge attack not counting for them, and a charge attack as the attack button sends them
+	/// through SAObjectSkill.SendSkillReady, a dummy brought down by the player's hit), to the
+	/// result and the tutorial marked complete, not to start again. (The hit on the dummy is its SetDamage call, as the
+	/// skill's hit test makes it.)
+	/// </summary>
+	[Fact]
+	public void Tutorial_PracticeStepsAdvanceFromTheGamesActions()
+	{
+		Game.Lobby(true);
+		Assert.False(Tutorial.IsComplete(1));
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapPractice && null != PM.myPlayer, 60), "practice map not joined: scene " + SceneManager.GetActiveScene().name + " play " + Tutorial.isPlay);
+		Assert.True(Tutorial.isPlay);
+		SAObjectPlayer my = PM.myPlayer;
+
+		// step 2: three normal attacks (a charge attack does not count for it)
+		Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_2", "0/3"), "attack step not shown: " + UI<SAUITutorialProgress>().uiLabelText.text);
+		SACSVSkill.S_Data attack = GSingleton<SACSVManager>.Inst.skill.GetData(my.csvWeapon.defaultAttackID.value);
+		Assert.True(Game.Run(() => my.IsSkillReady(attack.pressSkillID.value, true), 120), "charge not ready");
+		Assert.True(my.skill.SendSkillReady(attack.pressSkillID.value, my.skillSlot.attackLevel, Vector3.forward, true));
+		Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_2", "0/3", 5), "a charge attack counted as a normal one");
+		Game.Run(() => false, 30);
+		for (int i = 1; i <= 3; ++i)
+		{
+			Assert.True(Game.Run(() => my.IsSkillReady(attack.id.value, true), 120), "attack not ready");
+			Assert.True(my.skill.SendSkillReady(attack.id.value, my.skillSlot.attackLevel, Vector3.forward));
+			if (3 > i)
+				Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_2", i + "/3", 5), "attack " + i + " not counted: " + UI<SAUITutorialProgress>().uiLabelCount.text);
+			Game.Run(() => false, 30);
+		}
+
+		// step 3: a charge attack
+		Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_3", string.Empty), "charge step not shown: " + UI<SAUITutorialProgress>().uiLabelText.text);
+		Assert.True(Game.Run(() => my.IsSkillReady(attack.pressSkillID.value, true), 120), "charge not ready");
+		Assert.True(my.skill.SendSkillReady(attack.pressSkillID.value, my.skillSlot.attackLevel, Vector3.forward, true));
+
+		// step 4: a dummy brought down by the player
+		Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_4", string.Empty), "kill step not shown: " + UI<SAUITutorialProgress>().uiLabelText.text);
+		SAMapPractice map = PM.map as SAMapPractice;
+		SAObjectPractice dummy = map.FindPractice(0).obj;
+		dummy.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, attack.id.value, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
+
+		// step 5: the result; the tutorial is complete (skip_seq 5) and over
+		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
+		Assert.True(Tutorial.IsComplete(1));
+		Assert.True(Game.Run(() => false == Tutorial.isPlay, 60), "tutorial still playing");
+		SAActon.Log(SAActon.E_TYPE.Lobby, 0, 1);
+		Assert.False(Tutorial.isPlay, "a completed tutorial started again");
+	}
+
+	/// <summary>
+	/// J42: the ping guard, shown by the play scene: a high ping alone in the room never drops it
+	/// and puts up no warning; a connection lost for good puts up the warning, and after 10 s of it
+	/// the game ends the session (SAWeb.Disconnect) and goes back to the login scene.
+	/// </summary>
+	[Fact]
+	public void PingGuard_HighPingAloneKept_LossWarnsThenEndsSession()
+	{
+		Game.Match(2);
+		SAUIPlayLimitMaxPing guard = UI<SAUIPlayLimitMaxPing>();
+		Assert.True(guard.isShow && guard.gameObject.activeInHierarchy, "guard not up in play");
+		Assert.False(guard.goActice.activeSelf);
+		PhotonNetwork.StandInPing = 1500;
+		Game.Run(() => false, 200);
+		PhotonNetwork.StandInPing = 0;
+		Assert.True(Photon.inRoom, "alone in the room, a high ping dropped it");
+		Assert.False(guard.goActice.activeSelf, "warning on a high ping alone");
+
+		Photon.Disconnect(null, false);
+		Assert.True(Game.Run(() => guard.goActice.activeSelf, 30), "no warning on a lost connection");
+		Game.Run(() => false, 30 * 8);
+		Assert.False(SAWeb.DISCONNECT, "session ended before 10 s");
+		Assert.True(Game.Run(() => SAWeb.DISCONNECT, 30 * 4), "session not ended after the warning's 10 s: warn " + guard.goActice.activeSelf + " show " + guard.isShow + " scene " + SceneManager.GetActiveScene().name + " ts " + Time.timeScale + " user " + GSingletonMono<SAUserManager>.Inst.enabled + " conn " + Photon.connected);
+		Assert.True(Game.Wait(() => "SceneLogin" == SceneManager.GetActiveScene().name, 30), "not back to the login");
+	}
 }

@@ -39,6 +39,7 @@ namespace BestHTTP
 		private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 		private CancellationTokenSource m_Cancel;
 		private int m_Sequence;
+		private int m_Player;
 
 		public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
 		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
@@ -120,6 +121,7 @@ namespace BestHTTP
 		public HTTPRequest Send()
 		{
 			HTTPManager.Setup();
+			m_Player = FrameQueue.player;
 
 			if(null != m_Cancel)
 				m_Cancel.Cancel();
@@ -293,7 +295,7 @@ namespace BestHTTP
 		/// <summary>Sets the outcome and calls back on the frame loop; a stale run (resent or aborted) is dropped.</summary>
 		private void Finish(int seq, HTTPRequestStates state, HTTPResponse response, Exception e)
 		{
-			HTTPManager.EnqueueCallback(() =>
+			FrameQueue.Post(() =>
 			{
 				if(seq != m_Sequence || IsDone)
 					return;
@@ -306,7 +308,7 @@ namespace BestHTTP
 				OnRequestFinishedDelegate callback = Callback;
 				if(null != callback)
 					callback(this, response);
-			});
+			}, m_Player);
 		}
 
 		public override string ToString()

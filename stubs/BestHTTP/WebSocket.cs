@@ -59,6 +59,7 @@ namespace BestHTTP.WebSocket
 		private CancellationTokenSource m_Cancel;
 		private Channel<Outgoing> m_Send;
 		private bool m_Ended;
+		private int m_Player;
 		private volatile Exception m_SendError;
 
 		private struct Outgoing
@@ -87,6 +88,7 @@ namespace BestHTTP.WebSocket
 			if(WebSocketStates.Connecting == State || WebSocketStates.Open == State)
 				return;
 			HTTPManager.Setup();
+			m_Player = FrameQueue.player;
 			State = WebSocketStates.Connecting;
 			m_Ended = false;
 			m_SendError = null;
@@ -108,7 +110,7 @@ namespace BestHTTP.WebSocket
 			if(StartPingThread && 0 < PingFrequency)
 				m_Socket.Options.KeepAliveInterval = TimeSpan.FromMilliseconds(PingFrequency);
 			m_Socket.Options.Proxy = null;
-			m_Cancel = new CancellationTokenSource();
+			m_Cancel = CancellationTokenSource.CreateLinkedTokenSource(FrameQueue.playerGone);	// closed with the player that opened it
 			m_Send = Channel.CreateUnbounded<Outgoing>(new UnboundedChannelOptions { SingleReader = true });
 
 			ClientWebSocket socket = m_Socket;
@@ -290,7 +292,7 @@ namespace BestHTTP.WebSocket
 
 		private void Post(Action action)
 		{
-			HTTPManager.EnqueueCallback(action);
+			FrameQueue.Post(action, m_Player);
 		}
 
 		private void Fail(Exception e)

@@ -117,7 +117,7 @@ namespace UnityEngine
 		internal string m_methodName;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
-		internal float m_waitUntil;
+		internal double m_waitUntil;
 		internal int m_waitFrame;
 		internal bool m_done;
 

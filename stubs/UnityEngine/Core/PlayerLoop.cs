@@ -579,7 +579,7 @@ namespace UnityEngine.Internal
 					return;
 				if (y is WaitForSeconds)
 				{
-					co.m_waitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
+					co.m_waitUntil = Time.s_time + ((WaitForSeconds)y).m_Seconds;
 					return;
 				}
 				if (y is WaitForEndOfFrame)
@@ -638,7 +638,7 @@ namespace UnityEngine.Internal
 				else if (w is AsyncOperation)
 					ready = ((AsyncOperation)w).isDone;
 				else
-					ready = Time.frameCount >= co.m_waitFrame && Time.time >= co.m_waitUntil;
+					ready = Time.frameCount >= co.m_waitFrame && Time.s_time >= co.m_waitUntil;
 				if (ready)
 					Advance(co);
 			}

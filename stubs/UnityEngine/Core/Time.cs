@@ -8,7 +8,8 @@ namespace UnityEngine
 		static float s_timeScale = 1f;
 		static float s_smooth;
 
-		public static float time { get; private set; }
+		public static float time { get { return (float)s_time; } }
+		internal static double s_time;	// kept in double, as the engine keeps its frame time (Time.timeAsDouble); time is it cast to float
 		public static float deltaTime
 		{
 			get { return s_inFixed ? fixedDeltaTime : s_deltaTime; }
@@ -47,7 +48,7 @@ namespace UnityEngine
 			unscaledTime += dt;
 			float scaled = Math.Min(dt, maximumDeltaTime) * s_timeScale;
 			deltaTime = scaled;
-			time += scaled;
+			s_time += scaled;
 			fixedTime = time;
 			s_smooth = frameCount <= 1 ? scaled : s_smooth + (scaled - s_smooth) * 0.2f;
 		}
@@ -59,7 +60,8 @@ namespace UnityEngine
 
 		internal static void ResetClock()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
+			s_time = 0d;
+			deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
 			s_smooth = 0f;
 			s_levelLoadTime = 0f;
 			frameCount = 0;
