@@ -248,10 +248,13 @@ public static class Game
 		return port;
 	}
 
-	static System.Diagnostics.Process StartServer(out int port, params string[] env)
+	/// <summary>Where the stand-in servers of this test process take their S3 uploads.</summary>
+	public static readonly string ServerUploads = Path.Combine(Path.GetTempPath(), "SA-tests", "server-" + Environment.ProcessId, "uploads");
+
+	public static System.Diagnostics.Process StartServer(out int port, params string[] env)
 	{
 		string repo = Path.GetDirectoryName(Path.GetFullPath(Resources.rootPath).TrimEnd('/', '\\'));
-		string dir = Path.Combine(Path.GetTempPath(), "SA-tests", "server-" + Environment.ProcessId);
+		string dir = Path.GetDirectoryName(ServerUploads);
 		lock (s_lock)
 		{
 			if (false == s_built)
@@ -271,7 +274,7 @@ public static class Game
 		free.Stop();
 
 		System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("dotnet",
-			"\"" + Directory.GetFiles(Path.Combine(dir, "bin"), "SA.Server.dll", SearchOption.AllDirectories)[0] + "\" --port " + port + " --ws-port 0 --resources \"" + Resources.rootPath + "\" --uploads \"" + Path.Combine(dir, "uploads") + "\"");
+			"\"" + Directory.GetFiles(Path.Combine(dir, "bin"), "SA.Server.dll", SearchOption.AllDirectories)[0] + "\" --port " + port + " --ws-port 0 --resources \"" + Resources.rootPath + "\" --uploads \"" + ServerUploads + "\"");
 		info.RedirectStandardInput = true;
 		info.RedirectStandardOutput = true;
 		info.RedirectStandardError = true;
