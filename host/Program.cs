@@ -2,9 +2,17 @@
 // MonoBehaviour that drives it, loads the start scene (SASceneIntro) and runs frames. A line on
 // standard input stands for a touch NGUI would deliver: "click <Screen> <Method> [arg]" calls that
 // screen's method; "wait <seconds>" lets frames run; "quit" (or the end of input) ends it.
+// <Screen> is the first live object of that class, "<Screen>#n" the n-th (0-based), "<Screen>=shown"
+// the one whose labels show that text or whose field holds that value. An arg for a GameObject/
+// Transform/Component parameter names a part of the screen (a field, "field[i]" for an array's
+// element, or a child's name); a Vector2/Vector3 arg is "x,y[,z]". "type <Screen> <UIInput field>
+// <text>" puts the text into that input as the keyboard does, "submit <Screen> <UIInput field>"
+// submits it; "key <KeyCode>" presses a key for one frame; "touch <finger> down|move|up <x>,<y>" is
+// a finger on the screen. A line not understood (or with an arg that does not fit) answers "? line".
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Reflection;
 using System.Threading;
@@ -43,13 +51,46 @@ public static class Host
 			if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryDequeue(out line))
 			{
 				string[] word = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
-				if (0 == word.Length) { }
-				else if ("quit" == word[0]) break;
-				else if ("wait" == word[0] && 2 == word.Length) waitUntil = clock.Elapsed.TotalSeconds + double.Parse(word[1]);
-				else if ("click" == word[0] && 3 <= word.Length) Click(word[1], word[2], 4 == word.Length ? word[3] : null);
-				else Console.WriteLine("? " + line);
+				try
+				{
+					if (0 == word.Length) { }
+					else if ("quit" == word[0]) break;
+					else if ("wait" == word[0] && 2 == word.Length) waitUntil = clock.Elapsed.TotalSeconds + double.Parse(word[1], CultureInfo.InvariantCulture);
+					else if ("click" == word[0] && 3 <= word.Length) Click(word[1], word[2], 4 == word.Length ? word[3] : null);
+					else if ("type" == word[0] && 4 == word.Length) Field<UIInput>(word[1], word[2]).value = word[3];
+					else if ("submit" == word[0] && 3 == word.Length) Field<UIInput>(word[1], word[2]).Submit();
+					else if ("key" == word[0] && 2 == word.Length)
+					{
+						// down and up between two frames: GetKeyDown sees it in the next frame, GetKeyUp in the one after
+						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), true);
+						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), false);
+					}
+					else if ("touch" == word[0] && 4 == word.Length) Touch(int.Parse(word[1]), "down" == word[2] ? TouchPhase.Began : "move" == word[2] ? TouchPhase.Moved : "up" == word[2] ? TouchPhase.Ended : throw new ArgumentException(word[2]), word[3]);
+					else Console.WriteLine("? " + line);
+				}
+				catch (TargetInvocationException e)
+				{
+					// thrown by the game's own method: logged, and the frame goes on, as in Unity
+					Debug.LogException(e.InnerException);
+				}
+				catch (Exception)
+				{
+					Console.WriteLine("? " + line);
+				}
 			}
 			PlayerLoop.Step(FRAME);
+			// A touch that began or moved stays where it is in the next frames; one that ended is gone.
+			if (0 < s_touch.Count)
+			{
+				foreach (int finger in new List<int>(s_touch.Keys))
+				{
+					if (TouchPhase.Ended == s_touch[finger].phase)
+						s_touch.Remove(finger);
+					else
+						s_touch[finger] = new Touch(finger, s_touch[finger].position, TouchPhase.Stationary);
+				}
+				Input.SetTouches(new List<Touch>(s_touch.Values).ToArray());
+			}
 			Thread.Sleep(Math.Max(0, (int)(FRAME * 1000 - clock.ElapsedMilliseconds % 33)));
 		}
 		PlayerLoop.Shutdown();
@@ -183,12 +224,11 @@ public static class Host
 		});
 	}
 
-	// A touch: the screen's method, found on the live object of that type.
+	// A touch: the screen's method, found on the live object the line names.
 	static void Click(string screen, string method, string arg)
 	{
-		Type type = s_game.GetType(screen);
-		UnityEngine.Object target = null == type ? null : UnityEngine.Object.FindObjectOfType(type);
-		MethodInfo info = null == target ? null : type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		Component target = Find(screen);
+		MethodInfo info = null == target ? null : target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		if (null == info)
 		{
 			Console.WriteLine("host: no " + screen + "." + method + " on screen");
@@ -198,8 +238,97 @@ public static class Host
 		object[] values = new object[param.Length];
 		if (0 < param.Length && null != arg)
 		{
-			values[0] = param[0].ParameterType.IsEnum ? Enum.Parse(param[0].ParameterType, arg) : Convert.ChangeType(arg, param[0].ParameterType);
+			values[0] = Arg(target, param[0].ParameterType, arg);
 		}
+		// NGUI's event position: the touch lands on the touched screen
+		if (null != UICamera.current)
+			UICamera.lastEventPosition = UICamera.current.cachedCamera.WorldToScreenPoint(target.transform.position);
 		info.Invoke(target, values);
+	}
+
+	// "Screen" the first live object of that class, "Screen#n" the n-th, "Screen=shown" the one whose labels
+	// show that text or whose field holds that value.
+	static Component Find(string screen)
+	{
+		int at = screen.IndexOfAny(new char[] { '#', '=' });
+		Type type = s_game.GetType(0 > at ? screen : screen.Substring(0, at));
+		int n = 0 < at && '#' == screen[at] ? int.Parse(screen.Substring(at + 1)) : 0;
+		foreach (UnityEngine.Object live in null == type ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(type))
+		{
+			Component c = (Component)live;
+			if (0 < at && '=' == screen[at] ? Shows(c, screen.Substring(at + 1)) : 0 == n--)
+				return c;
+		}
+		return null;
+	}
+
+	static bool Shows(Component c, string shown)
+	{
+		foreach (UILabel label in c.GetComponentsInChildren<UILabel>(true))
+			if (shown == label.text)
+				return true;
+		for (Type t = c.GetType(); typeof(MonoBehaviour) != t; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (shown == Convert.ToString(f.GetValue(c), CultureInfo.InvariantCulture))
+					return true;
+		return false;
+	}
+
+	// A line's arg as the parameter's type: a part of the screen for a GameObject/Component, "x,y[,z]" for a vector.
+	static object Arg(Component screen, Type type, string arg)
+	{
+		if (type.IsEnum)
+			return Enum.Parse(type, arg);
+		if (typeof(Vector2) == type || typeof(Vector3) == type)
+		{
+			string[] xyz = arg.Split(',');
+			Vector3 v = new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), 2 < xyz.Length ? float.Parse(xyz[2], CultureInfo.InvariantCulture) : 0f);
+			return typeof(Vector2) == type ? (object)(Vector2)v : v;
+		}
+		if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type))
+		{
+			GameObject part = Part(screen, arg);
+			return typeof(GameObject) == type ? part : part.GetComponent(type) ?? throw new ArgumentException(arg);
+		}
+		return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+	}
+
+	// A part of a screen: the GameObject a field holds ("field[i]" an array's element), or its child of that name.
+	static GameObject Part(Component screen, string name)
+	{
+		int br = name.IndexOf('[');
+		FieldInfo f = screen.GetType().GetField(0 > br ? name : name.Substring(0, br), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		object v = null == f ? null : f.GetValue(screen);
+		if (0 < br && v is Array)
+			v = ((Array)v).GetValue(int.Parse(name.Substring(br + 1, name.IndexOf(']') - br - 1)));
+		if (v is Component)
+			return ((Component)v).gameObject;
+		if (v is GameObject)
+			return (GameObject)v;
+		foreach (Transform child in screen.GetComponentsInChildren<Transform>(true))
+			if (name == child.name)
+				return child.gameObject;
+		throw new ArgumentException(name);
+	}
+
+	// The component a screen's part carries (the UIInput a "type" line types into).
+	static T Field<T>(string screen, string part) where T : Component
+	{
+		return Part(Find(screen) ?? throw new ArgumentException(screen), part).GetComponent<T>() ?? throw new ArgumentException(part);
+	}
+
+	static readonly SortedDictionary<int, Touch> s_touch = new SortedDictionary<int, Touch>();
+
+	// A finger put down, moved or lifted at x,y (screen pixels) in the coming frame.
+	static void Touch(int finger, TouchPhase phase, string at)
+	{
+		Vector2 pos = (Vector2)Arg(null, typeof(Vector2), at);
+		if ((TouchPhase.Began != phase) != s_touch.ContainsKey(finger))
+			throw new ArgumentException(at);
+		Touch t = new Touch(finger, pos, phase);
+		if (TouchPhase.Began != phase)
+			t.deltaPosition = pos - s_touch[finger].position;
+		s_touch[finger] = t;
+		Input.SetTouches(new List<Touch>(s_touch.Values).ToArray());
 	}
 }
