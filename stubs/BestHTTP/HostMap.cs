@@ -7,8 +7,9 @@ namespace BestHTTP
 {
 	/// <summary>
 	/// The one setting is SA_HOSTMAP, read by UnityEngine.HostMap: "host[:port]=127.0.0.1:port;..."
-	/// (a target without a scheme speaks plain http / ws). BestHTTP adds two rules: an entry "*"
-	/// stands for every host not listed, and an address that does not end on this machine
+	/// (a target without a scheme speaks plain http / ws; an entry for a loopback address, such as
+	/// "127.0.0.1:3301", applies too). BestHTTP adds two rules: an entry "*" stands for every host
+	/// not listed but loopback ones, and an address that does not end on this machine
 	/// (loopback) after mapping is refused (Map returns null): no request leaves this machine.
 	/// </summary>
 	public static class HTTPHostMap
@@ -32,9 +33,10 @@ namespace BestHTTP
 		{
 			if(null == uri || false == uri.IsAbsoluteUri)
 				return null;
-			if(uri.IsFile || IsLoopback(uri.Host))
+			if(uri.IsFile)
 				return uri;
 
+			// a loopback address with no entry of its own maps to itself here
 			Uri mapped;
 			if(Uri.TryCreate(HostMap.Map(uri), UriKind.Absolute, out mapped) && IsLoopback(mapped.Host))
 				return mapped;

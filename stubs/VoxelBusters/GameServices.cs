@@ -1,4 +1,4 @@
-// Stand-in for VoxelBusters NativePlugins (GameServices, LocalUser, Achievement, AchievementDescription): sign-in succeeds with a local id kept in PlayerPrefs (a test may have the user cancel it); no achievement is set up or reported on this machine, so the lists load empty.
+// Stand-in for VoxelBusters NativePlugins (GameServices, LocalUser, Achievement, AchievementDescription): sign-in succeeds with a local id kept in PlayerPrefs (setting SA_SIGNIN=decline, or a test, has the user cancel it); no achievement is set up or reported on this machine, so the lists load empty.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,8 +20,8 @@ namespace VoxelBusters.NativePlugins
 			Name = string.Empty;
 		}
 
-		/// <summary>Tests only: the user's answer to the sign-in sheet (true signs in, false cancels it).</summary>
-		public static bool StandInAccept = true;
+		/// <summary>The user's answer to the sign-in sheet (true signs in, false cancels it); env SA_SIGNIN=decline at start, or a test, sets false.</summary>
+		public static bool StandInAccept = "decline" != Environment.GetEnvironmentVariable("SA_SIGNIN");
 
 		/// <summary>Tests only: a fresh device, signed out, whose user signs in when asked.</summary>
 		public void StandInReset()
