@@ -47,6 +47,8 @@ public static class Host
 				else if ("quit" == word[0]) break;
 				else if ("wait" == word[0] && 2 == word.Length) waitUntil = clock.Elapsed.TotalSeconds + double.Parse(word[1]);
 				else if ("click" == word[0] && 3 <= word.Length) Click(word[1], word[2], 4 == word.Length ? word[3] : null);
+				else if ("net" == word[0] && 3 == word.Length && "ping" == word[1] && int.TryParse(word[2], out int ms)) PhotonNetwork.StandInPing = ms;
+				else if ("net" == word[0] && 2 == word.Length && "drop" == word[1]) PhotonNetwork.StandInDrop();
 				else Console.WriteLine("? " + line);
 			}
 			PlayerLoop.Step(FRAME);

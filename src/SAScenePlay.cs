@@ -136,7 +136,7 @@ public class SAScenePlay : MonoBehaviour
 
     /// <summary>
     /// After a rejoin, waits for the local player and the first room update. Then it waits until
-    /// every user can sync or room data arrives.
+    /// every user can sync or room data arrives, and lets the player sync again once it has.
     /// </summary>
     private IEnumerator OnRejoinRoom()
     {
@@ -183,6 +183,12 @@ public class SAScenePlay : MonoBehaviour
                 }
             }
         }
+
+        // With the room data in, the player syncs again, as SceneLoading leaves it when the map starts.
+        while(false == GSingletonPun<GPhotonManager>.Inst.recvRoomData)
+            yield return null;
+
+        GSingletonPun<GPhotonManager>.Inst.objMyPlayer.enabledSync = true;
     }
 
     public void OnReadyEventStart()

@@ -433,4 +433,39 @@ public class ModeTests
 		Assert.True(Game.Run(() => SAWeb.DISCONNECT, 30 * 4), "session not ended after the warning's 10 s: warn " + guard.goActice.activeSelf + " show " + guard.isShow + " scene " + SceneManager.GetActiveScene().name + " ts " + Time.timeScale + " user " + GSingletonMono<SAUserManager>.Inst.enabled + " conn " + Photon.connected);
 		Assert.True(Game.Wait(() => "SceneLogin" == SceneManager.GetActiveScene().name, 30), "not back to the login");
 	}
+
+	/// <summary>
+	/// J42, J30: a lost connection in a match puts up the warning; GPhotonManager reconnects and
+	/// rejoins the same room, the room data from the room properties is applied (SAPlayManager's
+	/// S_Room), and the player syncs again: the warning goes, the session goes on past the
+	/// warning's 10 s and the player moves.
+	/// </summary>
+	[Fact]
+	public void PingGuard_LostConnectionRejoinsRoomWithItsDataAndPlaysOn()
+	{
+		Game.Match(2);
+		SAUIPlayLimitMaxPing guard = UI<SAUIPlayLimitMaxPing>();
+		SAObjectPlayer my = PM.myPlayer;
+		string room = Photon.roomName;
+		Assert.True(Game.Run(() => null != Photon.GetRoomPropertiesData(), 60), "no room data kept");
+		int hp = my.hp;
+
+		PhotonNetwork.StandInDrop();
+		Assert.True(Game.Run(() => guard.goActice.activeSelf, 30), "no warning on a lost connection");
+		my.hp = hp / 2;	// stale until the room data is in
+		Assert.True(Game.Run(() => Photon.inRoom && null != Photon.objMyPlayer && Photon.objMyPlayer.enabledSync, 60), "not rejoined and syncing");
+		Assert.Equal(room, Photon.roomName);
+		Assert.Equal(hp, my.hp);
+		Assert.Same(Photon.objMyPlayer, my.objSync);
+
+		Game.Run(() => false, 30 * 12);
+		Assert.False(SAWeb.DISCONNECT, "session ended after the rejoin");
+		Assert.False(guard.goActice.activeSelf);
+		SAUIPlayDPad pad = UI<SAUIPlayInput>().uiPlayDPadDir;
+		pad.isPressed = true;
+		pad.dir = new Vector2(100f, 0f);
+		Vector3 start = my.tmCache.position;
+		Assert.True(Game.Run(() => my.tmCache.position.x - start.x > 1f, 120), "the player does not move after the rejoin");
+		pad.isPressed = false;
+	}
 }

@@ -507,22 +507,39 @@ public static class PhotonNetwork
 		}
 		s_session++;
 		networkingPeer.State = ClientState.Disconnecting;
-		Step(() =>
+		Step(() => Disconnected(null));
+	}
+
+	/// <summary>The connection is lost (the host's "net drop"): on the next frame, as after a timeout, OnConnectionFail, the server keeping this client's seat as inactive for the room's player TTL, OnLeftRoom and OnDisconnectedFromPhoton.</summary>
+	public static void StandInDrop()
+	{
+		ClientState s = networkingPeer.State;
+		if (s == ClientState.PeerCreated || s == ClientState.Disconnected)
+			return;
+		s_session++;
+		Post(() => Disconnected(DisconnectCause.DisconnectByClientTimeout), 0);
+	}
+
+	static void Disconnected(DisconnectCause? cause)
+	{
+		if (null != cause)
 		{
-			if (null != s_room)
-				LeaveServerRoom(0 != s_room.server.playerTtl);
-			else if (null != s_seatRoom)
-			{
-				s_seatRoom.actors.Remove(player.ID);
-				if (0 == s_seatRoom.activeCount)
-					s_seatRoom.emptySince = Now;
-				s_seatRoom = null;
-				player.ID = -1;
-			}
-			s_insideLobby = false;
-			networkingPeer.State = ClientState.Disconnected;
-			SendMonoMessage("OnDisconnectedFromPhoton");
-		});
+			Debug.Log("[Photon] connection lost: " + cause.Value);
+			SendMonoMessage("OnConnectionFail", cause.Value);
+		}
+		if (null != s_room)
+			LeaveServerRoom(0 != s_room.server.playerTtl);
+		else if (null != s_seatRoom)
+		{
+			s_seatRoom.actors.Remove(player.ID);
+			if (0 == s_seatRoom.activeCount)
+				s_seatRoom.emptySince = Now;
+			s_seatRoom = null;
+			player.ID = -1;
+		}
+		s_insideLobby = false;
+		networkingPeer.State = ClientState.Disconnected;
+		SendMonoMessage("OnDisconnectedFromPhoton");
 	}
 
 	// ================================================================== rooms
@@ -720,6 +737,7 @@ public static class PhotonNetwork
 				if (!player.CustomProperties.ContainsKey(pair.Key))
 					player.CustomProperties[pair.Key] = pair.Value;
 			sr.inactiveSince.Remove(record.ID);
+			Debug.Log("[Photon] rejoining room " + sr.name + " as actor " + record.ID);
 		}
 		else
 		{
