@@ -66,6 +66,8 @@ public static class Host
 						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), false);
 					}
 					else if ("touch" == word[0] && 4 == word.Length) Touch(int.Parse(word[1]), "down" == word[2] ? TouchPhase.Began : "move" == word[2] ? TouchPhase.Moved : "up" == word[2] ? TouchPhase.Ended : throw new ArgumentException(word[2]), word[3]);
+					else if ("net" == word[0] && 3 == word.Length && "ping" == word[1] && int.TryParse(word[2], out int ms)) PhotonNetwork.StandInPing = ms;
+					else if ("net" == word[0] && 2 == word.Length && "drop" == word[1]) PhotonNetwork.StandInDrop();
 					else Console.WriteLine("? " + line);
 				}
 				catch (TargetInvocationException e)
