@@ -163,19 +163,26 @@ public static class Host
 					continue;
 				}
 				// As the scene has it: the behaviour with its serialized references set (blank parts).
-				// The play camera rig holds the main camera, high above and looking down on the field.
+				// The lobby has its main camera at the root. The play camera rig holds the main camera, high
+				// above and looking down on the field, with the effects the game turns on there (off until
+				// then): the shake (SAPlayManager.cameraShake) and the grayscale.
 				GameObject main = null;
-				if ("SACamera" == name)
+				if ("SACamera" == name || "SASceneLobby" == name)
 				{
 					main = new GameObject("Main Camera");
 					main.tag = "MainCamera";
 					main.AddComponent<Camera>();
+				}
+				if ("SACamera" == name)
+				{
 					main.transform.localPosition = new Vector3(0f, 15f, -10f);
 					main.transform.localRotation = Quaternion.Euler(55f, 0f, 0f);
+					((Behaviour)main.AddComponent(s_game.GetType("GCameraShakeSphere"))).enabled = false;
+					((Behaviour)main.AddComponent(s_game.GetType("GGrayscale"))).enabled = false;
 				}
 				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Placeholders.CreatePrefab(name));
 				go.name = name;
-				if (null != main)
+				if ("SACamera" == name)
 					main.transform.SetParent(go.transform, false);
 				if ("SAScenePlay" == name && s_roomScenes.Contains(scene))
 					Rooms(go);

@@ -261,7 +261,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 	private bool							m_IsGameOver;
 	private bool							m_IsShowResult;
 	private float							m_fGrayscaleTarget;
-	private GCameraShake					m_cameraShake;
+	private GCameraShakeSphere				m_cameraShake;
 	private GGrayscale						m_grayscale;
 	private Coroutine						m_coroutineMatching;
 	private Coroutine						m_coroutineResult;
@@ -441,15 +441,15 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 	/// </summary>
 	public bool isReqGameResult { get; set; }
 
-	public GCameraShake cameraShake
+	public GCameraShakeSphere cameraShake
 	{
 		get
 		{
 			if (null == m_cameraShake && null != Camera.main)
 			{
-				m_cameraShake = Camera.main.GetComponent<GCameraShake>();
+				m_cameraShake = Camera.main.GetComponent<GCameraShakeSphere>();
 				if (null == m_cameraShake)
-					m_cameraShake = Camera.main.GetComponentInParent<GCameraShake>();
+					m_cameraShake = Camera.main.GetComponentInParent<GCameraShakeSphere>();
 			}
 			return m_cameraShake;
 		}
@@ -486,6 +486,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			return;
 
 		_UpdateGameOver();
+		_UpdateRespawn();
 		_UpdateGrayscale();
 	}
 
@@ -1564,6 +1565,20 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 	//------------------------------------------------------------------------------
 	// 연출
 	//------------------------------------------------------------------------------
+	/// <summary>
+	/// The followed player dead and waiting to respawn: the respawn screen, which turns the grayscale
+	/// on until the wait is over.
+	/// </summary>
+	private void _UpdateRespawn()
+	{
+		SAObjectPlayer target = objPlayerTarget;
+		if (m_IsGameOver || null == target || 0 < target.hp || GSingletonPun<GPhotonManager>.Inst.timeStamp >= target.respawnTimestamp)
+			return;
+		SAUIPlayRespawn respawn = GSingletonMono<GUIManager>.Inst.Get<SAUIPlayRespawn>();
+		if (false == respawn.isShow)
+			respawn.Show(true, GUIBase.E_POPUP_TYPE.Fixed);
+	}
+
 	private void _UpdateGrayscale()
 	{
 		if (null == m_grayscale && null != Camera.main)

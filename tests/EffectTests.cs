@@ -1,6 +1,7 @@
-// J47 camera and screen effects (screen blur under popups, slow motion, event camera, grayscale,
-// material animations) and J50 (Test.cs: click-to-move for SANavMeshAgent through Physics.Raycast).
-// GCameraShake has its test in FrameworkTests (CameraShakeSwingsAndReturns).
+// J47 camera and screen effects (slow motion, event camera, shake and grayscale in a match, material
+// animations) and J50 (Test.cs: click-to-move for SANavMeshAgent through Physics.Raycast). The
+// screen blur under popups has its test in FrameworkTests (ScreensStackAndBackClosesTheTop), and
+// GCameraShake in FrameworkTests (CameraShakeSwingsAndReturns).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,35 +17,6 @@ public class EffectTests
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		return cam;
-	}
-
-	// J47: a popup on the login screen blurs the UI camera through SAUIScreenBlur and GBlurManager:
-	// the camera's GBlur fades in over the blur duration (not at once), and back closing the popup
-	// fades it out and takes the GBlur off the camera.
-	[Fact]
-	public void PopupFadesTheScreenBlurInAndBackFadesItOut()
-	{
-		Game.Start("SceneIntro");
-		Assert.True(Game.Run(() => "SceneLogin" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name));
-		Camera cam = GUIManager.uiCameraMain;
-		Assert.NotNull(cam);
-		Assert.Null(cam.GetComponent<GBlur>());
-
-		UI.Get<SAUIOption>().Show(true, GUIBase.E_POPUP_TYPE.Popup);
-		Assert.True(UI.Get<SAUIScreenBlur>().isShow);
-		GBlur blur = cam.GetComponent<GBlur>();
-		Assert.NotNull(blur);
-		List<float> amounts = new List<float>();
-		Assert.True(Game.Run(() => { amounts.Add(blur.blurAmount); return Mathf.Approximately(1f, blur.blurAmount); }, 60));
-		Assert.Contains(amounts, a => 0f < a && a < 1f);
-		Assert.True(3 < amounts.Count);
-
-		Assert.False(UI.IsEmptyList());
-		Assert.False(UI.Get<SAUIOption>().isShow);
-		amounts.Clear();
-		Assert.True(Game.Run(() => { if (null != blur) amounts.Add(blur.blurAmount); return null == cam.GetComponent<GBlur>(); }, 60));
-		Assert.Contains(amounts, a => 0f < a && a < 1f);
-		Assert.Equal(0f, amounts[amounts.Count - 1]);
 	}
 
 	// GSlowMotion: after its start delay the time scale drops to INIT_TIMESCALE and doubles back up;
@@ -131,28 +103,38 @@ public class EffectTests
 		Assert.True(cameraEvent.AddPlayCount("never"));
 	}
 
-	// Grayscale in a match: while the local player waits to respawn, the respawn screen sets
-	// SAPlayManager's target, and the main camera's GGrayscale moves there at 2 a second (not at
-	// once), turned on while above 0; when the wait is over the screen closes itself and the
-	// grayscale goes back to 0 and off.
+	// Shake and grayscale in a match, on the play scene's main camera: the rocket's bullet (it has a
+	// camera shake time) hitting the local player shakes the camera for that time; the hit kills, the
+	// respawn screen comes up and the grayscale moves to 1 at 2 a second (not at once), turned on
+	// while above 0; when the wait is over the screen closes itself and the grayscale goes back to 0
+	// and off.
 	[Fact]
-	public void RespawnWaitTurnsTheGrayscaleOnAndOff()
+	public void HitShakesTheCameraAndRespawnWaitTurnsTheGrayscaleOnAndOff()
 	{
-		Game.Match(3);
-		GGrayscale gray = Camera.main.gameObject.AddComponent<GGrayscale>();
-		gray.enabled = false;
+		Game.Match(2);
+		GCameraShakeSphere shake = Camera.main.GetComponent<GCameraShakeSphere>();
+		GGrayscale gray = Camera.main.GetComponent<GGrayscale>();
+		Assert.False(shake.enabled || gray.enabled);
 		SAObjectPlayer my = GSingletonMono<SAPlayManager>.Inst.myPlayer;
-		my.hp = 0;
-		my.respawnTimestamp = GSingletonPun<GPhotonManager>.Inst.timeStamp + 2000;
+		SAObjectPlayer enemy = null;
+		foreach (SAObjectPlayer p in GSingletonMono<SAPlayManager>.Inst.hashPlayer.Values)
+			if (false == SAPlayManager.IsSameTeam(my.index, p.index))
+				enemy = p;
+		Vector3 from = my.tmCache.position + Vector3.forward * 3f;
+		SAObjectBullet.Create(GSingletonMono<SAPlayManager>.Inst.csvMap.rockectBulletID.value, my, from, Vector3.back, 3f, my.tmCache.position,
+			enemy.index, SAObject.E_OBJECT.Rocket, 0, my.hp, 0, 0, 0, 0, 0, 0, SACSVSkill.E_TARGET.Both, 0, enemy.team, from);
+		int shaking = 0;
+		List<float> amounts = new List<float>();
+		Assert.True(Game.Run(() => { shaking += shake.enabled ? 1 : 0; amounts.Add(gray.amount); return 1f == gray.amount; }, 120));
+		Assert.True(5 < shaking);
+		Assert.False(shake.enabled);
+		Assert.Equal(0, my.hp);
 		SAUIPlayRespawn respawn = UI.Get<SAUIPlayRespawn>();
-		respawn.Show(true, GUIBase.E_POPUP_TYPE.Fixed);
-		int frames = 0;
-		Assert.True(Game.Run(() => { ++frames; return 1f == gray.amount; }, 60));
-		Assert.True(10 < frames);
-		Assert.True(gray.enabled);
 		Assert.True(respawn.isShow);
+		Assert.Contains(amounts, a => 0f < a && a < 1f);
+		Assert.True(gray.enabled);
 
-		Assert.True(Game.Wait(() => false == respawn.isShow, 10));
+		Assert.True(Game.Run(() => false == respawn.isShow, 30 * 20));
 		Assert.Equal(0f, GSingletonMono<SAPlayManager>.Inst.grayscaleTarget);
 		Assert.True(Game.Run(() => 0f == gray.amount, 60));
 		Game.Run(() => false, 1);

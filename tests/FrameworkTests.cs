@@ -8,17 +8,26 @@ public class FrameworkTests
 	static GUIManager UI { get { return GSingletonMono<GUIManager>.Inst; } }
 
 	// J44: a popup shown over another buries it under the top camera's parent; back (IsEmptyList)
-	// closes the top one and brings the buried one back, then reports empty.
+	// closes the top one and brings the buried one back, then reports empty. J47: the first popup
+	// blurs the UI camera through SAUIScreenBlur and GBlurManager: the camera's GBlur fades in over
+	// the blur duration (not at once), and the back closing the last popup fades it out and takes it
+	// off the camera.
 	[Fact]
 	public void ScreensStackAndBackClosesTheTop()
 	{
 		Game.Start("SceneIntro");
 		Assert.True(Game.Run(() => "SceneLogin" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name));
 		Transform top = GSingletonMono<SAUIManager>.Inst.tmTop;
+		Camera cam = GUIManager.uiCameraMain;
+		Assert.Null(cam.GetComponent<GBlur>());
 
 		SAUIOption option = UI.Get<SAUIOption>();
 		Assert.Same(option, UI.Get<SAUIOption>());
 		option.Show(true, GUIBase.E_POPUP_TYPE.Popup);
+		GBlur blur = cam.GetComponent<GBlur>();
+		List<float> amounts = new List<float>();
+		Assert.True(Game.Run(() => { amounts.Add(blur.blurAmount); return Mathf.Approximately(1f, blur.blurAmount); }, 60));
+		Assert.Contains(amounts, a => 0f < a && a < 1f);
 		SAUIMessageBox box = UI.Get<SAUIMessageBox>();
 		bool closed = false;
 		box.SetText("title", "message", SAUIMessageBox.E_BUTTON_TYPE.OK);
@@ -40,6 +49,9 @@ public class FrameworkTests
 
 		Assert.False(UI.IsEmptyList());
 		Assert.False(option.isShow);
+		amounts.Clear();
+		Assert.True(Game.Run(() => { if (null != blur) amounts.Add(blur.blurAmount); return null == cam.GetComponent<GBlur>(); }, 60));
+		Assert.Contains(amounts, a => 0f < a && a < 1f);
 		Assert.True(UI.IsEmptyList());
 	}
 

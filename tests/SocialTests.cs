@@ -214,9 +214,6 @@ public class SocialTests
 	public void ManagementSelectAndLevelUp()
 	{
 		Game.Lobby();
-		// The lobby scene's own 3D camera (tagged MainCamera), which the host's scene does not build
-		// yet: the level-up effect copies its pose.
-		if (null == Camera.main) new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		Menu().OnClickCharacter();
 		SAUIManagementList list = UI<SAUIManagementList>();
 		Assert.True(Game.Wait(() => list.isShow));
@@ -243,6 +240,9 @@ public class SocialTests
 		Assert.Equal(level + 1, User.GetCharLevel(id));
 		Assert.Equal(3, User.GetCharPieceAmount(id));
 		Assert.Equal(gold - row.goldCost.value, User.gold);
+		// the level-up effect plays, in place of the lobby scene's main camera
+		Assert.True(UI<SAUILevelUpFX>().isShow);
+		Assert.Null(Camera.main);
 
 		int max = GSingleton<SACSVManager>.Inst.characterLevel.GetMaxLevel(id);
 		User.SetCharLevelUp(id, max);
@@ -255,7 +255,9 @@ public class SocialTests
 	}
 
 	// J24: a lobby message loses its markup and bad words before the other player gets it; a
-	// repeated message mutes the sender; a channel change moves the talk.
+	// repeated message mutes the sender; a channel typed in the channel popup moves the talk (a
+	// negative one is refused); a touch on another player's chat line starts a whisper to them
+	// (not on one's own line).
 	[Fact]
 	public void ChatFilteredRelayedMutedAndChannel()
 	{
@@ -285,7 +287,11 @@ public class SocialTests
 			chat.OnClickChannelChange();
 			SAUIChatChangeChannel change = UI<SAUIChatChangeChannel>();
 			Assert.True(change.isShow);
-			change.uiLabelInput.text = "7";
+			change.uiInputChannel.value = "-1";
+			change.OnClickChangeChannel();
+			Assert.True(change.isShow);
+			Assert.Equal("1", change.uiInputChannel.value);
+			change.uiInputChannel.value = "7";
 			change.OnClickChangeChannel();
 			Assert.True(Game.Wait(() => 7 == GSingletonMono<SAWebSocketManager>.Inst.channelIndex));
 			bob.Send("ChannelMove", new JObject { ["Idx"] = 7 });
@@ -296,7 +302,25 @@ public class SocialTests
 
 			bob.Send("SendMessage", new JObject { ["Nick"] = bob.Nick, ["Msg"] = "hello back" });
 			Assert.True(Game.Wait(() => string.Join("\n", chat.uiTextList.paragraphs).Contains("hello back")));
+
+			TouchLine(chat, "on seven");
+			Assert.False(chat.uiInputWhisper.gameObject.activeSelf);
+			TouchLine(chat, "hello back");
+			Assert.True(chat.uiInputWhisper.gameObject.activeSelf);
+			Assert.Equal(bob.Nick, chat.uiLabelWhisperNick.text);
+			chat.uiInputWhisper.value = "psst";
+			chat.OnSubmitWhisper();
+			Assert.True(Game.Wait(() => bob.All("ChannelMsgRecv").Exists(b => "psst" == (string)b["Msg"] && 3 == (int)b["Type"])));
 		}
+	}
+
+	// A touch on the chat line that shows text, as NGUI hands it to the chat label's link handler.
+	static void TouchLine(SAUILobbyChat chat, string text)
+	{
+		UILabel label = chat.uiLinkLabelOnClick.uiLabel;
+		int line = new List<string>(chat.uiTextList.paragraphs).FindIndex(p => p.Contains(text));
+		UICamera.lastWorldPosition = label.transform.TransformPoint(new Vector3(0f, label.localCorners[1].y - (line + 0.5f) * label.fontSize, 0f));
+		chat.uiLinkLabelOnClick.SendMessage("OnClick");
 	}
 
 	// J25: profile, arena grade and event views show the player's data; the level-up badge

@@ -362,7 +362,17 @@ public class UILabel : UIWidget
 	// The text as it would be drawn: symbols stripped when encoding is on.
 	public string processedText { get { return supportEncoding ? NGUIText.StripSymbols(mText) : mText; } }
 
-	// No glyph layout here: no URL is ever under a point.
-	public string GetUrlAtPosition(Vector3 worldPos) { return null; }
-	public string GetUrlAtPosition(Vector2 localPos) { return null; }
+	// No glyph layout here: the text line under a point is counted down from the label's top edge by
+	// the line height (fontSize + spacingY); its link is the [url=...] on that line.
+	public string GetUrlAtPosition(Vector3 worldPos) { return GetUrlAtPosition((Vector2)transform.InverseTransformPoint(worldPos)); }
+	public string GetUrlAtPosition(Vector2 localPos)
+	{
+		Vector4 d = drawingDimensions;
+		string[] lines = mText.Split('\n');
+		int line = Mathf.FloorToInt((d.w - localPos.y) / Math.Max(1, fontSize + spacingY));
+		if (localPos.x < d.x || localPos.x > d.z || 0 > line || lines.Length <= line) return null;
+		int begin = lines[line].IndexOf("[url=");
+		int end = 0 > begin ? -1 : lines[line].IndexOf(']', begin);
+		return 0 > end ? null : lines[line].Substring(begin + 5, end - begin - 5);
+	}
 }
