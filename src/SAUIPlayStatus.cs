@@ -424,6 +424,8 @@ public class SAUIPlayStatus : GUIBase
         GSingletonMono<GUIManager>.Inst.Get<SAUISceneLoading>().Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Default);
 
         GSingletonMono<SAFriendManager>.Inst.DestroyTeam();
+        GSingletonMono<SATutorialManager>.Inst.Destroy();
+        GSingletonMono<SAPlayFuncManager>.Inst.Reset();
         GSingletonMono<SAPlayManager>.Inst.LeaveRoom();
 
         GSingletonMono<GSoundManager>.Inst.Add(GSingleton<SACSVManager>.Inst.systemSound.GetData(SACSVSystemSound.E_ID.MENU_OUT),
@@ -488,6 +490,8 @@ public class SAUIPlayStatus : GUIBase
 
         // A zero TTL lets the practice room close as soon as it empties.
         GSingletonPun<GPhotonManager>.Inst.emptyRoomTTL = 0.0f;
+        GSingletonMono<SATutorialManager>.Inst.Destroy();
+        GSingletonMono<SAPlayFuncManager>.Inst.Reset();
         GSingletonMono<SAPlayManager>.Inst.LeaveRoom();
 
         GSingletonMono<GSoundManager>.Inst.Add(GSingleton<SACSVManager>.Inst.systemSound.GetData(SACSVSystemSound.E_ID.MENU_OUT),

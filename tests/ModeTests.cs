@@ -361,8 +361,9 @@ public class ModeTests
 	/// practice map 3 by itself, and each step moves on from the SAActon.Log the game makes when the
 	/// player does it (three normal attacks, a charge attack not counting for them, and a charge attack as the attack button sends them
 	/// through SAObjectSkill.SendSkillReady, a dummy brought down by the player's hit), to the
-	/// result and the tutorial marked complete, not to start again. (The hit on the dummy is its SetDamage call, as the
-	/// skill's hit test makes it.)
+	/// result and the tutorial marked complete; back in the lobby's mode select it asks for the
+	/// nickname, and once that is entered it is over, not to start again. (The hit on the dummy is
+	/// its SetDamage call, as the skill's hit test makes it.)
 	/// </summary>
 	[Fact]
 	public void Tutorial_PracticeStepsAdvanceFromTheGamesActions()
@@ -400,12 +401,40 @@ public class ModeTests
 		SAObjectPractice dummy = map.FindPractice(0).obj;
 		dummy.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, attack.id.value, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 
-		// step 5: the result; the tutorial is complete (skip_seq 5) and over
+		// step 5: the result; the tutorial is complete (skip_seq 5) and goes on to the lobby
 		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
 		Assert.True(Tutorial.IsComplete(1));
+		Assert.True(Tutorial.isPlay, "tutorial over at the result");
+		UI<SAUIPlayResult>().OnClickExit();
+
+		// step 6: the nickname, asked in the lobby's mode select
+		Assert.True(Game.Wait(() => UI<SAUIInputNickname>().isShow, 60), "no nickname input: scene " + SceneManager.GetActiveScene().name + " play " + Tutorial.isPlay);
+		Assert.Equal(SAUISceneLobby.E_MENU.ModeSelect, UI<SAUISceneLobby>().menu);
+		UI<SAUIInputNickname>().uiInputNickname.value = "Rookie";
+		UI<SAUIInputNickname>().OnClickOk();
 		Assert.True(Game.Run(() => false == Tutorial.isPlay, 60), "tutorial still playing");
+		Assert.False(UI<SAUIInputNickname>().isShow);
 		SAActon.Log(SAActon.E_TYPE.Lobby, 0, 1);
 		Assert.False(Tutorial.isPlay, "a completed tutorial started again");
+	}
+
+	/// <summary>
+	/// J39, J26: leaving the practice tutorial midway (the practice exit) stops it uncompleted, so
+	/// back in the lobby's mode select a mode starts.
+	/// </summary>
+	[Fact]
+	public void Tutorial_LeftMidwayKeepsModesStartable()
+	{
+		Game.Lobby(true);
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapPractice && Tutorial.isPlay, 60), "practice tutorial not joined");
+		UI<SAUIPlayStatus>().OnClickPracticeExit();
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
+		Assert.False(Tutorial.isPlay);
+		Assert.False(Tutorial.IsComplete(1));
+		UI<SAUIModeSelectSurvival>().OnClickSelect();
+		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.SettingRoom == lobby.menu, 30), "survival did not start");
+		Assert.Equal(1, PM.csvMap.id.value);
 	}
 
 	/// <summary>

@@ -72,6 +72,7 @@ namespace SAServer
 		[JsonIgnore] public List<string> BlockList = new List<string>();
 		[JsonIgnore] public DateTime Day;
 		[JsonIgnore] public bool DailyResetPending;
+		[JsonIgnore] public bool Attended;		// attended on this (server) day
 		[JsonIgnore] public bool QuestChanged;		// daily quest progress not yet told by a heartbeat
 		[JsonIgnore] public Dictionary<string, int[]> Ads = new Dictionary<string, int[]>();
 		[JsonIgnore] public object GameReward;		// match result credited by GameUpdate, told by the next heartbeat (event 1)
@@ -516,7 +517,7 @@ namespace SAServer
 
 				case "Attend":
 					{
-						if(me.attend.Tm.Date == DateTime.Now.Date && 0 < me.attend.Cnt)
+						if(me.Attended)
 							return Err("already_attend");
 						int cycle = Math.Max(1, me.attend.Cycle);
 						int count = me.attend.Cnt + 1;
@@ -528,6 +529,7 @@ namespace SAServer
 								cycle = 1;
 						}
 						me.attend = new S_Attend { Cycle = cycle, Cnt = count, Tm = DateTime.Now };
+						me.Attended = true;
 						BoxRewards rewards = new BoxRewards();
 						Dictionary<string, string> row = m_Tables.Find("SACSVAttend", "cycle", cycle.ToString(), "count", count.ToString());
 						if(null != row)
@@ -634,6 +636,7 @@ namespace SAServer
 		void _NewDay(Account a)
 		{
 			a.FDel = 0;
+			a.Attended = false;
 			a.ADLimit = 0;
 			a.BlackOutRewardLimit = 0;
 			a.TeamBattleRewardLimit = 0;
