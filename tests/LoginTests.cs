@@ -112,6 +112,7 @@ public class LoginTests
 			Assert.True(Game.Wait(() => null != Game.Find<SASceneLogin>() && SASceneLogin.E_STATE.ServerDown == Game.Find<SASceneLogin>().state));
 			Game.Wait(() => false, 1);
 			Assert.True(Shown(Localization.Get("TEXT_SERVER_OPEN_TIME_DESC").Split('{')[0]));
+			Assert.True(Shown(DateTime.SpecifyKind(kst.AddHours(1 - 9), DateTimeKind.Utc).ToLocalTime().ToString("HH:mm")), "the end time not shown");
 			Assert.Equal(SAUISceneLogin.E_STATE.Version, Ui.state);
 		}
 		finally
