@@ -110,9 +110,10 @@ public class ShopTests
 
 		UI<SAUILobbyShop>().OnClickTabGold();
 		gold = User.gold;
+		cash = User.cash;	// with any cash the box held
 		Tile(401).OnClickBuy();
 		UI<SAUILobbyShopConfirm>().OnClickBuyShopItem();
-		Assert.Equal(cash - 40, User.cash);
+		Assert.Equal(cash - 10, User.cash);
 		Assert.True(Game.Wait(() => gold + 1000 == User.gold), "gold not credited: " + (User.gold - gold));
 		Assert.False(UI<SAUILobbyShopConfirm>().isShow);
 	}

@@ -185,8 +185,9 @@ public class SocialTests
 		Assert.NotEqual(0, quest.id);
 	}
 
-	// J22: on the server the change goes ADBegin -> rewarded ad -> ADEnd, and the claim is paid
-	// from the server's answer.
+	// J22: on the server the change goes ADBegin -> rewarded ad -> ADEnd, and once the server has
+	// counted the quest to its target (match results as Photon's web hook "GameUpdate" brings them, a
+	// box opened) the claim is paid from the server's answer.
 	[Fact]
 	public void QuestChangeByAdAndClaimOnServer()
 	{
@@ -199,6 +200,15 @@ public class SocialTests
 		UI<SAUIMessageBox>().OnClickYes();
 		Assert.True(Game.Wait(() => false == quest.enableChange));
 		Assert.Equal(0, SAWeb.REQ_AD_INDEX);
+
+		using (HttpClient http = new HttpClient())
+		{
+			for (int i = 0; i < quest.targetCount; ++i)
+				http.PostAsync(server + "GameUpdate", new StringContent(new JObject { ["UserId"] = SAWeb.UID, ["Victory"] = 0, ["Rank"] = 2, ["Gold"] = 0, ["Kill"] = 5, ["BoxCrash"] = 3 }.ToString())).Wait();
+			if (SACSVQuest.E_TARGET_TYPE.OpenBox == quest.csv.targetType.value)
+				http.PostAsync(server + "BoxOpenImmediately", new StringContent(new JObject { ["Uid"] = SAWeb.UID, ["SessionKey"] = SAWeb.SESSION_KEY, ["Slot"] = 0 }.ToString())).Wait();
+		}
+		Assert.True(Game.Wait(() => quest.progress >= quest.targetCount, 10), "quest not counted to its target");
 
 		int gold = User.gold;
 		int reward = GSingleton<SACSVManager>.Inst.quest.GetData(quest.id).rewardAmount.value;

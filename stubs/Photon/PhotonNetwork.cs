@@ -65,7 +65,7 @@ public static class PhotonNetwork
 	public static int StandInPing = 0;
 	/// <summary>When true, the server refuses connections as Photon does when the app's CCU limit is reached.</summary>
 	public static bool StandInMaxCcuReached = false;
-	/// <summary>User ids of other players connected to the Photon server, in its lobby (another client, as a test's peer would be): FindFriends reports them online and in no room.</summary>
+	/// <summary>User ids of other players connected to the Photon server, in its lobby (another client, as a test's peer would be): FindFriends reports them online and in no room, as it does those the server stand-in knows.</summary>
 	public static readonly HashSet<string> StandInOnline = new HashSet<string>();
 	/// <summary>Time one server round trip takes (connect, join, leave steps), in ms; 0 = the next frame.</summary>
 	public static int StandInStepMs = 30;
@@ -1214,24 +1214,57 @@ public static class PhotonNetwork
 	}
 
 	// ================================================================== friends, web RPC
+	/// <summary>
+	/// Who of them is online: the Photon server is asked (POST http://{server}/FindFriends {"UserIds": [...]},
+	/// answer {"Online": [...]}; the server is the settings' ServerAddress, else PUN's name server), which the
+	/// host map (SA_HOSTMAP) points at the game server stand-in, where the logged-in players are known. An
+	/// address not mapped to this machine, or no answer, leaves only this player and StandInOnline online.
+	/// </summary>
 	public static bool FindFriends(string[] friendsToFind)
 	{
 		if (networkingPeer.State != ClientState.ConnectedToMaster && networkingPeer.State != ClientState.JoinedLobby)
 			return false;
 		string[] ids = (string[])(friendsToFind ?? new string[0]).Clone();
-		Step(() =>
+		string host = (null != PhotonServerSettings && !string.IsNullOrEmpty(PhotonServerSettings.ServerAddress)) ? PhotonServerSettings.ServerAddress : "ns.exitgames.com";
+		Uri url = BestHTTP.HTTPHostMap.Map(new Uri("http://" + host + "/FindFriends"));
+		int session = s_session;
+		EnsureHandler();
+		System.Threading.Tasks.Task.Run(async () =>
 		{
-			List<FriendInfo> list = new List<FriendInfo>();
-			foreach (string id in ids)
+			HashSet<string> online = new HashSet<string>();
+			try
 			{
-				FriendInfo f = new FriendInfo();
-				f.UserId = id;
-				f.IsOnline = connected && (id == player.UserId || StandInOnline.Contains(id));
-				f.Room = (f.IsOnline && id == player.UserId && null != s_room) ? s_room.Name : string.Empty;
-				list.Add(f);
+				if (null == s_http)
+					s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+				if (null != url)
+				{
+					string body = System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, string[]> { { "UserIds", ids } });
+					System.Net.Http.HttpResponseMessage res = await s_http.PostAsync(url, new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json"));
+					using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(await res.Content.ReadAsStringAsync()))
+						foreach (System.Text.Json.JsonElement e in doc.RootElement.GetProperty("Online").EnumerateArray())
+							online.Add(e.GetString());
+				}
 			}
-			Friends = list;
-			SendMonoMessage("OnUpdatedFriendList");
+			catch (Exception)
+			{
+			}
+			lock (s_inbox)
+				s_inbox.Add(() =>
+				{
+					if (session != s_session)
+						return;
+					List<FriendInfo> list = new List<FriendInfo>();
+					foreach (string id in ids)
+					{
+						FriendInfo f = new FriendInfo();
+						f.UserId = id;
+						f.IsOnline = connected && (id == player.UserId || StandInOnline.Contains(id) || online.Contains(id));
+						f.Room = (f.IsOnline && id == player.UserId && null != s_room) ? s_room.Name : string.Empty;
+						list.Add(f);
+					}
+					Friends = list;
+					SendMonoMessage("OnUpdatedFriendList");
+				});
 		});
 		return true;
 	}

@@ -27,6 +27,7 @@ namespace SAServer
 	public class ReqFriend { public string Uid; public string Nick; public string Tm; }
 	public class DailyQuest { public int Id; public int SId; public int Cnt; public int C; public int Recv; public int RecvCnt; }
 	public class S_Attend { public int Cycle; public int Cnt; public DateTime Tm; }
+	public class Event { public int Group; public string Begin; public string End; public float Value; public string Url; }
 
 	/// <summary>One account, serialized as the game's NetBase.UserData (plus the server's own fields, not sent).</summary>
 	public class Account
@@ -56,7 +57,7 @@ namespace SAServer
 		public List<int> TutorialStep = new List<int>();
 		public DailyQuest DailyQuest = new DailyQuest();
 		public S_Attend attend = new S_Attend();
-		public List<object> Event = new List<object>();
+		public List<Event> Event = new List<Event>();
 		public int MaxWP;
 		public int ADLimit;
 		public Dictionary<int, List<int>> PackageBuy = new Dictionary<int, List<int>>();
@@ -81,7 +82,9 @@ namespace SAServer
 	{
 		public const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
 		public const int BOX_SLOTS = 4;
-		public const int QUEST_RANK = 10, QUEST_OPEN_BOX = 12;	// SACSVQuest.E_TARGET_TYPE.Rank, OpenBox
+		public const int QUEST_PLAY = 3, QUEST_RANK = 10, QUEST_OPEN_BOX = 12;	// SACSVQuest.E_TARGET_TYPE.InGamePlay, Rank, OpenBox
+		// GameUpdate's count for each SACSVQuest.E_TARGET_TYPE (index): Kill, DestroyItemBox, LikeInput, DestroyAntenna, DestroyDefence, UseRocket, GetWeaponItem
+		static readonly string[] QUEST_COUNTS = { null, null, null, null, "Kill", "BoxCrash", "Like", "AntennaCrash", "TurretCrash", "CannonRide", null, "SupplyGain" };
 		public const int ITEM_GOLD = 1, ITEM_CASH = 2, ITEM_CHAR = 3, ITEM_COSTUME = 4, ITEM_WEAPON = 5, ITEM_BOX = 6, ITEM_PACKAGE = 7;
 		static readonly string[] ITEM_NAMES = { "Gold", "Cash", "Char", "Costume", "Weapon", "Box", "Package" };
 
@@ -142,7 +145,11 @@ namespace SAServer
 
 		/// <summary>
 		/// Photon's web hook "GameUpdate": one player's match result (UserId, Victory = win 0 / lose 1 /
-		/// draw 2, Gold, Kill, Like) credited to the account; the reward waits for the next heartbeat.
+		/// draw 2, Gold, Kill, Like, ...) credited to the account; the reward waits for the next heartbeat.
+		/// A Blackout result (SAUIPlayResultBattleSchool) names the player's Rank (a team result sends 0):
+		/// the gold of that rank's SACSVBlackoutReward row (no more than the game counted; times a running
+		/// BattleSchool event's value), within the day's BLACKOUT_GOLD_REWARD_LIMIT; rank 1 wins, no point
+		/// or box. The counts it carries move the daily quest on.
 		/// </summary>
 		public string GameUpdate(string body)
 		{
@@ -157,13 +164,23 @@ namespace SAServer
 
 					int victory = (int?)req["Victory"] ?? 2;
 					int gold = Math.Max(0, (int?)req["Gold"] ?? 0);
-					int winPoint = 0 == victory ? 30 : (1 == victory ? -30 : 0);
+					int rank = (int?)req["Rank"] ?? 0;
+					bool blackout = 0 < rank;
+					if(blackout)
+					{
+						Event ev = _Events().Find(e => 201 == e.Group);	// SACSVEvent.E_GROUP.BattleSchool
+						gold = Math.Min(gold, Tables.Int(m_Tables.Find("SACSVBlackoutReward", "id", rank.ToString()), "gold")) * (null != ev ? Math.Max(1, (int)ev.Value) : 1);
+						gold = Math.Max(0, Math.Min(gold, (int)m_Tables.Config("BLACKOUT_GOLD_REWARD_LIMIT", 1000f) - me.BlackOutRewardLimit));
+						me.BlackOutRewardLimit += gold;
+						victory = 1 == rank ? 0 : 1;
+					}
+					int winPoint = blackout ? 0 : (0 == victory ? 30 : (1 == victory ? -30 : 0));
 					int point = ((int?)req["Like"] ?? 0) + ((int?)req["Kill"] ?? 0) * (int)m_Tables.Config("DAILY_BOX_KILL_GAUGE", 0f);
 					float rate = 0 == victory ? m_Tables.Config("DAILY_BOX_WIN_GAUGE_PERCENT", 1f) : (1 == victory ? m_Tables.Config("DAILY_BOX_LOSE_GAUGE_PERCENT", 1f) : 1f);
-					int dailyBox = 0 < gold ? 0 : (int)(point * rate + 0.5f);
+					int dailyBox = blackout ? 0 : (int)(point * rate + 0.5f);
 					int slot = -1;
 					BoxInven box = null;
-					if(0 == victory)
+					if(0 == victory && false == blackout)
 					{
 						slot = me.Boxs.FindIndex(b => 0 == b.Arena);
 						if(0 <= slot)
@@ -176,7 +193,18 @@ namespace SAServer
 					if(0 <= victory && victory < me.BattleRecord.Count)
 						me.BattleRecord[victory]++;
 					me.GameReward = new { Box = box, Slot = slot, WinPoint = winPoint, DailyBoxCnt = dailyBox, Gold = gold };
-					Program.Log("GameUpdate uid={0} victory={1} wp={2} gold={3}", me.Uid, victory, me.WP, gold);
+
+					// daily quest: a play of this mode (SACSVQuest.E_TARGET_MODE TeamBattle 1 / BattleSchool 2), a rank within the quest's first count, and the counts the result carries
+					int mode = blackout ? 2 : 1;
+					_Quest(me, QUEST_PLAY, 1, mode);
+					if(blackout && rank <= Tables.Int(m_Tables.Find("SACSVQuest", "id", me.DailyQuest.Id.ToString()), "target_count1"))
+						_Quest(me, QUEST_RANK, 1, mode);
+					for(int t = 0; t < QUEST_COUNTS.Length; ++t)
+					{
+						if(null != QUEST_COUNTS[t])
+							_Quest(me, t, (int?)req[QUEST_COUNTS[t]] ?? 0, mode);
+					}
+					Program.Log("GameUpdate uid={0} rank={1} victory={2} wp={3} gold={4} quest={5}/{6}", me.Uid, rank, victory, me.WP, gold, me.DailyQuest.Id, me.DailyQuest.Cnt);
 					return JsonConvert.SerializeObject(new { ResultCode = 0, Message = "ok" });
 				}
 			}
@@ -253,6 +281,8 @@ namespace SAServer
 			{
 				case "AccountData":
 					me.TmAcc = Now;
+					me.Event = _Events();
+					Program.Log("AccountData uid={0} exp {1} events [{2}] abort reward {3}", me.Uid, me.Exp, string.Join(",", me.Event.Select(e => e.Group + ":" + e.Value)), null == me.AbortReward ? "none" : "grade " + me.AbortReward.Grade + " type " + me.AbortReward.Type);
 					return Ok(new { me.Uid, Account = me, IpAddr = Program.WsHost });
 
 				case "NickUpdate":
@@ -298,7 +328,7 @@ namespace SAServer
 							return Err("invalid_slot");
 						if(_Parse(box.Tm) > DateTime.Now.AddSeconds(5))
 							return Err("box_not_ready");
-						BoxRewards rewards = _OpenBox(me, box.Grade, 0);
+						BoxRewards rewards = _OpenBox(me, box.Grade, 0, box.Arena);
 						me.Boxs[slot] = new BoxInven { Tm = Now };
 						return Ok(new { Rewards = rewards });
 					}
@@ -313,7 +343,7 @@ namespace SAServer
 						if(me.Cash < cost)
 							return Err("lack_cash");
 						me.Cash -= cost;
-						BoxRewards rewards = _OpenBox(me, box.Grade, 0);
+						BoxRewards rewards = _OpenBox(me, box.Grade, 0, box.Arena);
 						me.Boxs[slot] = new BoxInven { Tm = Now };
 						return Ok(new { Cash = me.Cash, Rewards = rewards });
 					}
@@ -331,8 +361,28 @@ namespace SAServer
 					}
 				case "RewardSelect":
 				case "DailyBoxRewardSelect":
-					_Grant(me, (int)req["Type"], (int)req["Id"], (int)req["Amount"], null);
-					return Ok();
+					{
+						// The choice the box last opened left open (AbortReward, Recv -1), credited once with the
+						// amount offered: one of the ids offered, or in a daily box one whose pieces are owned (the
+						// game offers those too). Recv then tells the choice as SASceneLobby reads it (daily: the id,
+						// else its index); the box is done when no choice is left.
+						BoxRewards r = me.AbortReward;
+						int type = (int)req["Type"], id = (int)req["Id"];
+						SelectReward sel = null == r ? null : ITEM_CHAR == type ? r.Chars : ITEM_WEAPON == type ? r.Weapons : ITEM_COSTUME == type ? r.Costumes : null;
+						if(null == sel || null == sel.Id || -1 != sel.Recv)
+							return Err("no_reward_select");
+						int index = Array.IndexOf(sel.Id, id);
+						Inven have;
+						bool daily = 1 == r.Type;
+						if(0 > index && false == (daily && ITEM_COSTUME != type && _Inven(me, type).TryGetValue(id.ToString(), out have) && 0 < have.Cnt))
+							return Err("invalid_select");
+						_Grant(me, type, id, sel.Cnt[daily ? 0 : index], null);
+						sel.Recv = daily ? id : index;
+						Program.Log("reward select uid={0} type {1} id {2} x{3}; left open: {4}", me.Uid, type, id, sel.Cnt[daily ? 0 : index], new SelectReward[] { r.Chars, r.Weapons, r.Costumes }.Count(o => null != o.Id && -1 == o.Recv));
+						if(false == new SelectReward[] { r.Chars, r.Weapons, r.Costumes }.Any(o => null != o.Id && -1 == o.Recv))
+							me.AbortReward = null;
+						return Ok();
+					}
 
 				case "MailList":
 					return Ok(new { Mails = me.Mails });
@@ -478,7 +528,8 @@ namespace SAServer
 				case "WPTopRanking":
 					{
 						List<Account> sorted = m_ByUid.Values.OrderByDescending(o => o.WP).ThenBy(o => o.Uid).Take(100).ToList();
-						object[] list = sorted.Select((o, i) => (object)new { Rank = i + 1, Score = o.WP, o.Uid, o.Nick, Lv = 1 }).ToArray();
+						object[] list = sorted.Select((o, i) => (object)new { Rank = i + 1, Score = o.WP, o.Uid, o.Nick, Lv = _Level(o.Exp) }).ToArray();
+						Program.Log("WPTopRanking: {0}", string.Join(" ", sorted.Select(o => o.Uid + " exp " + o.Exp + " Lv " + _Level(o.Exp))));
 						return Ok(new { PreList = new object[0], List = list });
 					}
 
@@ -510,6 +561,12 @@ namespace SAServer
 						{
 							me.GameReward = null;
 							events.Add(1);
+						}
+						List<Event> now = _Events();
+						if(JsonConvert.SerializeObject(now) != JsonConvert.SerializeObject(me.Event))
+						{
+							me.Event = now;
+							events.Add(4);
 						}
 						return Ok(new { Event = events.ToArray(), DailyReset = dailyReset, Reward = reward, DailyQuest = me.DailyQuest, NewEvent = me.Event });
 					}
@@ -550,8 +607,9 @@ namespace SAServer
 							return Err("already_received");
 						Rewards reward = new Rewards();
 						Dictionary<string, string> row = m_Tables.Find("SACSVQuest", "id", q.Id.ToString());
-						if(null != row)
-							_Grant(me, Tables.Enum(row, "reward_type", ITEM_NAMES, 1), Tables.Int(row, "reward_value"), Tables.Int(row, "reward_amount"), reward);
+						if(null == row || q.Cnt < _QuestTarget(row))
+							return Err("quest_not_complete");
+						_Grant(me, Tables.Enum(row, "reward_type", ITEM_NAMES, 1), Tables.Int(row, "reward_value"), Tables.Int(row, "reward_amount"), reward);
 						q.Recv = 1;
 						++q.RecvCnt;
 						return Ok(new { Reward = reward });
@@ -609,18 +667,27 @@ namespace SAServer
 			Program.Log("new day for {0} accounts", m_ByUid.Count);
 		}
 
-		/// <summary>Daily quest progress of the given target type (SACSVQuest.E_TARGET_TYPE), up to its target count, until its reward is taken.</summary>
-		void _Quest(Account a, int targetType, int amount)
+		/// <summary>Daily quest progress of the given target type (SACSVQuest.E_TARGET_TYPE), up to its target count, until its reward is taken; from a match (mode given) only when the quest's target_mode is none or that mode.</summary>
+		void _Quest(Account a, int targetType, int amount, int mode = 0)
 		{
 			DailyQuest q = a.DailyQuest;
 			Dictionary<string, string> row = m_Tables.Find("SACSVQuest", "id", q.Id.ToString());
-			if(null == row || 0 != q.Recv || targetType != Tables.Int(row, "target_type"))
+			if(null == row || 0 != q.Recv || targetType != Tables.Int(row, "target_type") || 0 >= amount)
 				return;
-			int target = Tables.Int(row, QUEST_RANK == targetType ? "target_count2" : "target_count1");
+			int targetMode = Tables.Int(row, "target_mode");
+			if(0 != mode && 0 != targetMode && mode != targetMode)
+				return;
+			int target = _QuestTarget(row);
 			if(q.Cnt >= target)
 				return;
 			q.Cnt = Math.Min(target, q.Cnt + amount);
 			a.QuestChanged = true;
+		}
+
+		/// <summary>The count a quest must reach (SAQuestManager.targetCount): a Rank quest's second count, any other's first.</summary>
+		static int _QuestTarget(Dictionary<string, string> row)
+		{
+			return Tables.Int(row, QUEST_RANK == Tables.Int(row, "target_type") ? "target_count2" : "target_count1");
 		}
 
 		void _DailyCheck(Account a)
@@ -750,23 +817,111 @@ namespace SAServer
 			}
 		}
 
-		/// <summary>A box's contents, credited: gold by grade, and pieces of one character and one weapon (and a costume when the table has them).</summary>
-		BoxRewards _OpenBox(Account a, int grade, int type)
+		/// <summary>
+		/// A box's contents from SACSVBoxReward (the box's arena grade, else the account's, and its grade),
+		/// credited: gold_min~gold_max gold, at cash_rate (of 10000) cash_min~cash_max cash, pieces of one
+		/// weapon or one character (weapon_rate : character_rate) and at costume_rate those of a costume (one
+		/// not yet owned at the new_ rate), the account level's SACSVUserLevel box_*_inc added to gold and
+		/// pieces as the box info screen shows.
+		/// A daily box (type 1) offers BOX_SELECT_COUNT of each kind to choose from (Recv -1): the choice is
+		/// credited by DailyBoxRewardSelect, and until then the box is the account's AbortReward.
+		/// </summary>
+		BoxRewards _OpenBox(Account a, int grade, int type, int arena = 0)
 		{
 			grade = Math.Max(1, grade);
 			BoxRewards r = new BoxRewards { Grade = grade, Type = type };
 			_Quest(a, QUEST_OPEN_BOX, 1);
-			r.Gold = 20 * grade + m_Random.Next(10 * grade + 1);
+			Dictionary<string, string> row = m_Tables.Find("SACSVBoxReward", "arena_grade", (0 < arena ? arena : _ArenaGrade(a)).ToString(), "box_grade", grade.ToString());
+			Dictionary<string, string> level = m_Tables.Find("SACSVUserLevel", "level", _Level(a.Exp).ToString());
+			r.Gold = _Range(row, "gold") + Tables.Int(level, "box_gold_inc");
 			a.Gold += r.Gold;
-
-			int charId = _Pick(m_Tables.Ids("SACSVCharacter"), 1);
-			int weaponId = _Pick(m_Tables.Ids("SACSVWeapon"), 1001);
-			List<int> costumes = m_Tables.Ids("SACSVCostume");
-			r.Chars = _Pieces(a, ITEM_CHAR, charId, 2 * grade + m_Random.Next(3));
-			r.Weapons = _Pieces(a, ITEM_WEAPON, weaponId, 2 * grade + m_Random.Next(3));
-			if(0 < costumes.Count && 1 < grade)
-				r.Costumes = _Pieces(a, ITEM_COSTUME, _Pick(costumes, 0), grade);
+			if(m_Random.Next(10000) < Tables.Int(row, "cash_rate"))
+				a.Cash += r.Cash = _Range(row, "cash");
+			if(m_Random.Next(Math.Max(1, Tables.Int(row, "weapon_rate") + Tables.Int(row, "character_rate"))) < Tables.Int(row, "weapon_rate"))
+				r.Weapons = _BoxPieces(a, ITEM_WEAPON, "SACSVWeapon", row, "weapon", Tables.Int(level, "box_weapon_inc"), 1 == type);
+			else
+				r.Chars = _BoxPieces(a, ITEM_CHAR, "SACSVCharacter", row, "character", Tables.Int(level, "box_char_inc"), 1 == type);
+			if(m_Random.Next(10000) < Tables.Int(row, "costume_rate"))
+				r.Costumes = _BoxPieces(a, ITEM_COSTUME, "SACSVCostume", row, "costume", 0, 1 == type);
+			if(1 == type && (null != r.Chars.Id || null != r.Weapons.Id || null != r.Costumes.Id))
+				a.AbortReward = r;
+			Program.Log("box uid={0} arena {1} grade {2} type {3}: gold {4} cash {5} chars {6} weapons {7} costumes {8}", a.Uid, 0 < arena ? arena : _ArenaGrade(a), grade, type, r.Gold, r.Cash, _Text(r.Chars), _Text(r.Weapons), _Text(r.Costumes));
 			return r;
+		}
+
+		static string _Text(SelectReward s)
+		{
+			return null == s.Id ? "-" : string.Join(",", s.Id.Select((id, i) => id + "x" + s.Cnt[i])) + " recv " + s.Recv;
+		}
+
+		/// <summary>The events running now: SACSVEvent's rows between begin and end, one a group (SAEventManager keeps one).</summary>
+		List<Event> _Events()
+		{
+			List<Event> list = new List<Event>();
+			DateTime now = DateTime.Now;
+			foreach(Dictionary<string, string> row in m_Tables.Rows("SACSVEvent"))
+			{
+				int group = Tables.Int(row, "group");
+				if(_Parse(Tables.Str(row, "begin")) < now && now < _Parse(Tables.Str(row, "end")) && false == list.Exists(e => e.Group == group))
+					list.Add(new Event { Group = group, Begin = Tables.Str(row, "begin"), End = Tables.Str(row, "end"), Value = Tables.Int(row, "value"), Url = Tables.Str(row, "url") });
+			}
+			return list;
+		}
+
+		int _Range(Dictionary<string, string> row, string name)
+		{
+			int min = Tables.Int(row, name + "_min");
+			return min + m_Random.Next(Math.Max(0, Tables.Int(row, name + "_max") - min) + 1);
+		}
+
+		/// <summary>One kind of a box's pieces: credited at once, or offered as a choice.</summary>
+		SelectReward _BoxPieces(Account a, int type, string table, Dictionary<string, string> row, string name, int inc, bool choice)
+		{
+			int count = _Range(row, name) + inc;
+			Dictionary<string, Inven> inv = _Inven(a, type);
+			List<int> all = m_Tables.Ids(table);
+			List<int> fresh = all.Where(id => false == inv.ContainsKey(id.ToString())).ToList();
+			List<int> owned = all.Where(id => inv.ContainsKey(id.ToString())).ToList();
+			List<int> ids = new List<int>();
+			for(int i = 0, n = choice ? Math.Max(1, (int)m_Tables.Config("BOX_SELECT_COUNT", 3f)) : 1; i < n && ids.Count < all.Count; ++i)
+			{
+				List<int> from = (m_Random.Next(10000) < Tables.Int(row, "new_" + name + "_rate") && 0 < fresh.Count) || 0 == owned.Count ? fresh : owned;
+				int id = _Pick(from, 0);
+				fresh.Remove(id);
+				owned.Remove(id);
+				ids.Add(id);
+			}
+			if(0 == ids.Count || 0 >= count)
+				return new SelectReward();
+			if(choice)
+				return new SelectReward { Id = ids.ToArray(), Cnt = ids.Select(id => count).ToArray(), Recv = -1 };
+			return _Pieces(a, type, ids[0], count);
+		}
+
+		/// <summary>The account's arena grade from its win points, as SACSVArenaGrade.GetGradeLevel reads the table.</summary>
+		int _ArenaGrade(Account a)
+		{
+			int grade = 1;
+			foreach(Dictionary<string, string> row in m_Tables.Rows("SACSVArenaGrade"))
+			{
+				if(a.WP >= Tables.Int(row, "need_point"))
+					grade = Math.Max(grade, Tables.Int(row, "arena_grade"));
+			}
+			return grade;
+		}
+
+		/// <summary>The account level of a total experience, as SACSVUserLevel.GetLevel reads the table: the level before the first whose total_exp is above it.</summary>
+		int _Level(long exp)
+		{
+			if(0 == exp)
+				return 1;
+			int max = m_Tables.Rows("SACSVUserLevel").Select(row => Tables.Int(row, "level")).DefaultIfEmpty(1).Max();
+			for(int i = 1; i < max; ++i)
+			{
+				if(Tables.Int(m_Tables.Find("SACSVUserLevel", "level", i.ToString()), "total_exp") > exp)
+					return i - 1;
+			}
+			return max;
 		}
 
 		SelectReward _Pieces(Account a, int type, int id, int count)
@@ -800,8 +955,9 @@ namespace SAServer
 							BoxRewards box = _OpenBox(a, Math.Max(1, it.Id), 0);
 							r.Grade = box.Grade;
 							r.Gold += box.Gold;
-							ids[0].AddRange(box.Chars.Id); cnts[0].AddRange(box.Chars.Cnt);
-							ids[1].AddRange(box.Weapons.Id); cnts[1].AddRange(box.Weapons.Cnt);
+							r.Cash += box.Cash;
+							if(null != box.Chars.Id) { ids[0].AddRange(box.Chars.Id); cnts[0].AddRange(box.Chars.Cnt); }
+							if(null != box.Weapons.Id) { ids[1].AddRange(box.Weapons.Id); cnts[1].AddRange(box.Weapons.Cnt); }
 							if(null != box.Costumes.Id) { ids[2].AddRange(box.Costumes.Id); cnts[2].AddRange(box.Costumes.Cnt); }
 						}
 						break;
@@ -830,6 +986,7 @@ namespace SAServer
 			item.Cnt -= pieces;
 			a.Gold -= gold;
 			++item.Lv;
+			a.Exp += Tables.Int(row, "get_user_exp");	// the account's experience, as the game adds it (SAUIManagementInfo)
 			return Ok(new { Level = item.Lv, Amount = item.Cnt });
 		}
 

@@ -165,8 +165,8 @@ namespace SAServer
 					int slash = action.LastIndexOf('/');
 					if(0 <= slash)
 						action = action.Substring(slash + 1);
-					// Photon's web hook (WebRpc): plain JSON both ways, the answer {ResultCode, Message, Data}.
-					string answer = "GameUpdate" == action ? Game.GameUpdate(body) : "GameMatch" == action ? Relay.GameMatchHook(body) : Game.Web(action, body);
+					// Photon's web hook (WebRpc) and the Photon stand-in's FindFriends: plain JSON both ways.
+					string answer = "GameUpdate" == action ? Game.GameUpdate(body) : "GameMatch" == action ? Relay.GameMatchHook(body) : "FindFriends" == action ? Relay.FindFriends(body) : Game.Web(action, body);
 					Reply(ctx, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
 					return;
 				}

@@ -292,6 +292,14 @@ namespace SAServer
 			return JsonConvert.SerializeObject(new { ResultCode = 0, Message = string.Empty });
 		}
 
+		/// <summary>For the Photon stand-in's FindFriends: of {UserIds}, those online, i.e. logged in on a web socket ({Online}).</summary>
+		public string FindFriends(string body)
+		{
+			JArray ids = JObject.Parse(body)["UserIds"] as JArray;
+			HashSet<string> online = new HashSet<string>(_Clients(o => true).Select(o => o.Uid));
+			return JsonConvert.SerializeObject(new { Online = null == ids ? new string[0] : ids.Select(t => (string)t).Where(online.Contains).ToArray() });
+		}
+
 		/// <summary>A notice from the web actions (mail, friends) to every socket of the uid.</summary>
 		public void Notify(string uid, string action, object body)
 		{
