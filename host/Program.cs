@@ -8,7 +8,8 @@
 // element, or a child's name); a Vector2/Vector3 arg is "x,y[,z]". "type <Screen> <UIInput field>
 // <text>" puts the text into that input as the keyboard does, "submit <Screen> <UIInput field>"
 // submits it; "key <KeyCode>" presses a key for one frame; "touch <finger> down|move|up <x>,<y>" is
-// a finger on the screen. A line not understood (or with an arg that does not fit) answers "? line".
+// a finger on the screen; "net ping <ms>" / "net drop" give the Photon connection a round trip time /
+// lose it. A line not understood (or with an arg that does not fit) answers "? line".
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
