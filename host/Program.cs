@@ -164,6 +164,19 @@ public static class Host
 		type.GetField("goDoor").SetValue(c, door.ToArray());
 	}
 
+	// The lobby scene's stage: the character stands at "[Pos]/obj_rotate/char_pos" (SAUISceneLobby), a drag
+	// turns obj_rotate (SASceneLobbyInput); the main camera looks at it.
+	static void Stage()
+	{
+		Transform rotate = new GameObject("obj_rotate").transform;
+		rotate.SetParent(new GameObject("[Pos]").transform, false);
+		new GameObject("char_pos").transform.SetParent(rotate, false);
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0f, 1f, -5f);
+	}
+
 	static object Value(object row, string field)
 	{
 		object crypt = row.GetType().GetField(field).GetValue(row);
@@ -220,6 +233,8 @@ public static class Host
 					main.transform.SetParent(go.transform, false);
 				if ("SAScenePlay" == name && s_roomScenes.Contains(scene))
 					Rooms(go);
+				if ("SASceneLobby" == name)
+					Stage();
 			}
 		});
 	}
