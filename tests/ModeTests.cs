@@ -359,8 +359,8 @@ public class ModeTests
 	/// <summary>
 	/// J39: a new account with the tutorial on starts tutorial 1 on its first lobby entry: it joins
 	/// practice map 3 by itself, and each step moves on from the SAActon.Log the game makes when the
-	/// player does it (three normal attacks, a charge attack not counting for them, and a charge attack as the attack button sends them
-	/// through SAObjectSkill.SendSkillReady, a dummy brought down by the player's hit), to the
+	/// player does it (three normal attacks pressed one after another on the attack button, SAUIPlayInput.OnPressSkill/OnUnpressSkill; a
+	/// charge attack not counting for them, and a charge attack as the attack button sends it through SAObjectSkill.SendSkillReady; a dummy brought down by the player's hit), to the
 	/// result and the tutorial marked complete, not to start again. (The hit on the dummy is its SetDamage call, as the
 	/// skill's hit test makes it.)
 	/// </summary>
@@ -380,10 +380,14 @@ public class ModeTests
 		Assert.True(my.skill.SendSkillReady(attack.pressSkillID.value, my.skillSlot.attackLevel, Vector3.forward, true));
 		Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_2", "0/3", 5), "a charge attack counted as a normal one");
 		Game.Run(() => false, 30);
+		// the normal attacks as the player makes them: the attack button pressed and let go, one after another
+		Transform button = UI<SAUIPlayInput>().tmSkillButton[0];
 		for (int i = 1; i <= 3; ++i)
 		{
 			Assert.True(Game.Run(() => my.IsSkillReady(attack.id.value, true), 120), "attack not ready");
-			Assert.True(my.skill.SendSkillReady(attack.id.value, my.skillSlot.attackLevel, Vector3.forward));
+			UI<SAUIPlayInput>().OnPressSkill(button);
+			Game.Run(() => false, 3);
+			UI<SAUIPlayInput>().OnUnpressSkill(button);
 			if (3 > i)
 				Assert.True(Progress("TEXT_TUTORIAL_PROGRESS_2", i + "/3", 5), "attack " + i + " not counted: " + UI<SAUITutorialProgress>().uiLabelCount.text);
 			Game.Run(() => false, 30);
