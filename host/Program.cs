@@ -66,6 +66,8 @@ public static class Host
 						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), false);
 					}
 					else if ("touch" == word[0] && 4 == word.Length) Touch(int.Parse(word[1]), "down" == word[2] ? TouchPhase.Began : "move" == word[2] ? TouchPhase.Moved : "up" == word[2] ? TouchPhase.Ended : throw new ArgumentException(word[2]), word[3]);
+					else if ("net" == word[0] && 3 == word.Length && "ping" == word[1] && int.TryParse(word[2], out int ms)) PhotonNetwork.StandInPing = ms;
+					else if ("net" == word[0] && 2 == word.Length && "drop" == word[1]) PhotonNetwork.StandInDrop();
 					else Console.WriteLine("? " + line);
 				}
 				catch (TargetInvocationException e)
@@ -165,16 +167,12 @@ public static class Host
 	}
 
 	// The lobby scene's stage: the character stands at "[Pos]/obj_rotate/char_pos" (SAUISceneLobby), a drag
-	// turns obj_rotate (SASceneLobbyInput); the main camera looks at it.
+	// turns obj_rotate (SASceneLobbyInput).
 	static void Stage()
 	{
 		Transform rotate = new GameObject("obj_rotate").transform;
 		rotate.SetParent(new GameObject("[Pos]").transform, false);
 		new GameObject("char_pos").transform.SetParent(rotate, false);
-		GameObject main = new GameObject("Main Camera");
-		main.tag = "MainCamera";
-		main.AddComponent<Camera>();
-		main.transform.localPosition = new Vector3(0f, 1f, -5f);
 	}
 
 	static object Value(object row, string field)
@@ -217,19 +215,26 @@ public static class Host
 					continue;
 				}
 				// As the scene has it: the behaviour with its serialized references set (blank parts).
-				// The play camera rig holds the main camera, high above and looking down on the field.
+				// The lobby has its main camera at the root. The play camera rig holds the main camera, high
+				// above and looking down on the field, with the effects the game turns on there (off until
+				// then): the shake (SAPlayManager.cameraShake) and the grayscale.
 				GameObject main = null;
-				if ("SACamera" == name)
+				if ("SACamera" == name || "SASceneLobby" == name)
 				{
 					main = new GameObject("Main Camera");
 					main.tag = "MainCamera";
 					main.AddComponent<Camera>();
+				}
+				if ("SACamera" == name)
+				{
 					main.transform.localPosition = new Vector3(0f, 15f, -10f);
 					main.transform.localRotation = Quaternion.Euler(55f, 0f, 0f);
+					((Behaviour)main.AddComponent(s_game.GetType("GCameraShakeSphere"))).enabled = false;
+					((Behaviour)main.AddComponent(s_game.GetType("GGrayscale"))).enabled = false;
 				}
 				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Placeholders.CreatePrefab(name));
 				go.name = name;
-				if (null != main)
+				if ("SACamera" == name)
 					main.transform.SetParent(go.transform, false);
 				if ("SAScenePlay" == name && s_roomScenes.Contains(scene))
 					Rooms(go);

@@ -360,9 +360,10 @@ public class ModeTests
 	/// J39: a new account with the tutorial on starts tutorial 1 on its first lobby entry: it joins
 	/// practice map 3 by itself, and each step moves on from the SAActon.Log the game makes when the
 	/// player does it (three normal attacks pressed one after another on the attack button, SAUIPlayInput.OnPressSkill/OnUnpressSkill; a
-	/// charge attack not counting for them, and a charge attack as the attack button sends it through SAObjectSkill.SendSkillReady; a dummy brought down by the player's hit), to the
-	/// result and the tutorial marked complete, not to start again. (The hit on the dummy is its SetDamage call, as the
-	/// skill's hit test makes it.)
+	/// charge attack not counting for them, and a charge attack as the attack button sends it through SAObjectSkill.SendSkillReady; a
+	/// dummy brought down by the player's hit), to the result and the tutorial marked complete; back in the lobby's mode select it
+	/// asks for the nickname, and once that is entered it is over, not to start again. (The hit on the dummy is
+	/// its SetDamage call, as the skill's hit test makes it.)
 	/// </summary>
 	[Fact]
 	public void Tutorial_PracticeStepsAdvanceFromTheGamesActions()
@@ -404,12 +405,40 @@ public class ModeTests
 		SAObjectPractice dummy = map.FindPractice(0).obj;
 		dummy.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, attack.id.value, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 
-		// step 5: the result; the tutorial is complete (skip_seq 5) and over
+		// step 5: the result; the tutorial is complete (skip_seq 5) and goes on to the lobby
 		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
 		Assert.True(Tutorial.IsComplete(1));
+		Assert.True(Tutorial.isPlay, "tutorial over at the result");
+		UI<SAUIPlayResult>().OnClickExit();
+
+		// step 6: the nickname, asked in the lobby's mode select
+		Assert.True(Game.Wait(() => UI<SAUIInputNickname>().isShow, 60), "no nickname input: scene " + SceneManager.GetActiveScene().name + " play " + Tutorial.isPlay);
+		Assert.Equal(SAUISceneLobby.E_MENU.ModeSelect, UI<SAUISceneLobby>().menu);
+		UI<SAUIInputNickname>().uiInputNickname.value = "Rookie";
+		UI<SAUIInputNickname>().OnClickOk();
 		Assert.True(Game.Run(() => false == Tutorial.isPlay, 60), "tutorial still playing");
+		Assert.False(UI<SAUIInputNickname>().isShow);
 		SAActon.Log(SAActon.E_TYPE.Lobby, 0, 1);
 		Assert.False(Tutorial.isPlay, "a completed tutorial started again");
+	}
+
+	/// <summary>
+	/// J39, J26: leaving the practice tutorial midway (the practice exit) stops it uncompleted, so
+	/// back in the lobby's mode select a mode starts.
+	/// </summary>
+	[Fact]
+	public void Tutorial_LeftMidwayKeepsModesStartable()
+	{
+		Game.Lobby(true);
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapPractice && Tutorial.isPlay, 60), "practice tutorial not joined");
+		UI<SAUIPlayStatus>().OnClickPracticeExit();
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
+		Assert.False(Tutorial.isPlay);
+		Assert.False(Tutorial.IsComplete(1));
+		UI<SAUIModeSelectSurvival>().OnClickSelect();
+		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.SettingRoom == lobby.menu, 30), "survival did not start");
+		Assert.Equal(1, PM.csvMap.id.value);
 	}
 
 	/// <summary>
@@ -436,5 +465,40 @@ public class ModeTests
 		Assert.False(SAWeb.DISCONNECT, "session ended before 10 s");
 		Assert.True(Game.Run(() => SAWeb.DISCONNECT, 30 * 4), "session not ended after the warning's 10 s: warn " + guard.goActice.activeSelf + " show " + guard.isShow + " scene " + SceneManager.GetActiveScene().name + " ts " + Time.timeScale + " user " + GSingletonMono<SAUserManager>.Inst.enabled + " conn " + Photon.connected);
 		Assert.True(Game.Wait(() => "SceneLogin" == SceneManager.GetActiveScene().name, 30), "not back to the login");
+	}
+
+	/// <summary>
+	/// J42, J30: a lost connection in a match puts up the warning; GPhotonManager reconnects and
+	/// rejoins the same room, the room data from the room properties is applied (SAPlayManager's
+	/// S_Room), and the player syncs again: the warning goes, the session goes on past the
+	/// warning's 10 s and the player moves.
+	/// </summary>
+	[Fact]
+	public void PingGuard_LostConnectionRejoinsRoomWithItsDataAndPlaysOn()
+	{
+		Game.Match(2);
+		SAUIPlayLimitMaxPing guard = UI<SAUIPlayLimitMaxPing>();
+		SAObjectPlayer my = PM.myPlayer;
+		string room = Photon.roomName;
+		Assert.True(Game.Run(() => null != Photon.GetRoomPropertiesData(), 60), "no room data kept");
+		int hp = my.hp;
+
+		PhotonNetwork.StandInDrop();
+		Assert.True(Game.Run(() => guard.goActice.activeSelf, 30), "no warning on a lost connection");
+		my.hp = hp / 2;	// stale until the room data is in
+		Assert.True(Game.Run(() => Photon.inRoom && null != Photon.objMyPlayer && Photon.objMyPlayer.enabledSync, 60), "not rejoined and syncing");
+		Assert.Equal(room, Photon.roomName);
+		Assert.Equal(hp, my.hp);
+		Assert.Same(Photon.objMyPlayer, my.objSync);
+
+		Game.Run(() => false, 30 * 12);
+		Assert.False(SAWeb.DISCONNECT, "session ended after the rejoin");
+		Assert.False(guard.goActice.activeSelf);
+		SAUIPlayDPad pad = UI<SAUIPlayInput>().uiPlayDPadDir;
+		pad.isPressed = true;
+		pad.dir = new Vector2(100f, 0f);
+		Vector3 start = my.tmCache.position;
+		Assert.True(Game.Run(() => my.tmCache.position.x - start.x > 1f, 120), "the player does not move after the rejoin");
+		pad.isPressed = false;
 	}
 }
