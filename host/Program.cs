@@ -167,6 +167,15 @@ public static class Host
 		type.GetField("goDoor").SetValue(c, door.ToArray());
 	}
 
+	// The lobby scene's stage: the character stands at "[Pos]/obj_rotate/char_pos" (SAUISceneLobby), a drag
+	// turns obj_rotate (SASceneLobbyInput).
+	static void Stage()
+	{
+		Transform rotate = new GameObject("obj_rotate").transform;
+		rotate.SetParent(new GameObject("[Pos]").transform, false);
+		new GameObject("char_pos").transform.SetParent(rotate, false);
+	}
+
 	static object Value(object row, string field)
 	{
 		object crypt = row.GetType().GetField(field).GetValue(row);
@@ -230,6 +239,8 @@ public static class Host
 					main.transform.SetParent(go.transform, false);
 				if ("SAScenePlay" == name && s_roomScenes.Contains(scene))
 					Rooms(go);
+				if ("SASceneLobby" == name)
+					Stage();
 			}
 		});
 	}
