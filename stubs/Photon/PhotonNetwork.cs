@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN (PhotonNetwork, Room, NetworkingPeer): an in-process server for this one client; rooms, properties, RPCs, events and PUN's callbacks, delivered from the frame loop.
+// Stand-in for Photon PUN (PhotonNetwork, Room, NetworkingPeer): an in-process server for this one client; rooms, properties, RPCs, events and PUN's callbacks, delivered from the frame loop; who else is online (FindFriends) comes from the game server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
