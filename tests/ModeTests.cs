@@ -104,7 +104,7 @@ public class ModeTests
 
 	/// <summary>
 	/// J37: a defence tower wakes for an enemy in its search range, attacks it after its wake delay
-	/// (the attack RPC sets its attack time), and once brought down waits its regen time before it
+	/// (the attack RPC sets its attack time and the tower fires its bullet), and once brought down waits its regen time before it
 	/// stands again with full HP. A rocket is unusable until the room's start delay and active time
 	/// have passed; a ride (the RPC the rocket's progress bar ends in) seats the rider, picks the
 	/// landing point from the room's seed, fires at the countdown's end and frees the rocket at the
@@ -136,6 +136,7 @@ public class ModeTests
 			return 0 != tower.attackTimestamp;
 		}, 300), "tower did not attack: " + tower.state + " en " + tower.enabled + " act " + tower.gameObject.activeInHierarchy + " hp " + enemy.hp + " pos " + enemy.tmCache.position + " tower " + tower.tmCache.position + " dist " + tower.objDefence.csv.searchDistance + " func " + GSingletonMono<SAPlayFuncManager>.Inst.enableDefenceAttack + " found " + PM.Search(tower.tmCache.position, tower.tmCache.forward, tower.tmCache.rotation, 360, tower.objDefence.csv.searchDistance, 0, tower.index, tower.objDefence.type, tower.team, SACSVSkill.E_TARGET.Enemy, true, false).Count);
 		Assert.True(tower.attackIndex >= 1);
+		Assert.True(Game.Run(() => new System.Collections.Generic.List<SAObjectBullet>(PM.bullet.hashData.Values).Exists(b => SAObject.E_OBJECT.Defence == b.sendType && tower.objDefence.index == b.senderIndex), 60), "tower fired no bullet");
 		Assert.True(Game.Run(() => enemy.hp < hp, 300), "tower attack did no damage");
 
 		// brought down: repair time from the hit's time, then back with full HP
