@@ -1536,8 +1536,9 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			obj.enableWeaponChange = true;
 
 			// The random buff is drawn from the shared times, so every client draws the same one.
+			// The rate past the buffs' is the weapon change's (SACSVInGameItem), drawn as buff id 0.
 			int total = 0;
-			for (int i = 0; i < csv.weaponChangeRandomBuffID.Length && i < csv.weaponChangeRandomRate.Length; ++i)
+			for (int i = 0; i < csv.weaponChangeRandomRate.Length; ++i)
 				total += csv.weaponChangeRandomRate[i].value;
 
 			int buffID = 0;
@@ -1545,12 +1546,12 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			{
 				Random.InitState(createTime + timestamp + ownerId);
 				int rand = Random.Range(0, total);
-				for (int i = 0; i < csv.weaponChangeRandomBuffID.Length && i < csv.weaponChangeRandomRate.Length; ++i)
+				for (int i = 0; i < csv.weaponChangeRandomRate.Length; ++i)
 				{
 					rand -= csv.weaponChangeRandomRate[i].value;
 					if (0 > rand)
 					{
-						buffID = csv.weaponChangeRandomBuffID[i].value;
+						buffID = i < csv.weaponChangeRandomBuffID.Length ? csv.weaponChangeRandomBuffID[i].value : 0;
 						break;
 					}
 				}

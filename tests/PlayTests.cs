@@ -405,12 +405,20 @@ public class PlayTests
 
 		// Weapon item: weapon change allowed.
 		Assert.False(my.enableWeaponChange);
+		GCryptValue<int>[] rate = GSingleton<SACSVManager>.Inst.inGameItem.GetData(3).weaponChangeRandomRate;
+		int weaponRate = rate[2].value;
+		rate[2].value = 0;
 		Play.weaponItem.Add(900, at + Vector3.forward * 3f, at, 3, -1);
 		Assert.True(Game.Run(() => my.enableWeaponChange, 60));
 		Assert.Null(Play.weaponItem.Find(900));
-		// ... and one of its random buffs, drawn alike on every client from the shared times.
+		// ... and one of its random buffs or the weapon change (its screen), drawn alike on every client from the
+		// shared times: a buff when the weapon change's rate is 0, the weapon change when its rate is far above the buffs'.
 		Assert.True(Game.Run(() => my.buff.Has(SACSVBuff.E_TYPE.Status) || my.buff.Has(SACSVBuff.E_TYPE.Shield), 60));
 		Assert.Empty(my.GetDataListGetRandomItem());
+		rate[2].value = 1000000;
+		Play.weaponItem.Add(902, at + Vector3.forward * 3f, at, 3, -1);
+		Assert.True(Game.Run(() => GSingletonMono<GUIManager>.Inst.Get<SAUIPlayWeaponChange>().isShow, 60), "no weapon change offered");
+		rate[2].value = weaponRate;
 
 		// Like: its points.
 		int like = my.likePoint;
