@@ -102,6 +102,8 @@ public class GAssetBundlePatchManager : GSingletonMono<GAssetBundlePatchManager>
     public void GetVersion(string url)
     {
         this.url = url;
+        m_csvLocalPatch.Release();
+        m_csvRemotePatch.Release();
 
         if (null != m_coroutineVersion)
             StopCoroutine(m_coroutineVersion);

@@ -129,9 +129,8 @@ public class SAObjectAIBlackout : SAObjectAI
 
 			_ResetTarget();
 
-			// The first group picks a movement or pickup action; the second group below can still
-			// override it. Chase and AttackItemBox therefore win over everything, including
-			// fleeing a closing room.
+			// One chain, in order of priority (as the Antenna AI picks): fleeing a closing room, a
+			// weapon item, an item, then chase, the item box, or a random pick.
 			if (m_listAction.Contains(E_ACTION.MovingCloseRoom))
 			{
 				m_eAction = SAObjectAI.E_ACTION.MovingCloseRoom;
@@ -144,8 +143,7 @@ public class SAObjectAIBlackout : SAObjectAI
 			{
 				m_eAction = SAObjectAI.E_ACTION.GetItem;
 			}
-
-			if (m_listAction.Contains(E_ACTION.Chase))
+			else if (m_listAction.Contains(E_ACTION.Chase))
 			{
 				m_eAction = SAObjectAI.E_ACTION.Chase;
 			}
@@ -155,8 +153,6 @@ public class SAObjectAIBlackout : SAObjectAI
 			}
 			else if (0 < m_listAction.Count)
 			{
-				// Random pick is reached only when neither Chase nor AttackItemBox is listed, so
-				// any earlier choice from the first group is replaced here.
 				m_eAction = m_listAction[Random.Range(0, m_listAction.Count)];
 			}
 

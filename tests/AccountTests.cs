@@ -199,6 +199,24 @@ public class AccountTests
 		}
 	}
 
+	// J8/J3: another device signs in to this account: the next heartbeat ends the session, the game is
+	// back at the login, and the login there (patch tables read again) reaches the lobby once more.
+	[Fact]
+	public void TakenOverSessionEndsAndSecondLoginReachesLobby()
+	{
+		using (StandIn server = StandIn.Run())
+		{
+			ServerLobby();
+			string session = SAWeb.SESSION_KEY;
+			server.Post("ClientLogin", "{\"UserId\":\"" + SAWeb.USERID + "\"}");
+			SAUISceneLogin login = null;
+			Assert.True(Game.Wait(() => null != (login = Game.Find<SAUISceneLogin>()) && SAUISceneLogin.E_STATE.LoginTouch == login.state, 40), "not back at the touch to start");
+			login.OnClickLoginTouch();
+			Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAWebSocketManager.Inst.connected, 30), "second login did not reach the lobby");
+			Assert.NotEqual(session, SAWeb.SESSION_KEY);
+		}
+	}
+
 	// J11: at login the shop-refresh notice is scheduled for the next seven midnights; a box whose timer
 	// starts gets its box-done notice, a claimed one cancels it, and a new box waiting gets the empty-slot notice.
 	[Fact]

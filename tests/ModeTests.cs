@@ -180,6 +180,9 @@ public class ModeTests
 		for (int i = 0; i < 6; ++i)
 			Assert.NotNull(PM.weaponItem.Find(i));
 		int seedBase = Photon.roomUpdateTimestamp;
+		// the AI players stand by: fighting, they would end the match before the rooms are all sealed
+		foreach (var pair in PM.aiPlayer.hashPlayer)
+			PM.FindObjectPlayer(pair.Key).objectAI.enabled = false;
 		// the local player is kept out of it: full HP, in a room that is neither sealed nor picked
 		s_keep = () =>
 		{
@@ -273,10 +276,8 @@ public class ModeTests
 		if (false == map.allCloseRoom)
 			return;
 		Assert.Equal(lastClose + 11000, map.damageDebuffTimestamp);
-		SAObjectPlayer alive = null;
-		foreach (var pair in PM.hashPlayer)
-			if (null == alive && 0 < pair.Value.hp && 100 <= pair.Value.maxHP && null != PM.aiPlayer.hashPlayer && PM.aiPlayer.hashPlayer.ContainsKey(pair.Key))
-				alive = pair.Value;
+		// counted on the local player (an AI player standing by counts as gone, which the master drains too)
+		SAObjectPlayer alive = 0 < PM.myPlayer.hp ? PM.myPlayer : null;
 		if (null != alive)
 		{
 			Assert.True(PlayerLoop(() => Photon.timeStamp >= lastClose + 10000, 400));

@@ -508,7 +508,8 @@ namespace UnityEngine.Internal
 			co.m_stack.Push(routine);
 			s_coroutines.Add(co);
 			Advance(co);
-			return co;
+			// as Unity does, a coroutine that ran to its end without yielding gives no Coroutine
+			return co.m_done ? null : co;
 		}
 
 		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)

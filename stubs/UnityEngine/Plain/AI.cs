@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.AI navigation): the whole world is walkable; paths are straight lines and an agent walks them at its speed as frames pass.
+// Stand-in for the Unity engine (UnityEngine.AI navigation): the walkable area is the top of the scene's floor colliders (layers "BG" and "Room"), an agent's radius in from their edges as a baked mesh keeps it (a scene without floor colliders is walkable everywhere); paths are straight lines and an agent walks them at its speed as frames pass.
 using System;
 using System.Collections.Generic;
 
@@ -39,9 +39,31 @@ namespace UnityEngine.AI
 	public static class NavMesh
 	{
 		public const int AllAreas = -1;
+		const float AGENT_RADIUS = 0.5f;
+		// The walkable point nearest to sourcePosition within maxDistance.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+			int floorMask = LayerMask.GetMask("BG", "Room");
+			bool anyFloor = false;
+			Vector3 best = sourcePosition;
+			float bestDistance = float.PositiveInfinity;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (!c.enabled || (floorMask & (1 << c.gameObject.layer)) == 0) continue;
+				anyFloor = true;
+				Bounds b = c.bounds;
+				Vector3 p = new Vector3(Mathf.Clamp(sourcePosition.x, Math.Min(b.center.x, b.min.x + AGENT_RADIUS), Math.Max(b.center.x, b.max.x - AGENT_RADIUS)), b.max.y,
+					Mathf.Clamp(sourcePosition.z, Math.Min(b.center.z, b.min.z + AGENT_RADIUS), Math.Max(b.center.z, b.max.z - AGENT_RADIUS)));
+				float d = (p - sourcePosition).magnitude;
+				if (d < bestDistance) { bestDistance = d; best = p; }
+			}
+			if (!anyFloor) { best = sourcePosition; bestDistance = 0f; }
+			if (bestDistance > maxDistance)
+			{
+				hit = new NavMeshHit { position = sourcePosition, normal = Vector3.zero, distance = float.PositiveInfinity, mask = 0, hit = false };
+				return false;
+			}
+			hit = new NavMeshHit { position = best, normal = Vector3.up, distance = bestDistance, mask = 1, hit = true };
 			return true;
 		}
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
