@@ -806,9 +806,6 @@ public class SAUIPlayInput : GUIBase
 		m_uiPlayDPadSelect = null;
 		
 		_EnabledActionButton(null, true);
-		// A use answered at once (the RPC runs here when alone in the room) ends the coroutine inside
-		// StartCoroutine, before the caller keeps its handle: clear the handle a frame later.
-		yield return null;
 		m_coroutineSkill = null;
 	}
 	
