@@ -321,7 +321,8 @@ public class PlayTests
 		Assert.True(Game.Run(() => 0 == Play.monster.hashData.Count, 30 * 5));
 	}
 
-	// J35: the AI players of the match act on their own: they move and use their skills.
+	// J35: the AI players of the match act on their own: they move and go on using their skills
+	// (more than two uses an AI player on the whole; a skill lock that never clears stops each at one).
 	[Fact]
 	public void AIPlayersMoveAndAttack()
 	{
@@ -345,15 +346,14 @@ public class PlayTests
 			}
 			return false;
 		}, 30 * 20));
+		int uses = 0;
 		Assert.True(Game.Run(() =>
 		{
+			uses = 0;
 			foreach (var pair in start)
-			{
-				if (0 < Play.GetCountInfo(Play.hashUseWeaponSkill, pair.Key))
-					return true;
-			}
-			return false;
-		}, 30 * 60));
+				uses += Play.GetCountInfo(Play.hashUseWeaponSkill, pair.Key) + Play.GetCountInfo(Play.hashUseCharSkill, pair.Key);
+			return uses > 2 * start.Count;
+		}, 30 * 60), "AI players stopped using skills: " + uses + " uses by " + start.Count);
 	}
 
 	static void MoveTo(SAObjectPlayer my, Vector3 pos)
