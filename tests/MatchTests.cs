@@ -2,11 +2,6 @@
 // scene to the map's scene with the players, and the room state sent to players who join late.
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.WebSockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1252,8 +1252,6 @@ public static class PhotonNetwork
 			HashSet<string> online = new HashSet<string>();
 			try
 			{
-				if (null == s_http)
-					s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 				if (null != url)
 				{
 					string body = System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, string[]> { { "UserIds", ids } });
@@ -1287,7 +1285,7 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	static System.Net.Http.HttpClient s_http;
+	static readonly System.Net.Http.HttpClient s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
 	/// <summary>Photon's web hook: POST {WebRpcBaseUrl}/{name} with the parameters as JSON; the answer {ResultCode, Message, Data} comes back as OnWebRpcResponse.</summary>
 	public static bool WebRpc(string name, object parameters)
@@ -1301,8 +1299,6 @@ public static class PhotonNetwork
 			Step(() => SendMonoMessage("OnWebRpcResponse", WebRpcAnswer(name, -1, "No web service is set for WebRpc (PhotonNetwork.WebRpcBaseUrl).", null)));
 			return true;
 		}
-		if (null == s_http)
-			s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 		string url = baseUrl.TrimEnd('/') + "/" + name + "?AppVersion=" + Uri.EscapeDataString(gameVersion ?? "") + "&UserId=" + Uri.EscapeDataString(userId ?? "");
 		string body;
 		try
