@@ -38,10 +38,11 @@ public class SAUIPlayInput : GUIBase
 		else
 		{
 			// Pooled skill items are hidden, and coroutines and the reserve invoke are stopped, so
-			// nothing fires while hidden.
+			// nothing fires while hidden. The panel is already inactive here, so the items are looked
+			// up with inactive ones included; else they stay in use and the next match's buttons keep them.
 			for (int i = 0; i < tmSkillButton.Length; ++i)
 			{
-				SAUISkillItem uiSkillItem = tmSkillButton[i].GetComponentInChildren<SAUISkillItem>();
+				SAUISkillItem uiSkillItem = tmSkillButton[i].GetComponentInChildren<SAUISkillItem>(true);
 				if (null != uiSkillItem)
 					uiSkillItem.Show(false
 					                 ,GUIBase.E_POPUP_TYPE.Total

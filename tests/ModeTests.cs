@@ -438,9 +438,44 @@ public class ModeTests
 		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
 		Assert.False(Tutorial.isPlay);
 		Assert.False(Tutorial.IsComplete(1));
+		UI<SAUIModeSelectTeam>().OnClickSelect();
+		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.TeamMake == lobby.menu, 30), "team mode did not start");
+	}
+
+	/// <summary>
+	/// J39, J34: the survival mode chosen the first time (SAActon BattleSchool) starts tutorial 2 on
+	/// the Blackout map with weapon 1002, whose skill on the skill button (after a practice match
+	/// with weapon 1001) drops the player's summon and moves on to a monster (SAPlayFuncManager.CreateDummy);
+	/// its death brings the result, and the tutorial is complete.
+	/// </summary>
+	[Fact]
+	public void Tutorial_BattleSchoolSummonAndMonster()
+	{
+		// an account that has played the practice tutorial, as the login sets it up from its TutorialStep
+		Game.Match(3);
+		UI<SAUIPlayStatus>().OnClickPracticeExit();
+		Tutorial.Init();
+		Tutorial.AddComplete(1);
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
 		UI<SAUIModeSelectSurvival>().OnClickSelect();
-		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.SettingRoom == lobby.menu, 30), "survival did not start");
-		Assert.Equal(1, PM.csvMap.id.value);
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapBlackout && null != PM.myPlayer && UI<SAUIPlayInput>().isShow, 60), "battle school not joined");
+		Assert.True(Tutorial.isPlay);
+		SAObjectPlayer my = PM.myPlayer;
+		Assert.Equal(1002, my.csvWeapon.id.value);
+
+		Transform button = UI<SAUIPlayInput>().tmSkillButton[1];
+		Assert.True(Game.Run(() => my.IsSkillReady(my.csvWeapon.skillID.value, true), 300), "weapon skill not ready");
+		UI<SAUIPlayInput>().OnPressSkill(button);
+		Game.Run(() => false, 3);
+		UI<SAUIPlayInput>().OnUnpressSkill(button);
+		Assert.True(Game.Run(() => new System.Collections.Generic.List<SAObjectSummon>(PM.summon.hashData.Values).Exists(o => my.index == o.senderIndex), 90), "no summon of the player's");
+		Assert.True(Game.Run(() => 1 == PM.monster.hashData.Count, 90), "no monster");
+
+		foreach (SAObjectMonster monster in PM.monster.hashData.Values)
+			monster.SetDamage(SAObject.E_OBJECT.Player, my.index, my.id, 0, 0, 0, monster.hp, 0, true, 0, false, 0, 0);
+		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
+		Assert.True(Tutorial.IsComplete(2));
 	}
 
 	/// <summary>
