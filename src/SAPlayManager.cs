@@ -1436,8 +1436,9 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 			}
 		}
 
+		// the floor (the map's ground and room floors), not a character or an object standing there
 		target.y = from.y;
-		if (Physics.Raycast(target + Vector3.up * 5f, Vector3.down, out hit, 20f))
+		if (Physics.Raycast(target + Vector3.up * 5f, Vector3.down, out hit, 20f, LayerMask.GetMask("BG", "Room")))
 			target.y = hit.point.y;
 
 		return target;

@@ -167,6 +167,19 @@ public class ModeTests
 	}
 
 	/// <summary>
+	/// J38, J35: a dead player's weapon items land on the room's floor (SAPlayManager.GetFloorPos),
+	/// also where an item lies or someone stands, so that walking there picks them up (the AI
+	/// players go for them).
+	/// </summary>
+	[Fact]
+	public void Blackout_DroppedWeaponItemsLandOnTheFloor()
+	{
+		Game.Match(1);
+		Vector3 at = PM.weaponItem.Find(0).tmCache.position;
+		Assert.Equal(0f, PM.GetFloorPos(at + Vector3.right * 2f, at).y);
+	}
+
+	/// <summary>
 	/// J38: in Blackout each room starts with a weapon item; every 25-34 s (drawn from the room's
 	/// seed) a door closes, of a room with the fewest open doors (picked from the room's seed); a
 	/// room with all doors closed loses its item and kills the AI players standing in it, in the
