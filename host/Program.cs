@@ -132,7 +132,7 @@ public static class Host
 
 	// Blackout's scene content that SAScenePlay points at and SAMapBlackout reads: per room x + y * 3
 	// (3 x 2, 10 apart) its floor (a collider on the "Room" layer, found by a ray down), its background and its hiding cover, and the doors between rooms
-	// ("x_y_r" to the right, "x_y_b" below) under the "[Door]" root.
+	// ("x_y_r" to the right, "x_y_b" below) under the "[Door]" root; the walls round them.
 	static void Rooms(GameObject play)
 	{
 		Type hideType = s_game.GetType("SAObject");
@@ -159,6 +159,15 @@ public static class Host
 		}
 		foreach (GameObject d in door)
 			d.transform.SetParent(doorRoot.transform, false);
+		// the walls round the six rooms (layer "Wall"): what is thrown (a dead player's weapon items) stops short of them
+		foreach (Vector4 w in new Vector4[] { new Vector4(10f, 5.5f, 32f, 1f), new Vector4(10f, -15.5f, 32f, 1f), new Vector4(-5.5f, -5f, 1f, 22f), new Vector4(25.5f, -5f, 1f, 22f) })
+		{
+			GameObject wall = new GameObject("wall");
+			wall.layer = LayerMask.NameToLayer("Wall");
+			BoxCollider box = wall.AddComponent<BoxCollider>();
+			box.center = new Vector3(w.x, 2f, w.y);
+			box.size = new Vector3(w.z, 4f, w.w);
+		}
 		Type type = play.GetComponent(s_game.GetType("SAScenePlay")).GetType();
 		Component c = play.GetComponent(type);
 		type.GetField("goRoom").SetValue(c, room);

@@ -168,8 +168,8 @@ public class ModeTests
 
 	/// <summary>
 	/// J38, J35: a dead player's weapon items land on the room's floor (SAPlayManager.GetFloorPos),
-	/// also where an item lies or someone stands, so that walking there picks them up (the AI
-	/// players go for them).
+	/// also where an item lies or someone stands, and inside the walls, so that walking there picks
+	/// them up (the AI players go for them).
 	/// </summary>
 	[Fact]
 	public void Blackout_DroppedWeaponItemsLandOnTheFloor()
@@ -177,6 +177,8 @@ public class ModeTests
 		Game.Match(1);
 		Vector3 at = PM.weaponItem.Find(0).tmCache.position;
 		Assert.Equal(0f, PM.GetFloorPos(at + Vector3.right * 2f, at).y);
+		// thrown towards the map's edge, short of the wall round the rooms (room 0 ends at x -5)
+		Assert.InRange(PM.GetFloorPos(new Vector3(-4f, 0f, -3f), new Vector3(-9f, 0f, -3f)).x, -5f, -4f);
 	}
 
 	/// <summary>
