@@ -119,6 +119,9 @@ public class ModeTests
 		SAObjectPlayer enemy = PM.FindObjectPlayer(AiIndex(PunTeams.Team.red));
 		SAMapObjectDefence tower = map.defenceBlue[0];
 		Assert.Equal(SAMapObjectDefence.E_STATE.Hide, tower.state);
+		// the AI players stand by: fighting, they would hit the tower and the enemy placed at it
+		foreach (var pair in PM.aiPlayer.hashPlayer)
+			PM.FindObjectPlayer(pair.Key).objectAI.enabled = false;
 		Assert.True(Game.Run(() => 0 < enemy.hp, 300), "enemy not alive");
 		int hp = enemy.hp;
 
