@@ -530,7 +530,6 @@ namespace SAServer
 					{
 						List<Account> sorted = m_ByUid.Values.OrderByDescending(o => o.WP).ThenBy(o => o.Uid).Take(100).ToList();
 						object[] list = sorted.Select((o, i) => (object)new { Rank = i + 1, Score = o.WP, o.Uid, o.Nick, Lv = _Level(o.Exp) }).ToArray();
-						Program.Log("WPTopRanking: {0}", string.Join(" ", sorted.Select(o => o.Uid + " exp " + o.Exp + " Lv " + _Level(o.Exp))));
 						return Ok(new { PreList = new object[0], List = list });
 					}
 
