@@ -96,7 +96,7 @@ public class SACSVUserLevel : GCSVParser
         // The scan starts at level 1 or higher, even when nowLevel is lower.
         nowLevel    = Mathf.Max(nowLevel, 1);
 
-        for(int i = nowLevel ; i < maxLevel ; ++i)
+        for(int i = nowLevel ; i <= maxLevel ; ++i)
         {
             S_Data      data    = GetData(i);
             if(data.totalExp.value > totalExp)
@@ -108,8 +108,7 @@ public class SACSVUserLevel : GCSVParser
             }
         }
 
-        // A value at or beyond every row checked gives maxLevel. The scan ends before maxLevel
-        // itself.
+        // A value at or beyond every row's totalExp gives maxLevel.
         return maxLevel;
     }
 

@@ -31,6 +31,13 @@ public class TableTests
 		Assert.Equal(2, level.GetLevel(100));
 		Assert.Equal(3, level.GetLevel(300));
 		Assert.Equal(level.maxLevel, level.GetLevel(int.MaxValue));
+		// need_exp is the exp from a level's total_exp to the next level's, as the exp bars divide by it
+		for (int i = 1; i < level.maxLevel; ++i)
+		{
+			int next = level.GetData(i).totalExp.value + level.GetData(i).needExp.value;
+			Assert.Equal(i, level.GetLevel(next - 1));
+			Assert.Equal(i + 1, level.GetLevel(next));
+		}
 
 		SACSVArenaGrade grade = csv.arenaGrade;
 		Assert.Equal(1, grade.GetGradeLevel(0));

@@ -918,7 +918,7 @@ namespace SAServer
 			if(0 == exp)
 				return 1;
 			int max = m_Tables.Rows("SACSVUserLevel").Select(row => Tables.Int(row, "level")).DefaultIfEmpty(1).Max();
-			for(int i = 1; i < max; ++i)
+			for(int i = 1; i <= max; ++i)
 			{
 				if(Tables.Int(m_Tables.Find("SACSVUserLevel", "level", i.ToString()), "total_exp") > exp)
 					return i - 1;
