@@ -720,9 +720,10 @@ namespace SAServer
 			a.DailyQuest.RecvCnt = 0;
 		}
 
-		DailyQuest _NewQuest()
+		/// <summary>A quest drawn from SACSVQuest, other than the one given (an ad's change gives another).</summary>
+		DailyQuest _NewQuest(int not = 0)
 		{
-			List<Dictionary<string, string>> rows = m_Tables.Rows("SACSVQuest");
+			List<Dictionary<string, string>> rows = m_Tables.Rows("SACSVQuest").Where(row => Tables.Int(row, "id") != not).ToList();
 			if(0 == rows.Count)
 				return new DailyQuest { Id = 1, SId = 0 };
 			Dictionary<string, string> row = rows[m_Random.Next(rows.Count)];
@@ -1086,7 +1087,7 @@ namespace SAServer
 					{
 						int recvCnt = a.DailyQuest.RecvCnt;
 						int c = a.DailyQuest.C;
-						a.DailyQuest = _NewQuest();
+						a.DailyQuest = _NewQuest(a.DailyQuest.Id);
 						a.DailyQuest.RecvCnt = recvCnt;
 						a.DailyQuest.C = 1 == index ? c : 1;
 						return Ok(new { Group = group, Index = index, DailyQuest = a.DailyQuest });
