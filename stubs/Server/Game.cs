@@ -277,6 +277,8 @@ namespace SAServer
 			if(null == me)
 				return Err("invalid_session");
 			_DailyCheck(me);
+			foreach(string idx in me.Mails.Where(kv => _Parse(kv.Value.Tm) <= DateTime.Now).Select(kv => kv.Key).ToList())
+				me.Mails.Remove(idx);	// an expired mail is gone
 
 			switch(action)
 			{
@@ -668,6 +670,23 @@ namespace SAServer
 			Program.Log("new day for {0} accounts", m_ByUid.Count);
 		}
 
+		/// <summary>The console's "mail <uid> <type> <id> <amount> <minutes>": a mail to the account (type as NetBase.E_ITEM) that expires in those minutes, with the mail notify.</summary>
+		public void SendMail(string line)
+		{
+			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			lock(m_Lock)
+			{
+				Account a = 6 == w.Length ? FindUid(w[1]) : null;
+				if(null == a || false == int.TryParse(w[2], out int type) || false == int.TryParse(w[3], out int id) || false == int.TryParse(w[4], out int amount) || false == double.TryParse(w[5], out double minutes))
+				{
+					Program.Log("? {0} (mail <uid> <type> <id> <amount> <minutes>)", line);
+					return;
+				}
+				_AddMail(a, type, id, amount, minutes);
+				Program.Log("mail {0} to uid={1}: type {2} id {3} x{4} until {5}", a.MailSeq, a.Uid, type, id, amount, a.Mails[a.MailSeq.ToString()].Tm);
+			}
+		}
+
 		/// <summary>Daily quest progress of the given target type (SACSVQuest.E_TARGET_TYPE), up to its target count, until its reward is taken; from a match (mode given) only when the quest's target_mode is none or that mode.</summary>
 		void _Quest(Account a, int targetType, int amount, int mode = 0)
 		{
@@ -741,10 +760,10 @@ namespace SAServer
 			return 0 == list.Count ? def : list[m_Random.Next(list.Count)];
 		}
 
-		public void _AddMail(Account a, int type, int id, int amount)
+		public void _AddMail(Account a, int type, int id, int amount, double minutes = 7 * 24 * 60)
 		{
 			string idx = (++a.MailSeq).ToString();
-			Mail mail = new Mail { Id = 1, Item = new Item { Type = type, Id = id, Amount = amount }, Tm = DateTime.Now.AddDays(7).ToString(TIME_FORMAT) };
+			Mail mail = new Mail { Id = 1, Item = new Item { Type = type, Id = id, Amount = amount }, Tm = DateTime.Now.AddMinutes(minutes).ToString(TIME_FORMAT) };
 			a.Mails[idx] = mail;
 			Program.Relay.Notify(a.Uid, "MailNotify", new { MailIdx = idx, Mail = mail });
 		}

@@ -20,7 +20,7 @@ namespace SAServer
 	///   SA_WEB_KEY                     AES key shared with the client (16, 24 or 32 bytes)
 	///   SA_CLIENT_VER                  "ver" of the client config (default 1.0.0)
 	///   SA_CLIENT_CRASH                "crash" of the client config: 1 has the game keep and upload crash logs (default 0)
-	/// Console: "newday" turns the day over for every account (daily reset on the next heartbeat); "quit" ends.
+	/// Console: "newday" turns the day over for every account (daily reset on the next heartbeat); "mail <uid> <type> <id> <amount> <minutes>" sends an account a mail; "quit" ends.
 	///   SA_WS_HOST                     host the game is told to open its web socket on (default 127.0.0.1)
 	/// </summary>
 	public static class Program
@@ -81,6 +81,8 @@ namespace SAServer
 						break;
 					if("newday" == line.Trim())
 						Game.NewDay();	// operator: the day turns over for every account
+					if(line.Trim().StartsWith("mail "))
+						Game.SendMail(line);	// operator: a mail to an account
 				}
 				if(Console.IsInputRedirected && null == line)
 					return; // stdin closed: keep running until killed
