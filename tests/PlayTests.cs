@@ -158,6 +158,21 @@ public class PlayTests
 		Assert.True(enemy.respawnTimestamp > Now);
 		Assert.True(Game.Run(() => enemy.hp == enemy.maxHP, 30 * 15));
 		Assert.Equal(0, enemy.respawnTimestamp);
+		// back with the respawn buff (100): invincible for its time
+		Assert.True(enemy.buff.Has(SACSVBuff.E_TYPE.Invincibility));
+	}
+
+	// J32: mp in the scale of its refill (a point each 7 s) and of the pips over the player (one a
+	// point): the weapon skill, used with all the mp spent, is ready again well within the match.
+	[Fact]
+	public void WeaponSkillReadyAgainAsMpRefills()
+	{
+		SAObjectPlayer my = StartMatch(2);
+		Alone(my);
+		int skill = my.csvWeapon.skillID.value;
+		my.skillSlot.mp = 0;
+		Assert.False(my.IsSkillReady(skill, true));
+		Assert.True(Game.Run(() => my.IsSkillReady(skill, true), 30 * 30), "mp " + my.skillSlot.mp + " of " + my.skillSlot.maxMP);
 	}
 
 	// J32 rules: a shield takes a hit, invincibility refuses it (and the stun it carries), a heal
@@ -399,8 +414,8 @@ public class PlayTests
 		MoveTo(my, box.position);
 		Assert.True(Game.Run(() => 0 == box.itemID, 60));
 		Assert.Equal(0, box.myIndex);
-		Assert.Equal(50, my.skillSlot.mp);
-		Assert.Equal(20, my.skillSlot.sp);
+		Assert.Equal(5, my.skillSlot.mp);
+		Assert.Equal(2, my.skillSlot.sp);
 		Vector3 at = my.tmCache.position;
 
 		// Weapon item: weapon change allowed.
