@@ -1381,6 +1381,7 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		m_listDeathTime.Add(data);
 
 		_UpdateDeathRank();
+		GSingletonMono<GUIManager>.Inst.Get<SAUIPlayStatus>().OnUpdateDeathCountCB(deathTimeCount);
 	}
 
 	public SAData.S_DeathTime FindDeathTimestamp(int playerID)

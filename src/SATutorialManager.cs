@@ -40,6 +40,7 @@ public class SATutorialManager : GSingletonMono<SATutorialManager>
 
 	#region Property
 	public bool isPlay { get { return 0 != m_cvTutorialID.value; } }
+	public bool isSaved { get { return m_IsSaved; } }
 	#endregion
 
 	#region Public Methods

@@ -408,6 +408,15 @@ public class SAUIPlayResult : GUIBase
 		// 팀원 파괴
 		GSingletonMono<SAFriendManager>.Inst.DestroyTeam();
 
+		// The practice left through its result resets the map as the practice exit does, so the
+		// back key steps back in the lobby again.
+		if(SACSVMap.E_TYPE.Practice == GSingletonMono<SAPlayManager>.Inst.csvMap.type.value)
+			GSingletonMono<GUIManager>.Inst.Get<SAUITeamMakePopup>().mapID = 0;
+
+		// A tutorial left through its result before it is complete stops, not to run on in the lobby.
+		if(GSingletonMono<SATutorialManager>.Inst.isPlay && false == GSingletonMono<SATutorialManager>.Inst.isSaved)
+			GSingletonMono<SATutorialManager>.Inst.Reset();
+
 		// 어떠한 이유라도 로비 방으로 이동
 		GSingletonMono<SAPlayManager>.Inst.LeaveRoom();
 	}

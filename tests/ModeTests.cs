@@ -318,7 +318,8 @@ public class ModeTests
 
 	/// <summary>
 	/// J40: the play HUD of a Blackout match: status, room minimap and controls up once the ready
-	/// countdown ends; a hit shows its damage number, a kill the kill line; the local player's death
+	/// countdown ends; a hit shows its damage number, a kill the kill line and one player less
+	/// remaining; the local player's death
 	/// puts up the watch mode.
 	/// </summary>
 	[Fact]
@@ -341,6 +342,7 @@ public class ModeTests
 		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 		Assert.True(Game.Run(() => UI<SAUIPlayMessageKill>().isShow, 60), "no kill line");
 		Assert.Equal(1, PM.GetCountInfo(PM.hashKillCount, my.index));
+		Assert.Equal(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), PM.playerJoinCount - 1), UI<SAUIPlayStatus>().uiLabelSurvive.text);
 
 		my.SetDamage(SAObject.E_OBJECT.Player, ai.index, 0, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 		Assert.True(Game.Run(() => UI<SAUIPlayWatchMode>().isShow || UI<SAUIPlayResult>().isShow, 150), "no watch mode after death");
@@ -382,7 +384,8 @@ public class ModeTests
 	/// player does it (three normal attacks pressed one after another on the attack button, SAUIPlayInput.OnPressSkill/OnUnpressSkill; a
 	/// charge attack not counting for them, and a charge attack as the attack button sends it through SAObjectSkill.SendSkillReady; a
 	/// dummy brought down by the player's hit), to the result and the tutorial marked complete; back in the lobby's mode select it
-	/// asks for the nickname, and once that is entered it is over, not to start again. (The hit on the dummy is
+	/// asks for the nickname, and once that is entered it is over, not to start again; the back key steps
+	/// back from the shop. (The hit on the dummy is
 	/// its SetDamage call, as the skill's hit test makes it.)
 	/// </summary>
 	[Fact]
@@ -440,6 +443,15 @@ public class ModeTests
 		Assert.False(UI<SAUIInputNickname>().isShow);
 		SAActon.Log(SAActon.E_TYPE.Lobby, 0, 1);
 		Assert.False(Tutorial.isPlay, "a completed tutorial started again");
+
+		// the back key steps back from the shop (the result's exit left the practice map as its exit does)
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Run(() => false == lobby.isTweening, 60), "lobby tweening");
+		UI<SAUILobbyMenu>().OnClickShop();
+		Assert.True(Game.Run(() => SAUISceneLobby.E_MENU.Shop == lobby.menu && false == lobby.isTweening, 60), "shop not open: " + lobby.menu);
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.True(Game.Run(() => SAUISceneLobby.E_MENU.Shop != lobby.menu, 30), "back key did nothing in the shop");
 	}
 
 	/// <summary>
@@ -494,6 +506,34 @@ public class ModeTests
 			monster.SetDamage(SAObject.E_OBJECT.Player, my.index, my.id, 0, 0, 0, monster.hp, 0, true, 0, false, 0, 0);
 		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
 		Assert.True(Tutorial.IsComplete(2));
+	}
+
+	/// <summary>
+	/// J39: no room of the battle school closes under tutorial 2; the player dead before its end
+	/// leaves it through the result stopped and uncompleted, so the survival mode starts it again.
+	/// </summary>
+	[Fact]
+	public void Tutorial_BattleSchoolKeepsRoomsOpen_LeftThroughResultStops()
+	{
+		Game.Match(3);
+		UI<SAUIPlayStatus>().OnClickPracticeExit();
+		Tutorial.Init();
+		Tutorial.AddComplete(1);
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
+		UI<SAUIModeSelectSurvival>().OnClickSelect();
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapBlackout && null != PM.myPlayer && UI<SAUIPlayInput>().isShow, 60), "battle school not joined");
+		SAMapBlackout map = PM.map as SAMapBlackout;
+		Assert.False(PlayerLoop(() => -1 != map.selectRoomIndex, 600), "a room picked to close");
+
+		PM.myPlayer.SetDamage(SAObject.E_OBJECT.Total, 0, 0, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
+		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 300), "no result screen");
+		UI<SAUIPlayResult>().OnClickExit();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
+		Assert.False(Tutorial.isPlay, "tutorial left running");
+		Assert.False(Tutorial.IsComplete(2));
+		UI<SAUIModeSelectSurvival>().OnClickSelect();
+		Assert.True(Tutorial.isPlay, "the survival mode did not start the tutorial again");
 	}
 
 	/// <summary>
