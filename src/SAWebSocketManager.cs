@@ -552,6 +552,11 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 		{
 			uiPopup.OnClickExit();
 		}
+		else if(uiPopup.isShow)
+		{
+			// no room yet: the waiting popup closes and the team goes, as on its exit
+			uiPopup.OnPhotonLeaveRoomCB();
+		}
 		else
 		{
 			GSingletonMono<SAFriendManager>.Inst.DestroyTeam();

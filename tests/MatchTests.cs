@@ -153,7 +153,7 @@ public class MatchTests
 
 	// J27: another player's party invite comes in on the web socket and the invite banner shows; a
 	// refusal goes back to him; on a second invite the accept joins his team (he is its owner) and
-	// opens the match popup for his map; his kick takes the player out of the team again.
+	// opens the match popup for his map; his kick takes the player out of the team again and closes it.
 	[Fact]
 	public void PartyInviteRefusedThenAcceptedThenKicked()
 	{
@@ -187,6 +187,7 @@ public class MatchTests
 			bob.Send("PartyKickOut", new JObject { ["ReqUid"] = SAWeb.UID });
 			Assert.True(Game.Wait(() => friends.teamCount <= 1, 10), "kick not taken");
 			Assert.DoesNotContain(bob.Uid, friends.GetTeamList());
+			Assert.True(Game.Wait(() => false == UI<SAUITeamMakePopup>().isShow, 10), "waiting popup not closed");
 		}
 	}
 
