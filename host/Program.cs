@@ -8,8 +8,11 @@
 // element, or a child's name); a Vector2/Vector3 arg is "x,y[,z]". "type <Screen> <UIInput field>
 // <text>" puts the text into that input as the keyboard does, "submit <Screen> <UIInput field>"
 // submits it; "key <KeyCode>" presses a key for one frame; "touch <finger> down|move|up <x>,<y>" is
-// a finger on the screen; "net ping <ms>" / "net drop" give the Photon connection a round trip time /
-// lose it. A line not understood (or with an arg that does not fit) answers "? line".
+// a finger on the screen (more fingers may follow on the line, in the same frame); "touch <finger> down
+// <Screen> <part>" puts it on a part of a screen as NGUI's touch (OnPress, OnDrag, OnPress(false) and
+// OnClick to the part's components), "click <Screen> <part> [x,y]" taps a part; "net ping <ms>" /
+// "net drop" give the Photon connection a round trip time / lose it. A line not understood (or with an
+// arg that does not fit) answers "? line".
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -66,7 +69,7 @@ public static class Host
 						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), true);
 						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), word[1]), false);
 					}
-					else if ("touch" == word[0] && 4 == word.Length) Touch(int.Parse(word[1]), "down" == word[2] ? TouchPhase.Began : "move" == word[2] ? TouchPhase.Moved : "up" == word[2] ? TouchPhase.Ended : throw new ArgumentException(word[2]), word[3]);
+					else if ("touch" == word[0] && 4 == word.Length) Touches(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
 					else if ("net" == word[0] && 3 == word.Length && "ping" == word[1] && int.TryParse(word[2], out int ms)) PhotonNetwork.StandInPing = ms;
 					else if ("net" == word[0] && 2 == word.Length && "drop" == word[1]) PhotonNetwork.StandInDrop();
 					else Console.WriteLine("? " + line);
@@ -212,8 +215,12 @@ public static class Host
 				{
 					GameObject cam = new GameObject(name);
 					cam.transform.SetParent(root.transform, false);
-					// The UI cameras draw only their UI layer (GUIManager.uiCameraMain is the one culling exactly "UI").
-					cam.AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Camera" == name ? "UI" : "UI_Top");
+					// The UI cameras draw only their UI layer (GUIManager.uiCameraMain is the one culling exactly "UI"),
+					// orthographic, a UI pixel on a screen pixel (the screen's centre at the root).
+					Camera c = cam.AddComponent<Camera>();
+					c.cullingMask = 1 << LayerMask.NameToLayer("Camera" == name ? "UI" : "UI_Top");
+					c.orthographic = true;
+					c.orthographicSize = Screen.height / 2f;
 					cam.AddComponent<UICamera>();
 				}
 			}
@@ -235,6 +242,12 @@ public static class Host
 					main = new GameObject("Main Camera");
 					main.tag = "MainCamera";
 					main.AddComponent<Camera>();
+				}
+				if ("SASceneLobby" == name)
+				{
+					// in front of the character's stage (at the origin), with the sub camera the lobby's blur draws through
+					main.transform.localPosition = new Vector3(0f, 1f, -6f);
+					new GameObject("Camera Sub").AddComponent<Camera>().transform.SetParent(main.transform, false);
 				}
 				if ("SACamera" == name)
 				{
@@ -260,6 +273,14 @@ public static class Host
 	{
 		Component target = Find(screen);
 		MethodInfo info = null == target ? null : target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		if (null == info && null != target)
+		{
+			// no such method: a tap on that part of the screen (at x,y in its own pixels)
+			GameObject part = Part(target, method);
+			Press(-1, part, part.transform.TransformPoint(null == arg ? Vector3.zero : (Vector3)Arg(null, typeof(Vector3), arg)));
+			Touch(-1, TouchPhase.Ended, null);
+			return;
+		}
 		if (null == info)
 		{
 			Console.WriteLine("host: no " + screen + "." + method + " on screen");
@@ -295,7 +316,7 @@ public static class Host
 
 	static bool Shows(Component c, string shown)
 	{
-		foreach (UILabel label in c.GetComponentsInChildren<UILabel>(true))
+		foreach (UILabel label in c.GetComponentsInChildren<UILabel>())
 			if (shown == label.text)
 				return true;
 		for (Type t = c.GetType(); typeof(MonoBehaviour) != t; t = t.BaseType)
@@ -349,10 +370,59 @@ public static class Host
 	}
 
 	static readonly SortedDictionary<int, Touch> s_touch = new SortedDictionary<int, Touch>();
+	// The fingers on a part of a screen: the part, where the finger is, whether it dragged.
+	static readonly Dictionary<int, (GameObject part, Vector2 at, bool drag)> s_ui = new Dictionary<int, (GameObject, Vector2, bool)>();
 
-	// A finger put down, moved or lifted at x,y (screen pixels) in the coming frame.
+	// "touch <finger> <phase> <x>,<y>|<Screen> <part> ...": each finger of the line in the same frame.
+	static void Touches(string[] word)
+	{
+		for (int i = 1; i + 2 < word.Length; i += word[i + 2].Contains(',') ? 3 : 4)
+		{
+			TouchPhase phase = "down" == word[i + 1] ? TouchPhase.Began : "move" == word[i + 1] ? TouchPhase.Moved : "up" == word[i + 1] ? TouchPhase.Ended : throw new ArgumentException(word[i + 1]);
+			if (word[i + 2].Contains(','))
+				Touch(int.Parse(word[i]), phase, word[i + 2]);
+			else if (TouchPhase.Began == phase && !s_ui.ContainsKey(int.Parse(word[i])))
+			{
+				GameObject part = Part(Find(word[i + 2]) ?? throw new ArgumentException(word[i + 2]), word[i + 3]);
+				Press(int.Parse(word[i]), part, part.transform.position);
+			}
+			else
+				throw new ArgumentException(word[i + 2]);
+		}
+	}
+
+	// A finger down on a part of a screen, as NGUI's touch: the point's screen pixel through the UI camera, and
+	// OnPress(true) to each of the part's components.
+	static void Press(int finger, GameObject part, Vector3 world)
+	{
+		if (!UICamera.IsPressAllowed(part))
+			return;
+		UICamera.lastWorldPosition = world;
+		Vector3 at = UICamera.current.cachedCamera.WorldToScreenPoint(world);
+		UICamera.lastEventPosition = new Vector2(Mathf.Round(at.x), Mathf.Round(at.y));
+		s_ui[finger] = (part, UICamera.lastEventPosition, false);
+		part.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// A finger put down, moved or lifted at x,y (screen pixels) in the coming frame. One on a part of a screen moves
+	// there with OnDrag(delta) to the part's components, and is lifted with OnPress(false), then OnClick if it did not drag.
 	static void Touch(int finger, TouchPhase phase, string at)
 	{
+		if (s_ui.TryGetValue(finger, out var ui))
+		{
+			Vector2 to = null == at ? ui.at : (Vector2)Arg(null, typeof(Vector2), at);
+			UICamera.lastEventPosition = to;
+			if (to != ui.at)
+				ui.part.SendMessage("OnDrag", to - ui.at, SendMessageOptions.DontRequireReceiver);
+			s_ui[finger] = (ui.part, to, ui.drag || to != ui.at);
+			if (TouchPhase.Ended != phase)
+				return;
+			s_ui.Remove(finger);
+			ui.part.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (!ui.drag && to == ui.at)
+				ui.part.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return;
+		}
 		Vector2 pos = (Vector2)Arg(null, typeof(Vector2), at);
 		if ((TouchPhase.Began != phase) != s_touch.ContainsKey(finger))
 			throw new ArgumentException(at);

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (EventDelegate): a callback given as a delegate or as (MonoBehaviour target, method name); Execute calls it (the named method by reflection).
+// Stand-in for NGUI (EventDelegate): a callback given as a delegate or as (MonoBehaviour target, method name[, parameters]); Execute calls it (the named method by reflection).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -11,6 +11,7 @@ public class EventDelegate
 
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
+	[SerializeField] UnityEngine.Object[] mParameters;
 
 	Callback mCachedCallback;
 	public bool oneShot = false;
@@ -18,6 +19,8 @@ public class EventDelegate
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { Set(call); }
 	public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
+	// the method takes the parameters the prefab gives it (its parts)
+	public EventDelegate(MonoBehaviour target, string methodName, UnityEngine.Object[] parameters) { Set(target, methodName); mParameters = parameters; }
 
 	public MonoBehaviour target
 	{
@@ -88,10 +91,10 @@ public class EventDelegate
 		MethodInfo mi = null;
 		for (Type t = mTarget.GetType(); null != t && null == mi; t = t.BaseType)
 		{
-			mi = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+			mi = Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), m => mMethodName == m.Name && (null == mParameters ? 0 : mParameters.Length) == m.GetParameters().Length);
 		}
 		if (null == mi) return false;
-		mi.Invoke(mTarget, null);
+		mi.Invoke(mTarget, mParameters);
 		return true;
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (controls): buttons, toggle, input, progress bar, play-sound and text list; they keep their values and fire their EventDelegate lists.
+// Stand-in for NGUI (controls): buttons, event trigger, toggle, input, progress bar, play-sound and text list; they keep their values and fire their EventDelegate lists.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -105,6 +105,32 @@ public class UIButton : UIButtonColor
 	public virtual void OnClick()
 	{
 		if (null != current || !isEnabled) return;
+		current = this;
+		try { EventDelegate.Execute(onClick); }
+		finally { current = null; }
+	}
+}
+
+// Runs its lists on the touch's messages to its object: press, release and click.
+public class UIEventTrigger : MonoBehaviour
+{
+	public static UIEventTrigger current;
+
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	void OnPress(bool pressed)
+	{
+		if (null != current) return;
+		current = this;
+		try { EventDelegate.Execute(pressed ? onPress : onRelease); }
+		finally { current = null; }
+	}
+
+	void OnClick()
+	{
+		if (null != current) return;
 		current = this;
 		try { EventDelegate.Execute(onClick); }
 		finally { current = null; }
