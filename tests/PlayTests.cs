@@ -441,4 +441,17 @@ public class PlayTests
 		Assert.True(Game.Run(() => my.likePoint == like + 5, 60));
 		Assert.Null(Play.like.Find(901));
 	}
+	// J39: an emotion ends when the animator is back in a state tagged "Ready" (the emotion
+	// controller's states): the practice dummy cries when hit and then walks on.
+	[Fact]
+	public void DummysCryEnds_ItWalksOn()
+	{
+		SAObjectPlayer my = StartMatch(3);
+		SAObjectPractice dummy = ((SAMapPractice)Play.map).FindPractice(0).obj;
+		dummy.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, my.csvWeapon.defaultAttackID.value, 0, 0, 1, 0, true, Now, false, 0, 0);
+		Assert.True(dummy.playEmotion);
+		Assert.True(Game.Run(() => false == dummy.playEmotion, 60), "the cry did not end");
+		Vector3 pos = dummy.tmCache.position;
+		Assert.True(Game.Run(() => pos != dummy.tmCache.position, 150), "the dummy stands still");
+	}
 }

@@ -310,6 +310,8 @@ namespace UnityEngine.Internal
 			if (!b.m_live)
 				return;
 			b.m_live = false;
+			if (b is Animator)
+				((Animator)b).Rebind();	// as Unity's, a deactivated animator starts again from its default state
 			MonoBehaviour mb = b as MonoBehaviour;
 			if (mb != null)
 				Messages.Call(mb, "OnDisable");

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine animation): Animator keeps its parameters and current state; normalizedTime runs with Time and speed. No controller graph is run.
+// Stand-in for the Unity engine (UnityEngine animation): Animator keeps its parameters and current state; normalizedTime runs with Time and speed. Of the controller graph only its states' tags, the triggers that play them and the state each goes on to at its end are run (a ".controller" file in Resources).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -8,6 +8,8 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+		// The states, one a line of its ".controller" file: "state tag trigger next" ("-" for none): its tag, the trigger that plays it, the state it goes on to when played once; the first is the default state.
+		internal string[][] m_states = new string[0][];
 	}
 
 	public class AnimationClip : Object
@@ -64,7 +66,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
 			get { return m_controller; }
-			set { m_controller = value; m_state = ""; m_stateTime = 0f; m_lastClock = -1; }
+			set { m_controller = value; Rebind(); }
 		}
 
 		// Unity's Animator.StringToHash is the CRC-32 of the name.
@@ -79,7 +81,7 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { m_triggers.Add(id); }
+		public void SetTrigger(int id) { string[] s = State(null, id); if (s != null) Play(s[0]); else m_triggers.Add(id); }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { m_triggers.Remove(id); }
 		public void SetBool(string name, bool v) { m_bools[StringToHash(name)] = v; }
@@ -105,10 +107,16 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, 0f); }
 		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
 		public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
-		public void Rebind() { m_state = ""; m_stateTime = 0f; m_lastClock = -1; }
+		public void Rebind() { m_state = m_controller != null && m_controller.m_states.Length > 0 ? m_controller.m_states[0][0] : ""; m_stateTime = 0f; m_lastClock = -1; }
 		public void Update(float deltaTime) { Advance(); m_stateTime += deltaTime * speed / StateLength(); }
 		public bool IsInTransition(int layerIndex) => false;
 
+		// The controller's state of that name, or the one that trigger plays.
+		string[] State(string name, int trigger)
+		{
+			if (m_controller != null) foreach (string[] s in m_controller.m_states) if (s[0] == name || StringToHash(s[2]) == trigger) return s;
+			return null;
+		}
 		float StateLength()
 		{
 			AnimationClip c = Clip();
@@ -127,13 +135,17 @@ namespace UnityEngine
 			if (m_lastClock >= 0 && now > m_lastClock && enabled && gameObject != null && gameObject.activeInHierarchy)
 				m_stateTime += (float)(now - m_lastClock) * speed / StateLength();
 			m_lastClock = now;
+			string[] s = State(m_state, 0);
+			if (s != null && "-" != s[3] && 1f <= m_stateTime) { m_state = s[3]; m_stateTime = 0f; }
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Advance();
 			int h = StringToHash(m_state);
 			AnimationClip c = Clip();
-			return new AnimatorStateInfo { m_name = m_state, m_tag = "", shortNameHash = h, fullPathHash = StringToHash("Base Layer." + m_state), tagHash = 0, normalizedTime = m_stateTime, length = StateLength(), speed = speed, loop = c != null && c.isLooping };
+			string[] s = State(m_state, 0);
+			string tag = s != null && "-" != s[1] ? s[1] : "";
+			return new AnimatorStateInfo { m_name = m_state, m_tag = tag, shortNameHash = h, fullPathHash = StringToHash("Base Layer." + m_state), tagHash = StringToHash(tag), normalizedTime = m_stateTime, length = StateLength(), speed = speed, loop = c != null && c.isLooping };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
