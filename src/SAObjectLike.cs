@@ -221,7 +221,9 @@ public class SAObjectLike : SAObject
 							}
 						}
 
-						if( null == m_coroutineNotify && notifyTimestamp <= GSingletonPun<GPhotonManager>.Inst.timeStamp )
+						// A like just collected (with one player in the room its RPC runs at once) is
+						// already back in the pool, inactive: no blinking for it.
+						if( false == IsExit && null == m_coroutineNotify && notifyTimestamp <= GSingletonPun<GPhotonManager>.Inst.timeStamp )
 						{
 							m_coroutineNotify	= StartCoroutine( OnDestroyNotify() );
 						}

@@ -441,6 +441,7 @@ public class PlayTests
 		Assert.True(Game.Run(() => my.likePoint == like + 5, 60));
 		Assert.Null(Play.like.Find(901));
 	}
+
 	// J39: an emotion ends when the animator is back in a state tagged "Ready" (the emotion
 	// controller's states): the practice dummy cries when hit and then walks on.
 	[Fact]
@@ -453,5 +454,24 @@ public class PlayTests
 		Assert.True(Game.Run(() => false == dummy.playEmotion, 60), "the cry did not end");
 		Vector3 pos = dummy.tmCache.position;
 		Assert.True(Game.Run(() => pos != dummy.tmCache.position, 150), "the dummy stands still");
+	}
+
+	// J36: a like another player picks up in its last 3 s (with one player in the room the pick-up
+	// RPC runs at once and the like is back in the pool) starts no blinking on the inactive like.
+	[Fact]
+	public void LikeTakenInItsLastSeconds_NoCoroutineOnThePooledLike()
+	{
+		SAObjectPlayer my = StartMatch(2);
+		SAObjectPlayer other = Enemy(my);
+		Alone(my, other);
+		PlaceInFront(my, other, 10f);
+		string error = null;
+		Application.LogCallback log = (text, stack, type) => { if (LogType.Error == type && text.Contains("item_like")) error = text; };
+		Application.logMessageReceived += log;
+		Play.like.Add(903, other.tmCache.position, other.tmCache.position, Quaternion.identity, 5, Now + 2000);
+		bool taken = Game.Run(() => null == Play.like.Find(903), 60);
+		Application.logMessageReceived -= log;
+		Assert.True(taken);
+		Assert.Null(error);
 	}
 }
