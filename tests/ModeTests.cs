@@ -121,7 +121,7 @@ public class ModeTests
 		Assert.Equal(SAMapObjectDefence.E_STATE.Hide, tower.state);
 		// the AI players stand by: fighting, they would hit the tower and the enemy placed at it
 		foreach (var pair in PM.aiPlayer.hashPlayer)
-			PM.FindObjectPlayer(pair.Key).objectAI.enabled = false;
+			PM.FindObjectPlayer(pair.Key).objectAI.enabled = PM.FindObjectPlayer(pair.Key).enabled = false;
 		Assert.True(Game.Run(() => 0 < enemy.hp, 300), "enemy not alive");
 		int hp = enemy.hp;
 
@@ -201,7 +201,7 @@ public class ModeTests
 		int seedBase = Photon.roomUpdateTimestamp;
 		// the AI players stand by: fighting, they would end the match before the rooms are all sealed
 		foreach (var pair in PM.aiPlayer.hashPlayer)
-			PM.FindObjectPlayer(pair.Key).objectAI.enabled = false;
+			PM.FindObjectPlayer(pair.Key).objectAI.enabled = PM.FindObjectPlayer(pair.Key).enabled = false;
 		// the local player is kept out of it: full HP, in a room that is neither sealed nor picked
 		s_keep = () =>
 		{

@@ -149,6 +149,7 @@ namespace UnityEngine.Internal
 			quitRequested = false;
 			Application.s_isQuitting = false;
 			Time.ResetClock();
+			Input.ResetInputAxes();	// a key pressed before is not seen again when the frame count comes round to its frame
 			SceneManager.ResetState();
 		}
 

@@ -94,7 +94,7 @@ namespace UnityEngine
 		public static void EnqueueTouches(params Touch[] frame) { lock (s_lock) s_touchFrames.Enqueue(frame ?? new Touch[0]); }
 		// Test/host side: touches that stay until changed.
 		public static void SetTouches(params Touch[] touches) { lock (s_lock) { s_touches = touches ?? new Touch[0]; s_touchesQueued = false; s_touchFrame = Time.frameCount; } }
-		public static void ResetInputAxes() { lock (s_lock) { s_axes.Clear(); foreach (Btn b in s_keys.Values) { b.held = false; b.downPending = b.upPending = false; } } }
+		public static void ResetInputAxes() { lock (s_lock) { s_axes.Clear(); s_keys.Clear(); } }
 
 		public static bool GetKey(KeyCode key) { lock (s_lock) { Btn b = Bind(key); return b.held || b.upPending; } }
 		public static bool GetKeyDown(KeyCode key) { lock (s_lock) return Bind(key).downFrame == Time.frameCount; }
