@@ -83,6 +83,10 @@ public class LobbyTests
 		Game.Run(() => false, 90);
 		Assert.Equal(gold + day.amount.value, User.gold);
 		Assert.Equal(1, User.attend.attendCount);
+
+		// Get: the reward counts up, the complete badge's tween ends the popup and marks the day
+		UI<SAUILobbyAttendPopup>().OnClickGetButton();
+		Assert.True(Game.Run(() => false == UI<SAUILobbyAttendPopup>().isShow, 600), "attendance popup did not finish");
 	}
 
 	// J19: one mail claimed from its row, then the rest with claim-all (local claim-all leaves box

@@ -339,6 +339,7 @@ public class ModeTests
 		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 10, 0, true, Photon.timeStamp, false, 0, 0);
 		Game.Run(() => false, 3);
 		Assert.True(UnityEngine.Object.FindObjectsOfType<SAUIPlayDamage>().Length > damages, "no damage number");
+		Assert.True(Game.Run(() => UnityEngine.Object.FindObjectsOfType<SAUIPlayDamage>().Length == damages, 60), "damage number not back in the pool");
 		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 		Assert.True(Game.Run(() => UI<SAUIPlayMessageKill>().isShow, 60), "no kill line");
 		Assert.Equal(1, PM.GetCountInfo(PM.hashKillCount, my.index));
