@@ -801,6 +801,9 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 		{
 			obj.LoadWeapon(weaponID, weaponLevel);
 		}
+		// the name, HP and MP bar over the player, shown as the player's gauge is (hidden with
+		// the player's release, so the pooled widget goes back to the pool)
+		obj.uiName.Show(true, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Default);
 
 		// 결과 화면용 정보
 		S_PlayerInfo info = null;

@@ -335,6 +335,7 @@ public class ModeTests
 		foreach (var pair in PM.aiPlayer.hashPlayer)
 			if (null == ai && 0 < PM.FindObjectPlayer(pair.Key).hp)
 				ai = PM.FindObjectPlayer(pair.Key);
+		Assert.True(my.uiName.isShow && ai.uiName.isShow, "no name bar over the players");
 		int damages = UnityEngine.Object.FindObjectsOfType<SAUIPlayDamage>().Length;
 		ai.SetDamage(SAObject.E_OBJECT.Player, my.index, my.csvChar.id.value, 0, 0, 0, 10, 0, true, Photon.timeStamp, false, 0, 0);
 		Game.Run(() => false, 3);
