@@ -49,7 +49,7 @@ namespace UnityEngine
 			if (other == null)
 				return IsNullObject(this);
 			Object o = other as Object;
-			if (o == null)
+			if (ReferenceEquals(o, null))
 				return false;
 			return this == o;
 		}
