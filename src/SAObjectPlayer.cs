@@ -231,6 +231,8 @@ public class SAObjectPlayer : SAObject
 			if( null == value && null != m_uiEmoticon )
 			{
 				m_uiEmoticon.Show( false, GUIBase.E_POPUP_TYPE.Total, GUIBase.E_SHOW_TYPE.Hide );
+				// hidden between emotions (visible false), the Show above changes nothing: back to the pool
+				m_uiEmoticon.isUsed = false;
 				m_uiEmoticon = null;
 			}
 		}

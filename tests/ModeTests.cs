@@ -365,10 +365,12 @@ public class ModeTests
 		Assert.False(UI<SAUIPlayInput>().isShow);
 		SAObjectSync sync = Photon.objMyPlayer as SAObjectSync;
 		Assert.True(Game.Run(() => sync.inGameReward, 60), "result not sent");
+		SAUIPlayEmoticon emoticon = my.uiEmoticon;
 		UI<SAUIPlayResult>().OnClickExit();
 		Assert.True(Game.Wait(() => "SceneTemp" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, 30), "SceneTemp not reached");
 		Assert.True(Game.Wait(() => "SceneLobby" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name && null != Game.Find<SASceneLobby>(), 60), "lobby not reached");
 		Assert.False(Photon.inRoom);
+		Assert.False(emoticon.isUsed, "the player's emoticon widget not back in the pool");
 	}
 
 	static SATutorialManager Tutorial { get { return GSingletonMono<SATutorialManager>.Inst; } }
