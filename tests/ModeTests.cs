@@ -373,6 +373,21 @@ public class ModeTests
 		Assert.False(emoticon.isUsed, "the player's emoticon widget not back in the pool");
 	}
 
+	/// <summary>The battle school joined: an account that has played the practice tutorial (as the login sets it up
+	/// from its TutorialStep) chooses the survival mode in the lobby's mode select.</summary>
+	static SAUISceneLobby BattleSchool()
+	{
+		Game.Match(3);
+		UI<SAUIPlayStatus>().OnClickPracticeExit();
+		Tutorial.Init();
+		Tutorial.AddComplete(1);
+		SAUISceneLobby lobby = UI<SAUISceneLobby>();
+		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
+		UI<SAUIModeSelectSurvival>().OnClickSelect();
+		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapBlackout && null != PM.myPlayer && UI<SAUIPlayInput>().isShow, 60), "battle school not joined");
+		return lobby;
+	}
+
 	static SATutorialManager Tutorial { get { return GSingletonMono<SATutorialManager>.Inst; } }
 
 	/// <summary>The tutorial's progress line as its screen shows it, waited for over frames.</summary>
@@ -485,15 +500,7 @@ public class ModeTests
 	[Fact]
 	public void Tutorial_BattleSchoolSummonAndMonster()
 	{
-		// an account that has played the practice tutorial, as the login sets it up from its TutorialStep
-		Game.Match(3);
-		UI<SAUIPlayStatus>().OnClickPracticeExit();
-		Tutorial.Init();
-		Tutorial.AddComplete(1);
-		SAUISceneLobby lobby = UI<SAUISceneLobby>();
-		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
-		UI<SAUIModeSelectSurvival>().OnClickSelect();
-		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapBlackout && null != PM.myPlayer && UI<SAUIPlayInput>().isShow, 60), "battle school not joined");
+		BattleSchool();
 		Assert.True(Tutorial.isPlay);
 		SAObjectPlayer my = PM.myPlayer;
 		Assert.Equal(1002, my.csvWeapon.id.value);
@@ -519,14 +526,7 @@ public class ModeTests
 	[Fact]
 	public void Tutorial_BattleSchoolKeepsRoomsOpen_LeftThroughResultStops()
 	{
-		Game.Match(3);
-		UI<SAUIPlayStatus>().OnClickPracticeExit();
-		Tutorial.Init();
-		Tutorial.AddComplete(1);
-		SAUISceneLobby lobby = UI<SAUISceneLobby>();
-		Assert.True(Game.Wait(() => null != Game.Find<SASceneLobby>() && SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 60), "mode select not reached");
-		UI<SAUIModeSelectSurvival>().OnClickSelect();
-		Assert.True(Game.Wait(() => null != SAScenePlay.g_inst && PM.map is SAMapBlackout && null != PM.myPlayer && UI<SAUIPlayInput>().isShow, 60), "battle school not joined");
+		SAUISceneLobby lobby = BattleSchool();
 		SAMapBlackout map = PM.map as SAMapBlackout;
 		Assert.False(PlayerLoop(() => -1 != map.selectRoomIndex, 600), "a room picked to close");
 
