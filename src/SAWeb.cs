@@ -227,7 +227,8 @@ public static class SAWeb
 
 	/// <summary>
 	/// BoxOpen: the box in slot Index opens AD_BOX_OPEN_DEC_TIME minutes sooner (its timer starts if it
-	/// was not running). FreeBox: the ad box of the shop is granted (AbortReward) and shown.
+	/// was not running); once no box counts down, its box-done notice goes, as OpenBox removes it.
+	/// FreeBox: the shop's piece confirm closes and the ad box of the shop is granted (AbortReward) and shown.
 	/// Quest: the daily quest is changed or one more is added (DailyQuest).
 	/// </summary>
 	private static void _ApplyADEnd(NetBase.ADEnd.Ack ack)
@@ -247,6 +248,8 @@ public static class SAWeb
 
 					int nDecMin = (int)GSingleton<SACSVManager>.Inst.config.GetData(SACSVConfig.E_TYPE.AD_BOX_OPEN_DEC_TIME);
 					userManager.AddBox(ack.Index, box.arenaGrade, box.boxGrade, true, box.dtOpenTime.AddMinutes(-nDecMin), true);
+					if(false == userManager.IsOpenBoxStart())
+						GSingletonMono<SANotificationManager>.Inst.RemoveBox();
 					++userManager.adOpenBoxLimit;
 
 					SAUIBoxInfo uiBoxInfo = GSingletonMono<GUIManager>.Inst.Get<SAUIBoxInfo>();
@@ -258,6 +261,7 @@ public static class SAWeb
 			case NetBase.E_AD_GROUP.FreeBox:
 				{
 					userManager.SetShopPieceBuyComplete(ack.Index);
+					GSingletonMono<GUIManager>.Inst.Get<SAUILobbyShopConfirm>().Show(false, GUIBase.E_POPUP_TYPE.Total);
 
 					NetBase.BoxRewards rewards = ack.AbortReward;
 					if(null == rewards)

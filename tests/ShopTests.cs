@@ -173,6 +173,7 @@ public class ShopTests
 		ClickThroughBox();
 		Assert.True(User.gold > gold);
 		Assert.True(ad.data.buyComplete);
+		Assert.False(UI<SAUILobbyShopConfirm>().isShow, "ad slot's confirm left open");
 
 		SAUILobbyShopPieceItem paid = PieceTile(2);
 		Assert.Equal(SAUILobbyShopPieceItem.E_BUY_TYPE.Price, paid.buyType);
@@ -221,6 +222,7 @@ public class ShopTests
 		Assert.True(info.isShow);
 		Assert.Equal(Mathf.CeilToInt(seconds / 60f / config.GetData(SACSVConfig.E_TYPE.CRITERIA_MIN) * config.GetData(SACSVConfig.E_TYPE.CASH_PER_MIN)).ToString(), info.uiLabelOpenCash.text);
 		info.OnClickOpen();
+		string notice = (string)Newtonsoft.Json.Linq.JObject.Parse(PlayerPrefs.GetString("NOTIFICATION_BOX"))["id"];
 		Assert.False(info.isShow);
 		Assert.True(User.GetBoxData(0).isOpen);
 		Assert.InRange(User.GetBoxData(0).leftTime, seconds - 5, seconds);
@@ -231,6 +233,7 @@ public class ShopTests
 		info.OnClickAds();
 		Assert.True(Game.Wait(() => 1 == User.adOpenBoxLimit), "ad did not cut the time");
 		Assert.True(0 >= User.GetBoxData(0).leftTime);
+		Assert.False(VELROBEXNotificationManager.Inst.TryGet(notice, out _), "box-done notice left after the ad");
 		Assert.True(Game.Wait(() => false == info.isShow && SAUIRewardBoxItem.E_BOX_TYPE.Openable == slot.type, 5), "finished box not shown openable");
 
 		int gold = User.gold, pieces = CharPieces() + WeaponPieces();
