@@ -404,7 +404,8 @@ public class PlayTests
 		Assert.True(Game.Run(() => null != box.objItemBox, 30));
 		MoveTo(my, box.position + Vector3.left * 5f);
 		Frames(5);
-		box.objItemBox.hp = 1;
+		Assert.InRange(box.objItemBox.maxHP, 2, 5);	// table hp is a hit count: a few hits break it
+		for (int i = 1; i < box.objItemBox.maxHP; ++i) box.objItemBox.SetDamage(SAObject.E_OBJECT.Player, my.index, my.id, 0, 0, 0, 10, 0, true, 0, false, 0, 0);
 		GSingletonMono<SAPlayFuncManager>.Inst.itemBoxItemID = 4;
 		box.objItemBox.SetDamage(SAObject.E_OBJECT.Player, my.index, my.id, 0, 0, 0, 10, 0, true, 0, false, 0, 0);
 		Assert.True(Game.Run(() => 4 == box.itemID, 30));
