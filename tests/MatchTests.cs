@@ -59,6 +59,10 @@ public class MatchTests
 		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.ModeSelect == lobby.menu && false == lobby.isTweening, 10));
 		UI<SAUIModeSelectTeam>().OnClickPractice();
 		Assert.True(Game.Wait(() => SAUISceneLobby.E_MENU.SettingRoom == lobby.menu && false == lobby.isTweening, 30), "wait room not reached");
+		// the skill list shows its skills' names
+		SAUISkillItem[] skills = UI<SAUIWaitRoomSkillList>().GetComponentsInChildren<SAUISkillItem>();
+		Assert.Equal(3, skills.Length);
+		Assert.All(skills, s => Assert.Equal(Localization.Get(s.csv.name.value), s.uiLocalizeName.GetComponent<UILabel>().text));
 
 		SAUIWaitRoomSelect select = UI<SAUIWaitRoomSelect>();
 		int first = select.charID, other = 0;

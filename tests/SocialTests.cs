@@ -67,6 +67,10 @@ public class SocialTests
 		{
 			Menu().OnClickFriend();
 			Assert.True(Game.Wait(() => UI<SAUIFriend>().isShow));
+			// a name nobody has shows the "nobody" text
+			UI<SAUIFriend>().uiInputSearch.value = "Nobody";
+			UI<SAUIFriend>().OnClickSearch();
+			Assert.True(Game.Wait(() => UI<SAUIFriendSearch>().uiLocalizeNobody.gameObject.activeSelf && Localization.Get("TEXT_FRIEND_SEARCH_NOBODY") == UI<SAUIFriendSearch>().uiLocalizeNobody.GetComponent<UILabel>().text));
 
 			Search(bob.Nick).OnClickRequest();
 			Assert.True(Game.Wait(() => Friends.listRequest.Contains(bob.Uid)));
@@ -345,6 +349,10 @@ public class SocialTests
 
 		UI<SAUILobbyState>().OnClickArenaGrade();
 		Assert.True(Game.Wait(() => UI<SAUILobbyArenaGrade>().isShow));
+		// its cards show their names
+		SAUICardItem[] cards = UI<SAUILobbyArenaGrade>().uiGrid.GetComponentsInChildren<SAUICardItem>();
+		Assert.NotEmpty(cards);
+		Assert.All(cards, c => Assert.NotEmpty(c.uiLocalizeName.GetComponent<UILabel>().text));
 		Assert.Equal(GSingleton<SACSVManager>.Inst.arenaGrade.hashList.Count, UI<SAUILobbyArenaGrade>().uiGrid.GetComponentsInChildren<SAUILobbyArenaGradeItem>(true).Length);
 
 		NetBase.Event ev = new NetBase.Event();

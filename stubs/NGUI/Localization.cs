@@ -230,6 +230,8 @@ public static class Localization
 }
 
 // Puts Localization.Get(key) on the UILabel (or UIInput / UISprite) of its object, on enable and on a language change.
+// It sits on the widget it localizes (NGUI's requires a UIWidget): here a label, so a blank part made for a UILocalize field shows its text.
+[RequireComponent(typeof(UILabel))]
 public class UILocalize : MonoBehaviour
 {
 	public string key;
