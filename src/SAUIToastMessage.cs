@@ -65,13 +65,14 @@ public class SAUIToastMessage : GUIBase
 	{
         GSingletonMono<GSoundManager>.Inst.Add(GSingleton<SACSVManager>.Inst.systemSound.GetData(SACSVSystemSound.E_ID.SYSTEM_MESSGE), false);
 
+		// Stops a pending hide from an earlier toast, so a new message gets its full duration. It comes
+		// before base.Show, which answers false for a toast already shown (it stays so after its fade-out).
+		base.CancelInvoke("_OnInvokeDuration");
+
         if(false == base.Show(IsShow, ePopup, eType))
 		{
 			return	false;
 		}
-		
-		// Stops a pending hide from an earlier toast, so a new message gets its full duration.
-		base.CancelInvoke("_OnInvokeDuration");
 		
 		return	true;
 	}

@@ -81,12 +81,18 @@ public class FrameworkTests
 		Assert.False(box.isShow);
 
 		SAUIToastMessage toast = UI.Get<SAUIToastMessage>();
-		EventDelegate.Add(toast.tweenAlpha.onFinished, toast.OnEndTweenAlpha); // the prefab's wiring
 		toast.Show("TEXT_CREATE_ROOM_FAILED");
 		Assert.True(toast.isShow);
 		Assert.Equal("Create room failed", toast.uiLabelMessage.text);
 		Assert.True(UI.IsEmptyList());
+		// it fades in; a second toast shown as the first's time runs out fades in and gets its own time, then slides and fades out
+		Assert.True(Game.Run(() => 1f == toast.nguiPanel.alpha, 45));
+		Game.Run(() => false, (int)((toast.duration - 0.5f) * 30));
+		toast.Show("TEXT_CREATE_ROOM_FAILED");
+		Assert.True(Game.Run(() => 1f == toast.nguiPanel.alpha, 45));
 		Assert.True(Game.Run(() => AnimationOrTween.Direction.Reverse == toast.tweenAlpha.direction, (int)((toast.duration + 2f) * 30)));
+		Assert.True(Game.Run(() => 50f < toast.tmCache.localPosition.y, 45));
+		Assert.True(Game.Run(() => 0f == toast.nguiPanel.alpha, 45));
 	}
 
 	// J45: the saved BGM mute holds from the start (intro loads it, login's title BGM plays muted);
