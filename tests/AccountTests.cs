@@ -52,7 +52,9 @@ public class AccountTests
 		option.OnClickSFX();
 		option.uiToggleAutoTarget.value = false;
 		option.OnClickAutoTarget();
-		option.OnClickAutoTargetObject();
+		Game.Run(() => false, 1);
+		option.uiToggleAutoTargetObject.SendMessage("OnClick");
+		Assert.False(option.uiToggleAutoTargetEnemy.value, "the auto-target toggles are no group");
 		Assert.True(GSoundManager.Inst.bgmMute);
 		Assert.All(GSoundManager.Inst.hashList[GSoundManager.Inst.bgm], sound => Assert.True(sound.audioSource.mute));
 		Assert.True(GSoundManager.Inst.sfxMute);
