@@ -412,14 +412,17 @@ public static class Host
 		{
 			Vector2 to = null == at ? ui.at : (Vector2)Arg(null, typeof(Vector2), at);
 			UICamera.lastEventPosition = to;
-			if (to != ui.at)
+			// as NGUI, a touch's events go to active objects only (not to a screen hidden while the finger is down)
+			bool active = null != ui.part && ui.part.activeInHierarchy;
+			if (to != ui.at && active)
 				ui.part.SendMessage("OnDrag", to - ui.at, SendMessageOptions.DontRequireReceiver);
 			s_ui[finger] = (ui.part, to, ui.drag || to != ui.at);
 			if (TouchPhase.Ended != phase)
 				return;
 			s_ui.Remove(finger);
-			ui.part.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			if (!ui.drag && to == ui.at)
+			if (active)
+				ui.part.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (active && !ui.drag && to == ui.at)
 				ui.part.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return;
 		}

@@ -100,6 +100,18 @@ public class ModeTests
 		Assert.Equal(red, PM.GetScore(PunTeams.Team.red));
 		Assert.Equal(csvMap.atennaHP.value + PM.GetAntennaIncHP(PunTeams.Team.red), antRed.objAntenna.hp);
 		Assert.Equal(repairEnd - 5000 + 300, antRed.objAntenna.createTimestamp);
+
+		// the match ends with a finger down on the attack button, lifted on the result: nothing goes to the hidden controls
+		System.Reflection.MethodInfo touch = typeof(Host).GetMethod("Touches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		touch.Invoke(null, new object[] { "touch 0 down SAUIPlayInput tmSkillButton[0]".Split(' ') });
+		Photon.SetRoomProperties(SAProperties.WinTeam, (int)PunTeams.Team.blue, false);
+		Assert.True(Game.Run(() => UI<SAUIPlayResult>().isShow, 150), "no result");
+		string error = null;
+		Application.LogCallback log = (text, stack, type) => { if (LogType.Error == type) error = text; };
+		Application.logMessageReceived += log;
+		touch.Invoke(null, new object[] { "touch 0 up 840,160".Split(' ') });
+		Application.logMessageReceived -= log;
+		Assert.Null(error);
 	}
 
 	/// <summary>
