@@ -451,9 +451,11 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 					if(string.IsNullOrEmpty(ack.FriendUid))
 						break;
 
+					// Also a request refused or cancelled by the other side: the screen's RemoveItem takes the
+					// row off its tab as well (and recounts that tab), where the lists alone left it shown.
 					friendManager.RemoveList(friendManager.listFriend, ack.FriendUid);
-					friendManager.RemoveList(friendManager.listResponse, ack.FriendUid);
-					friendManager.RemoveList(friendManager.listRequest, ack.FriendUid);
+					GSingletonMono<GUIManager>.Inst.Get<SAUIFriend>().RemoveItem(SAUIFriendItem.E_TYPE.Response, ack.FriendUid);
+					GSingletonMono<GUIManager>.Inst.Get<SAUIFriend>().RemoveItem(SAUIFriendItem.E_TYPE.Request, ack.FriendUid);
 					_UpdateFriend(SAUIFriendItem.E_TYPE.Friend);
 				}
 				break;

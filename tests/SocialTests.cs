@@ -99,6 +99,7 @@ public class SocialTests
 		using (Peer bob = new Peer(server, "Rob" + Environment.TickCount % 100000))
 		using (Peer carol = new Peer(server, "Cat" + Environment.TickCount % 100000))
 		{
+			bob.Connect();
 			Menu().OnClickFriend();
 			Assert.True(Game.Wait(() => UI<SAUIFriend>().isShow));
 			UI<SAUIFriend>().OnClickResponse();
@@ -106,9 +107,14 @@ public class SocialTests
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
 			SAUIFriendItem row = null;
 			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			bob.Call("FriendRequestRemove", new JObject { ["TargetUid"] = SAWeb.UID });
+			Assert.True(Game.Wait(() => false == Friends.listResponse.Contains(bob.Uid) && null == Row(UI<SAUIFriend>().uiGridResponse, bob.Uid)), "a cancelled request stayed");
+			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
+			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
 			row.OnClickRefuse();
 			Assert.True(Game.Wait(() => false == Friends.listResponse.Contains(bob.Uid)));
 			Assert.Empty((JArray)bob.Call("FriendList", new JObject())["ReqList"]);
+			Assert.True(Game.Wait(() => 1 == bob.Count("FriendDeleteNotify")), "the asker was not told of the refusal");
 
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
 			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));

@@ -454,7 +454,9 @@ namespace SAServer
 						string t = (string)req["TargetUid"];
 						me.Received.Remove(t ?? string.Empty);
 						Account target = FindUid(t);
-						if(null != target) target.Sent.Remove(me.Uid);
+						// The asker is told as a friend deleted is: the game's handler takes the uid out of its sent list too.
+						if(null != target && target.Sent.Remove(me.Uid))
+							Program.Relay.Notify(target.Uid, "FriendDeleteNotify", new { FriendUid = me.Uid });
 						return Ok();
 					}
 				case "FriendRequestRemove":
@@ -462,7 +464,9 @@ namespace SAServer
 						string t = (string)req["TargetUid"];
 						me.Sent.Remove(t ?? string.Empty);
 						Account target = FindUid(t);
-						if(null != target) target.Received.Remove(me.Uid);
+						// The one asked is told as for a refusal (FriendDeleteNotify takes the uid out of the received list).
+						if(null != target && target.Received.Remove(me.Uid))
+							Program.Relay.Notify(target.Uid, "FriendDeleteNotify", new { FriendUid = me.Uid });
 						return Ok();
 					}
 				case "FriendDelete":
