@@ -71,6 +71,9 @@ public class SocialTests
 			UI<SAUIFriend>().uiInputSearch.value = "Nobody";
 			UI<SAUIFriend>().OnClickSearch();
 			Assert.True(Game.Wait(() => UI<SAUIFriendSearch>().uiLocalizeNobody.gameObject.activeSelf && Localization.Get("TEXT_FRIEND_SEARCH_NOBODY") == UI<SAUIFriendSearch>().uiLocalizeNobody.GetComponent<UILabel>().text));
+			UI<SAUIFriendSearch>().uiInputNick.value = string.Empty;
+			UI<SAUIFriendSearch>().OnClickSearch();
+			Assert.True(Game.Wait(() => UI<SAUIFriendSearch>().uiLocalizeNobody.gameObject.activeSelf), "an empty search found someone");
 
 			Search(bob.Nick).OnClickRequest();
 			Assert.True(Game.Wait(() => Friends.listRequest.Contains(bob.Uid)));

@@ -504,7 +504,8 @@ namespace SAServer
 				case "UserSearch":
 					{
 						string nick = (string)req["TargetNick"];
-						Account target = m_ByUid.Values.FirstOrDefault(o => string.Equals(o.Nick, nick, StringComparison.OrdinalIgnoreCase));
+						// An account with no nickname yet is not found by an empty search.
+						Account target = string.IsNullOrEmpty(nick) ? null : m_ByUid.Values.FirstOrDefault(o => string.Equals(o.Nick, nick, StringComparison.OrdinalIgnoreCase));
 						if(null == target)
 							return Err("not_found_user");
 						return Ok(new { Summary = _Summary(target) });
