@@ -28,7 +28,7 @@ public class SAUIFriendItemBase : GUIBase {
 
 	/// <summary>
 	/// Setting uid looks the data up at once. If it is not there yet, the row polls every 0.1 s
-	/// until it appears. The IsInvoking check keeps repeated uid sets from stacking pollers.
+	/// until it appears or the row is hidden. The IsInvoking check keeps repeated uid sets from stacking pollers.
 	/// </summary>
 	public string uid {
 		get {
@@ -130,7 +130,20 @@ public class SAUIFriendItemBase : GUIBase {
 
 
 	/// <summary>
-	/// Polled by InvokeRepeating until the data is found, then the polling is cancelled.
+	/// A row put away (hidden, back in the pool) stops asking for its player's data: the poll
+	/// outlived the row, and after a lost server its UserSummary from the login scene on ended
+	/// each new session again.
+	/// </summary>
+	public override bool Show( bool IsShow, E_POPUP_TYPE ePopup, E_SHOW_TYPE eType = E_SHOW_TYPE.Hide ) {
+		if( false == IsShow ) {
+			CancelInvoke( "_OnInvokeRequest" );
+		}
+		return base.Show( IsShow, ePopup, eType );
+	}
+
+	/// <summary>
+	/// Polled by InvokeRepeating until the data is found or the row is hidden, then the polling is
+	/// cancelled.
 	/// </summary>
 	protected virtual void _OnInvokeRequest() {
 

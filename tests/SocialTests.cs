@@ -159,6 +159,10 @@ public class SocialTests
 		SARankManager.S_Data me = GSingletonMono<SARankManager>.Inst.listFriend.Find(d => d.uid == SAWeb.UID);
 		Assert.Equal(1, me.rank);
 		Assert.Equal(User.nickName, me.nickName);
+		// Rows put away stop asking for their player's data (a lost server's UserSummary came on from the login scene).
+		SAUILobbyRankFriendItem[] rows = rank.uiGridFriend.GetComponentsInChildren<SAUILobbyRankFriendItem>();
+		rank.OnClickClose();
+		Assert.All(rows, r => Assert.False(r.IsInvoking("_OnInvokeRequest")));
 	}
 
 	// J22: progress counts only the quest's own target and stops at its count; the reward is
