@@ -163,7 +163,7 @@ public static class Host
 		foreach (GameObject d in door)
 			d.transform.SetParent(doorRoot.transform, false);
 		// the walls round the six rooms (layer "Wall"; centre x, z and size x, z each): what is thrown (a dead
-		// player's weapon items) stops short of them
+		// player's weapon items) stops short of them, and so does a player walking, pushed or moved by a skill
 		foreach (Vector4 w in new Vector4[] { new Vector4(10f, 5.5f, 32f, 1f), new Vector4(10f, -15.5f, 32f, 1f), new Vector4(-5.5f, -5f, 1f, 22f), new Vector4(25.5f, -5f, 1f, 22f) })
 		{
 			GameObject wall = new GameObject("wall");

@@ -184,7 +184,7 @@ public class ModeTests
 	/// <summary>
 	/// J38, J35: a dead player's weapon items land on the room's floor (SAPlayManager.GetFloorPos),
 	/// also where an item lies or someone stands, and inside the walls, so that walking there picks
-	/// them up (the AI players go for them).
+	/// them up (the AI players go for them); the walls hold the players in as well, on the rooms' floors.
 	/// </summary>
 	[Fact]
 	public void Blackout_DroppedWeaponItemsLandOnTheFloor()
@@ -194,6 +194,8 @@ public class ModeTests
 		Assert.Equal(0f, PM.GetFloorPos(at + Vector3.right * 2f, at).y);
 		// thrown towards the map's edge, short of the wall round the rooms (room 0 ends at x -5)
 		Assert.InRange(PM.GetFloorPos(new Vector3(-4f, 0f, -3f), new Vector3(-9f, 0f, -3f)).x, -5f, -4f);
+		// a player pushed (or walking) towards that wall stops short of it, on room 0's floor
+		Assert.Equal(0, (PM.map as SAMapBlackout).GetRoomIndex(PM.myPlayer.GetColliderCastPos(new Vector3(-2f, 0f, -3f), new Vector3(-9f, 0f, -3f), Quaternion.identity, false, true)));
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine physics): colliders and rigidbodies keep what is set on them; Physics.Raycast tests the ray against the live colliders' world bounds (a slab test against the axis-aligned box, no exact shapes); the other queries find no hits.
+// Stand-in for the Unity engine (UnityEngine physics): colliders and rigidbodies keep what is set on them; Physics.Raycast tests the ray against the live colliders' world bounds (a slab test against the axis-aligned box, no exact shapes), and SphereCast, CapsuleCast and BoxCast the shape's box swept the same way (each collider's bounds grown by it); the other queries find no hits.
 using System;
 using System.Collections.Generic;
 
@@ -163,7 +163,7 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; internal set; }
 	}
 
-	// Raycast: the live colliders' world bounds (AABB slab test), nearest first; the other queries answer no hit.
+	// Raycast and the shape casts: the live colliders' world bounds (AABB slab test), nearest first; the other queries answer no hit.
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
@@ -172,7 +172,10 @@ namespace UnityEngine
 		static bool Miss(out RaycastHit hit) { hit = new RaycastHit(); return false; }
 		// The nearest enabled collider of an active object on a layer of the mask whose bounds the ray enters
 		// within maxDistance; as in Unity, a collider the ray starts inside is not hit.
-		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
+		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q) => Cast(origin, Vector3.zero, direction, out hit, maxDistance, layerMask, q);
+		// A shape (its box of half-size `extents` round origin) swept along direction: each collider's bounds grown by
+		// the shape's half-size, hit by the ray from the shape's centre; a collider the shape starts in is not hit.
+		static bool Cast(Vector3 origin, Vector3 extents, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
 		{
 			hit = new RaycastHit();
 			if (direction.sqrMagnitude < 1E-12f) return false;
@@ -183,11 +186,19 @@ namespace UnityEngine
 			{
 				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
 				Bounds b = c.bounds;
-				if (b.extents == Vector3.zero || !Slab(b, origin, dir, out float d, out Vector3 n) || d > maxDistance || (found && d >= hit.distance)) continue;
-				hit = new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = c };
+				if (b.extents == Vector3.zero) continue;
+				Bounds grown = new Bounds(b.center, (b.extents + extents) * 2f);
+				if (!Slab(grown, origin, dir, out float d, out Vector3 n) || d > maxDistance || (found && d >= hit.distance)) continue;
+				hit = new RaycastHit { point = b.ClosestPoint(origin + dir * d), normal = n, distance = d, collider = c };
 				found = true;
 			}
 			return found;
+		}
+		// the half-size of the world box round a box of half-size h turned by q
+		static Vector3 Turned(Quaternion q, Vector3 h)
+		{
+			Vector3 x = q * new Vector3(h.x, 0f, 0f), y = q * new Vector3(0f, h.y, 0f), z = q * new Vector3(0f, 0f, h.z);
+			return new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x), Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
 		}
 		static bool Slab(Bounds b, Vector3 o, Vector3 d, out float dist, out Vector3 normal)
 		{
@@ -229,15 +240,15 @@ namespace UnityEngine
 		public static bool Linecast(Vector3 start, Vector3 end) => false;
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) => false;
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) => Miss(out hitInfo);
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Miss(out hitInfo);
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Miss(out hitInfo);
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask) => Miss(out hitInfo);
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Cast(origin, Vector3.one * radius, direction, out hitInfo, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(origin, Vector3.one * radius, direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(ray.origin, Vector3.one * radius, ray.direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance) => new RaycastHit[0];
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask) => new RaycastHit[0];
-		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Miss(out hitInfo);
-		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Miss(out hitInfo);
+		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => CapsuleCast(point1, point2, radius, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast((point1 + point2) * 0.5f, Vector3.Max(point1 - point2, point2 - point1) * 0.5f + Vector3.one * radius, direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
 		public static RaycastHit[] CapsuleCastAll(Vector3 point1, Vector3 point2, float radius, Vector3 direction, float maxDistance, int layerMask) => new RaycastHit[0];
-		public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask) => Miss(out hitInfo);
+		public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask) => Cast(center, Turned(orientation, halfExtents), direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
 		public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance, int layerMask) => new RaycastHit[0];
 		public static Collider[] OverlapSphere(Vector3 position, float radius) => new Collider[0];
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) => new Collider[0];
