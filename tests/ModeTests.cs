@@ -93,13 +93,20 @@ public class ModeTests
 		int redIndex = AiIndex(PunTeams.Team.red);
 		Assert.Equal(-1, map.GetEnableLikePlace(PM.FindObjectPlayer(redIndex)));
 
-		// a battery cuts the repair time; the antenna comes back with full HP
-		my.SendBatteryInputAntenna(redIndex, 1, 5f);
-		Assert.True(Game.Run(() => repairEnd - 5000 == antRed.repairEndTimestamp, 30), "battery did not cut the repair time");
+		// the repair item the map's item box drops, picked up, is spent by the battery that cuts the repair time by
+		// the item's regen speed; the antenna comes back with full HP
+		SACSVManager csv = GSingleton<SACSVManager>.Inst;
+		int battery = Array.Find(csv.inGameItemBox.GetData(csvMap.itemBoxID.value).itemID, id => 0f < csv.inGameItem.GetData(id.value).regenSpeed.value).value;
+		PM.GetItem(my.index, battery, 0, 0);
+		Assert.True(0 != battery && battery == my.repairItemID, "no repair item in the map's item box, or not carried");
+		int cut = (int)(csv.inGameItem.GetData(battery).regenSpeed.value * 1000f);
+		my.SendBatteryInputAntenna(my.index, 1, cut / 1000f);
+		Assert.True(Game.Run(() => repairEnd - cut == antRed.repairEndTimestamp, 30), "battery did not cut the repair time");
+		Assert.Equal(0, my.repairItemID);
 		Assert.True(Game.Run(() => null != antRed.objAntenna, 450), "antenna not rebuilt");
 		Assert.Equal(red, PM.GetScore(PunTeams.Team.red));
 		Assert.Equal(csvMap.atennaHP.value + PM.GetAntennaIncHP(PunTeams.Team.red), antRed.objAntenna.hp);
-		Assert.Equal(repairEnd - 5000 + 300, antRed.objAntenna.createTimestamp);
+		Assert.Equal(repairEnd - cut + 300, antRed.objAntenna.createTimestamp);
 
 		// the match ends with a finger down on the attack button, lifted on the result: nothing goes to the hidden controls
 		System.Reflection.MethodInfo touch = typeof(Host).GetMethod("Touches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
