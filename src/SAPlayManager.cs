@@ -111,7 +111,8 @@ public partial class SAPlayManager : GSingletonMono<SAPlayManager>
 				{
 					if (null == go.GetComponentInChildren<Animator>())
 						go.AddComponent<Animator>();
-					if (null == go.GetComponentInChildren<Collider>())
+					// a weapon is a model in a player's hand, not a body that stops others
+					if (typeof(SAObjectWeapon) != typeof(T) && null == go.GetComponentInChildren<Collider>())
 						go.AddComponent<CapsuleCollider>();
 				}
 				comp = go.AddComponent<T>();

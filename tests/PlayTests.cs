@@ -70,6 +70,9 @@ public class PlayTests
 		pad.dir = new Vector2(100f, 0f);	// finger dragged to the right
 
 		Vector3 start = my.tmCache.position;
+		// a dead player in the way (its body and the weapon in its hand) does not stop the walk
+		foreach (SAObjectPlayer p in Play.hashPlayer.Values)
+			if (p != my) p.tmCache.position = start + new Vector3(1.5f, 0f, 0f);
 		Assert.True(Game.Run(() => my.tmCache.position.x - start.x > 1f, 120));
 		Assert.True(Mathf.Abs(my.tmCache.position.z - start.z) < 0.1f);
 
