@@ -270,6 +270,7 @@ public class SAUIFriend : GUIBase
 	public void UpdateList(SAUIFriendItem.E_TYPE tab)
 	{
 		_UpdateList(_GetSelTabItem(tab), _GetSelTabData(tab), _GetSelTabGrid(tab), tab);
+		if (m_eTab == tab) { _UpdateTabSelect(); }
 	}
 
 	/// <summary>

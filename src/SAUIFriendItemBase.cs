@@ -130,9 +130,7 @@ public class SAUIFriendItemBase : GUIBase {
 
 
 	/// <summary>
-	/// A row put away (hidden, back in the pool) stops asking for its player's data: the poll
-	/// outlived the row, and after a lost server its UserSummary from the login scene on ended
-	/// each new session again.
+	/// A row put away (hidden, back in the pool) stops asking for its player's data.
 	/// </summary>
 	public override bool Show( bool IsShow, E_POPUP_TYPE ePopup, E_SHOW_TYPE eType = E_SHOW_TYPE.Hide ) {
 		if( false == IsShow ) {

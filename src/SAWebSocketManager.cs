@@ -436,7 +436,7 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 					if(string.IsNullOrEmpty(ack.FriendUid))
 						break;
 
-					friendManager.RemoveList(friendManager.listRequest, ack.FriendUid);
+					GSingletonMono<GUIManager>.Inst.Get<SAUIFriend>().RemoveItem(SAUIFriendItem.E_TYPE.Request, ack.FriendUid);
 					friendManager.AddList(friendManager.listFriend, ack.FriendUid);
 					friendManager.FindData(ack.FriendUid);
 					_UpdateFriend(SAUIFriendItem.E_TYPE.Friend);
@@ -451,8 +451,8 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 					if(string.IsNullOrEmpty(ack.FriendUid))
 						break;
 
-					// Also a request refused or cancelled by the other side: the screen's RemoveItem takes the
-					// row off its tab as well (and recounts that tab), where the lists alone left it shown.
+					// Also a request refused or cancelled by the other side: the screen's RemoveItem takes the uid
+					// off the list and its row off the tab, and recounts the tab shown.
 					friendManager.RemoveList(friendManager.listFriend, ack.FriendUid);
 					GSingletonMono<GUIManager>.Inst.Get<SAUIFriend>().RemoveItem(SAUIFriendItem.E_TYPE.Response, ack.FriendUid);
 					GSingletonMono<GUIManager>.Inst.Get<SAUIFriend>().RemoveItem(SAUIFriendItem.E_TYPE.Request, ack.FriendUid);

@@ -67,7 +67,9 @@ public class AccountTests
 		option.OnClickLanguage();
 		SAUIOptionLanguage pick = GUIManager.Inst.Get<SAUIOptionLanguage>();
 		Assert.True(pick.isShow);
-		pick.OnClickSelect("Japanese");
+		Game.Run(() => false, 1);
+		pick.uiToggleList[(int)SAUIOption.E_LANGUAGE.Japanese].SendMessage("OnClick");
+		Assert.False(pick.uiToggleList[(int)GValueParse.EnumParse<SAUIOption.E_LANGUAGE>(language)].value, "the language toggles are no group");
 		Assert.Equal(language, Localization.language);
 		pick.OnClickClose();
 		Assert.Equal("Japanese", Localization.language);

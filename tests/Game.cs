@@ -283,26 +283,15 @@ public static class Game
 			info.Environment[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
 		System.Diagnostics.Process child = System.Diagnostics.Process.Start(info);
 		StreamWriter log = new StreamWriter(Path.Combine(dir, "server-" + port + ".log")) { AutoFlush = true };
-		child.OutputDataReceived += (o, e) => { if (null != e.Data) lock (log) log.WriteLine(e.Data); };
+		System.Threading.ManualResetEventSlim listening = new System.Threading.ManualResetEventSlim();
+		child.OutputDataReceived += (o, e) => { if (null != e.Data) lock (log) log.WriteLine(e.Data); if (null != e.Data && e.Data.Contains("listening on")) listening.Set(); };
 		child.ErrorDataReceived += (o, e) => { if (null != e.Data) lock (log) log.WriteLine(e.Data); };
 		child.BeginOutputReadLine();
 		child.BeginErrorReadLine();
 		AppDomain.CurrentDomain.ProcessExit += (o, e) => { try { child.Kill(); } catch (Exception) { } };
 
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (true)
-		{
-			try
-			{
-				using (System.Net.Sockets.TcpClient probe = new System.Net.Sockets.TcpClient("127.0.0.1", port))
-					break;
-			}
-			catch (System.Net.Sockets.SocketException)
-			{
-				Assert.True(clock.Elapsed.TotalSeconds < 30 && false == child.HasExited, "server did not start");
-				System.Threading.Thread.Sleep(100);
-			}
-		}
+		// the server says when it listens (a connection while its listener starts can kill it)
+		Assert.True(listening.Wait(TimeSpan.FromSeconds(30)) && false == child.HasExited, "server did not start");
 		return child;
 	}
 }

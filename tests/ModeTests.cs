@@ -369,6 +369,13 @@ public class ModeTests
 
 		my.SetDamage(SAObject.E_OBJECT.Player, ai.index, 0, 0, 0, 0, 1000000, 0, true, Photon.timeStamp, false, 0, 0);
 		Assert.True(Game.Run(() => UI<SAUIPlayWatchMode>().isShow || UI<SAUIPlayResult>().isShow, 150), "no watch mode after death");
+		// the result's watch button; the camera goes over to the player watched
+		if (UI<SAUIPlayResult>().isShow)
+			UI<SAUIPlayResultBattleSchool>().OnClickWatchMode();
+		SAUIPlayWatchMode watch = UI<SAUIPlayWatchMode>();
+		Assert.True(Game.Run(() => null != watch.objPlayerTarget, 30), "no player watched");
+		watch.OnClickNextView();
+		Assert.True(Game.Run(() => Vector3.Distance(SACamera.Inst.tmCache.position, watch.objPlayerTarget.tmCache.position) < 3f, 90), "the camera not at the player watched");
 	}
 
 	/// <summary>

@@ -103,6 +103,26 @@ public class PlayTests
 		pad.isPressed = false;
 	}
 
+	// J47: the play camera's rig follows its player over Blackout's rooms (x -5..25, z -15..5) and stops
+	// where its view meets the map's edge (SACSVMap's scroll size, centred on the origin).
+	[Fact]
+	public void CameraFollowsItsPlayerAndStopsAtTheMapsEdge()
+	{
+		SAObjectPlayer my = StartMatch(1);
+		Alone(my);
+		Transform rig = SACamera.Inst.tmCache;
+		foreach (Vector3 at in new Vector3[] { new Vector3(24f, 0f, -14f), new Vector3(-4f, 0f, 4f), new Vector3(200f, 0f, 200f) })
+		{
+			my.objSync.position = at;
+			my.objSync.ResetPos();
+			Frames(90);
+			if (at.x < 100f)
+				Assert.True(Vector3.Distance(rig.position, my.tmCache.position) < 0.2f, "camera at " + rig.position + ", player at " + my.tmCache.position);
+		}
+		Assert.InRange(rig.position.x, 25f, 30f);
+		Assert.InRange(rig.position.z, 15f, 20f);
+	}
+
 	// J32: skills as the skill buttons send them (SAObjectSkill.SendSkillUse): the weapon skill
 	// costs its mp and hits the enemy in reach with the table damage, and is not ready without the
 	// mp; the attack misses an enemy out of reach; the killing hit is counted for both sides and

@@ -48,6 +48,12 @@ public class SocialTests
 		return null;
 	}
 
+	/// <summary>A friend screen tab's label: its name and the count of its config limit.</summary>
+	static string Tab(string key, int count, SACSVConfig.E_TYPE max)
+	{
+		return Localization.Get(key) + string.Format(Localization.Get("TEXT_FRIEND_NUMBER"), count, Config(max));
+	}
+
 	static SAUIFriendItem Search(string nick)
 	{
 		UI<SAUIFriend>().uiInputSearch.value = nick;
@@ -78,11 +84,16 @@ public class SocialTests
 			Search(bob.Nick).OnClickRequest();
 			Assert.True(Game.Wait(() => Friends.listRequest.Contains(bob.Uid)));
 			Assert.False(UI<SAUIFriendSearch>().isShow);
+			UI<SAUIFriend>().OnClickRequest();
+			Assert.True(Game.Wait(() => null != Row(UI<SAUIFriend>().uiGridRequest, bob.Uid)));
 
+			// the acceptance takes the row off the sent tab shown, and recounts it
 			Assert.Null(bob.Call("FriendAllow", new JObject { ["TargetUid"] = SAWeb.UID })["Err"]);
 			Assert.True(Game.Wait(() => Friends.listFriend.Contains(bob.Uid) && false == Friends.listRequest.Contains(bob.Uid)));
+			Assert.Null(Row(UI<SAUIFriend>().uiGridRequest, bob.Uid));
+			Assert.Equal(Tab("TEXT_FRIEND_SEND", 0, SACSVConfig.E_TYPE.FRIEND_SEND_MAX), UI<SAUIFriend>().uiLabelTabRequest.text);
 
-			UI<SAUIFriend>().UpdateList(SAUIFriendItem.E_TYPE.Friend);
+			UI<SAUIFriend>().OnClickList();
 			SAUIFriendItem row = null;
 			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridList, bob.Uid))));
 			row.OnClickDelete();
@@ -110,6 +121,7 @@ public class SocialTests
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
 			SAUIFriendItem row = null;
 			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			Assert.Equal(Tab("TEXT_FRIEND_RECV", 1, SACSVConfig.E_TYPE.FRIEND_RECV_MAX), UI<SAUIFriend>().uiLabelTabResponse.text);
 			bob.Call("FriendRequestRemove", new JObject { ["TargetUid"] = SAWeb.UID });
 			Assert.True(Game.Wait(() => false == Friends.listResponse.Contains(bob.Uid) && null == Row(UI<SAUIFriend>().uiGridResponse, bob.Uid)), "a cancelled request stayed");
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
@@ -133,6 +145,10 @@ public class SocialTests
 			Game.Wait(() => false, 1);
 			Assert.Contains(bob.Uid, Friends.listFriend);
 			Assert.Contains(SAWeb.UID, (JArray)bob.Call("FriendList", new JObject())["Friends"]);
+			// deleted by the friend: the friend tab shown loses the row, and is recounted
+			bob.Call("FriendDelete", new JObject { ["TargetUid"] = SAWeb.UID });
+			Assert.True(Game.Wait(() => false == Friends.listFriend.Contains(bob.Uid) && null == Row(UI<SAUIFriend>().uiGridList, bob.Uid)));
+			Assert.Equal(Tab("TEXT_FRIEND_LIST", 0, SACSVConfig.E_TYPE.FRIEND_MAX), UI<SAUIFriend>().uiLabelTabFriend.text);
 
 			Search(carol.Nick).OnClickBlock();
 			Assert.True(Game.Wait(() => Friends.listBlock.Contains(carol.Uid)));

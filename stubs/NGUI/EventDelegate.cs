@@ -11,7 +11,7 @@ public class EventDelegate
 
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
-	[SerializeField] UnityEngine.Object[] mParameters;
+	[SerializeField] object[] mParameters;
 
 	Callback mCachedCallback;
 	public bool oneShot = false;
@@ -19,8 +19,8 @@ public class EventDelegate
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { Set(call); }
 	public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
-	// the method takes the parameters the prefab gives it (its parts)
-	public EventDelegate(MonoBehaviour target, string methodName, UnityEngine.Object[] parameters) { Set(target, methodName); mParameters = parameters; }
+	// the method takes the parameters the prefab gives it (its parts, or a text)
+	public EventDelegate(MonoBehaviour target, string methodName, object[] parameters) { Set(target, methodName); mParameters = parameters; }
 
 	public MonoBehaviour target
 	{

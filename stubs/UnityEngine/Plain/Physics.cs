@@ -32,6 +32,9 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
+		// every collider made, for the casts (a destroyed one leaves the list at the next cast)
+		internal static readonly List<Collider> s_all = new List<Collider>();
+		public Collider() { s_all.Add(this); }
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public float contactOffset { get; set; } = 0.01f;
@@ -182,9 +185,10 @@ namespace UnityEngine
 			Vector3 dir = direction.normalized;
 			bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
 			bool found = false;
-			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			Collider.s_all.RemoveAll(c => c.m_destroyed);
+			foreach (Collider c in Collider.s_all)
 			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+				if (!c.enabled || null == c.gameObject || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
 				Bounds b = c.bounds;
 				if (b.extents == Vector3.zero) continue;
 				Bounds grown = new Bounds(b.center, (b.extents + extents) * 2f);
