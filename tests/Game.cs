@@ -290,7 +290,7 @@ public static class Game
 		child.BeginErrorReadLine();
 		AppDomain.CurrentDomain.ProcessExit += (o, e) => { try { child.Kill(); } catch (Exception) { } };
 
-		// the server says when it listens (a connection while its listener starts can kill it)
+		// no connection to the server until it says it listens
 		Assert.True(listening.Wait(TimeSpan.FromSeconds(30)) && false == child.HasExited, "server did not start");
 		return child;
 	}

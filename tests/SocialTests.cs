@@ -48,7 +48,7 @@ public class SocialTests
 		return null;
 	}
 
-	/// <summary>A friend screen tab's label: its name and the count of its config limit.</summary>
+	/// <summary>A friend screen tab's label: its name and its list's count (the account may have friends of other tests).</summary>
 	static string Tab(string key, int count, SACSVConfig.E_TYPE max)
 	{
 		return Localization.Get(key) + string.Format(Localization.Get("TEXT_FRIEND_NUMBER"), count, Config(max));
@@ -91,7 +91,7 @@ public class SocialTests
 			Assert.Null(bob.Call("FriendAllow", new JObject { ["TargetUid"] = SAWeb.UID })["Err"]);
 			Assert.True(Game.Wait(() => Friends.listFriend.Contains(bob.Uid) && false == Friends.listRequest.Contains(bob.Uid)));
 			Assert.Null(Row(UI<SAUIFriend>().uiGridRequest, bob.Uid));
-			Assert.Equal(Tab("TEXT_FRIEND_SEND", 0, SACSVConfig.E_TYPE.FRIEND_SEND_MAX), UI<SAUIFriend>().uiLabelTabRequest.text);
+			Assert.Equal(Tab("TEXT_FRIEND_SEND", Friends.listRequest.Count, SACSVConfig.E_TYPE.FRIEND_SEND_MAX), UI<SAUIFriend>().uiLabelTabRequest.text);
 
 			UI<SAUIFriend>().OnClickList();
 			SAUIFriendItem row = null;
@@ -121,7 +121,7 @@ public class SocialTests
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
 			SAUIFriendItem row = null;
 			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
-			Assert.Equal(Tab("TEXT_FRIEND_RECV", 1, SACSVConfig.E_TYPE.FRIEND_RECV_MAX), UI<SAUIFriend>().uiLabelTabResponse.text);
+			Assert.Equal(Tab("TEXT_FRIEND_RECV", Friends.listResponse.Count, SACSVConfig.E_TYPE.FRIEND_RECV_MAX), UI<SAUIFriend>().uiLabelTabResponse.text);
 			bob.Call("FriendRequestRemove", new JObject { ["TargetUid"] = SAWeb.UID });
 			Assert.True(Game.Wait(() => false == Friends.listResponse.Contains(bob.Uid) && null == Row(UI<SAUIFriend>().uiGridResponse, bob.Uid)), "a cancelled request stayed");
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
@@ -148,7 +148,7 @@ public class SocialTests
 			// deleted by the friend: the friend tab shown loses the row, and is recounted
 			bob.Call("FriendDelete", new JObject { ["TargetUid"] = SAWeb.UID });
 			Assert.True(Game.Wait(() => false == Friends.listFriend.Contains(bob.Uid) && null == Row(UI<SAUIFriend>().uiGridList, bob.Uid)));
-			Assert.Equal(Tab("TEXT_FRIEND_LIST", 0, SACSVConfig.E_TYPE.FRIEND_MAX), UI<SAUIFriend>().uiLabelTabFriend.text);
+			Assert.Equal(Tab("TEXT_FRIEND_LIST", Friends.listFriend.Count, SACSVConfig.E_TYPE.FRIEND_MAX), UI<SAUIFriend>().uiLabelTabFriend.text);
 
 			Search(carol.Nick).OnClickBlock();
 			Assert.True(Game.Wait(() => Friends.listBlock.Contains(carol.Uid)));
