@@ -19,7 +19,7 @@ public class SAUIFriend : GUIBase
 		set
 		{
 			// Setting the same tab again does nothing, so the list is not rebuilt and the tab
-			// label is not refreshed. Show calls _UpdateList directly to refresh the current tab.
+			// label is not refreshed. Show calls UpdateList to rebuild and recount the current tab.
 			if (m_eTab != value)
 			{
 				m_eTab = value;
@@ -139,7 +139,7 @@ public class SAUIFriend : GUIBase
 			}
 			else
 			{
-				_UpdateList(_GetSelTabItem(), _GetSelTabData(), _GetSelTabGrid(), m_eTab);
+				UpdateList(m_eTab);
 			}
 
 			// Falls back to the badge label's parent when no badge object is set in the inspector.

@@ -131,8 +131,14 @@ public class SocialTests
 			Assert.Empty((JArray)bob.Call("FriendList", new JObject())["ReqList"]);
 			Assert.True(Game.Wait(() => 1 == bob.Count("FriendDeleteNotify")), "the asker was not told of the refusal");
 
+			// asked again while the screen is hidden: shown again, the tab counts the rows it lists
+			UI<SAUISceneLobby>().menu = SAUISceneLobby.E_MENU.Lobby;
+			Assert.True(Game.Wait(() => false == UI<SAUIFriend>().isShow));
 			bob.Call("FriendRequest", new JObject { ["TargetUid"] = SAWeb.UID });
-			Assert.True(Game.Wait(() => null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			Assert.True(Game.Wait(() => Friends.listResponse.Contains(bob.Uid)));
+			Menu().OnClickFriend();
+			Assert.True(Game.Wait(() => UI<SAUIFriend>().isShow && null != (row = Row(UI<SAUIFriend>().uiGridResponse, bob.Uid))));
+			Assert.Equal(Tab("TEXT_FRIEND_RECV", Friends.listResponse.Count, SACSVConfig.E_TYPE.FRIEND_RECV_MAX), UI<SAUIFriend>().uiLabelTabResponse.text);
 			row.OnClickAgree();
 			Assert.True(Game.Wait(() => Friends.listFriend.Contains(bob.Uid)));
 			Assert.Contains(SAWeb.UID, (JArray)bob.Call("FriendList", new JObject())["Friends"]);
