@@ -173,14 +173,12 @@ public class SAUIFriendSearch : GUIBase
             // A server-side error is treated as no such player and shows the nobody label instead
             // of disconnecting.
             case SAWeb.E_RESPONSE.Server:
+            case SAWeb.E_RESPONSE.Local:
                 this.uiLocalizeNobody.value = "TEXT_FRIEND_SEARCH_NOBODY";
                 this.uiLocalizeNobody.gameObject.SetActive(true);
                 break;
             case SAWeb.E_RESPONSE.Web:
                 SAWeb.Disconnect(req.Uri.ToString());
-                break;
-            case SAWeb.E_RESPONSE.Local:
-                this.m_uiItem = GSingletonMono<GUIManager>.Inst.GetPool<SAUIFriendItem>(GUIBase.E_SHOW_TYPE.Default);
                 break;
             case SAWeb.E_RESPONSE.Json:
                 SAWeb.Disconnect(req.Uri.ToString());
