@@ -173,9 +173,10 @@ public class GAnimator : MonoBehaviour
     // 현재의 에니메이션 상태를 편하게 알수 있기위해 기본적으로 한개의 레이어는 있어야 된다.
     void OnEnable()
     {
-        // Only the end flags are cleared here; loop counts and stored hashes are kept.
+        // The end flags and stored hashes are cleared here; loop counts are kept.
         m_strClipName = string.Empty;
         m_hashEndAnimation.Clear();
+        m_listShortNameHash.Clear();
     }
 
     // 현재 할당된 에니메이션이 끝났는지 조사한다.
