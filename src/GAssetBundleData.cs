@@ -110,12 +110,20 @@ public class GAssetBundleData
         }
         public bool Read(string filePath)
         {
-            using (FileStream fs = System.IO.File.Open(filePath, FileMode.Open, FileAccess.Read))
+            try
             {
-                using (BinaryReader br = new BinaryReader(fs, System.Text.Encoding.UTF8))
+                using (FileStream fs = System.IO.File.Open(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    return Read(br);
+                    using (BinaryReader br = new BinaryReader(fs, System.Text.Encoding.UTF8))
+                    {
+                        return Read(br);
+                    }
                 }
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogError(e.Message.ToString());
+                return false;
             }
         }
     }
@@ -125,7 +133,7 @@ public class GAssetBundleData
     public string filePath { get; set; }
     public Header header 
     {
-        get { if (m_header == null) { m_header = new Header(); m_header.Read(filePath); } return m_header; }
+        get { if (m_header == null) { m_header = new Header(); if (!m_header.Read(filePath)) m_header = null; } return m_header; }
         set { m_header = value; }
     }
     public AssetBundle bundle
