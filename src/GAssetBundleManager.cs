@@ -39,6 +39,7 @@ public sealed class GAssetBundleManager : GSingletonMono<GAssetBundleManager>
     }
     public void Load(List<string> listBundleFile, Action<string, int,int> callbackProgress, bool isLoad)
     {
+        Destroy();
         m_hashFilePath.Clear();
         m_hashScenePath.Clear();
         m_coroutineLoad = StartCoroutine(OnLoad(listBundleFile, callbackProgress, isLoad));
