@@ -107,7 +107,7 @@ public class GAssetBundlePatchManager : GSingletonMono<GAssetBundlePatchManager>
 
         if (null != m_coroutineVersion)
             StopCoroutine(m_coroutineVersion);
-        m_coroutineVersion = StartCoroutine(OnWebResponseVersionCB(Path.Combine(url, VERSION_FILE)));
+        m_coroutineVersion = StartCoroutine(OnWebResponseVersionCB(url.TrimEnd('/') + "/" + VERSION_FILE));
     }
     private static bool _IsInsideSaveFolder(string path)
     {
@@ -143,7 +143,7 @@ public class GAssetBundlePatchManager : GSingletonMono<GAssetBundlePatchManager>
         {
             var stCSV = m_csvRemotePatch.GetData(m_listDownload[i]);
             string strFileName = m_listDownload[i] + GAssetBundleData.RES_EXT;
-            UnityWebRequest uwr = new UnityWebRequest(Path.Combine(url, strFileName), "GET");
+            UnityWebRequest uwr = new UnityWebRequest(url.TrimEnd('/') + "/" + strFileName, "GET");
             string strPath = Path.Combine(relativeSavePath, strFileName);
             uwr.downloadHandler = new DownloadHandlerFile(strPath);
             uwr.SendWebRequest();
