@@ -174,7 +174,7 @@ public class GBlur : MonoBehaviour
         }
         else
         {
-            if (null != g_renderTarget)
+            if (1 < g_nActiveCount && null != g_renderTarget)
             {
                 m_cameraMain.targetTexture = g_renderTarget;
             }
