@@ -291,7 +291,7 @@ public class GBlurManager : GSingletonMono<GBlurManager>
         // always reset!!
         S_Blur kParam = _GetData(camera);
         // The request's own camera is reset so it is reconfigured below.
-        if (null != kParam)
+        if (null != kParam && false == (0f < startDelay))
         {
             kParam.valid = false;
             kParam.active = -1;
