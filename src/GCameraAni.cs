@@ -80,12 +80,12 @@ public class GCameraAni : MonoBehaviour
                 m_IsForward = (false == m_IsForward);
                 if (false == m_IsForward)
                 {
-                    m_vPosFrom = posFrom;
-                    m_vPosTo = posTo;
-                    m_qRotateFrom = rotateFrom;
-                    m_qRotateTo = rotateTo;
-                    m_fFOVFrom = fovFrom;
-                    m_fFOVTo = fovTo;
+                    m_vPosFrom = posTo;
+                    m_vPosTo = posFrom;
+                    m_qRotateFrom = rotateTo;
+                    m_qRotateTo = rotateFrom;
+                    m_fFOVFrom = fovTo;
+                    m_fFOVTo = fovFrom;
                     m_fStartDelay = startDelay;
                 }
                 else
