@@ -89,6 +89,7 @@ public class GCameraEvent : MonoBehaviour
     }
 
     private float m_fTimeScale = 1f;
+    private bool m_bTimeStop = false;
 
     /// <summary>
     /// Per-ID play limit: nTotal is the allowed play count, nCount the plays so far, nRate the
@@ -140,6 +141,12 @@ public class GCameraEvent : MonoBehaviour
         {
             m_uiPlay.Show(false, GUIBase.E_POPUP_TYPE.Total, GUIBase.E_SHOW_TYPE.Hide);
             m_uiPlay = null;
+        }
+
+        if (m_bTimeStop)
+        {
+            Time.timeScale = m_fTimeScale;
+            m_bTimeStop = false;
         }
 
         StopAllCoroutines();
@@ -234,12 +241,17 @@ public class GCameraEvent : MonoBehaviour
     {
         // The current time scale is saved before OnPlayUI may set it to zero, so it can be
         // restored afterwards.
+        if (m_bTimeStop)
+        {
+            Time.timeScale = m_fTimeScale;
+            m_bTimeStop = false;
+        }
         m_fTimeScale = Time.timeScale;
         m_uiPlay = ui;
         if (null != m_coroutineUI)
         {
-            // Only one UI sequence runs at a time; stopping an earlier one mid-pause leaves the
-            // time scale it set in place.
+            // Only one UI sequence runs at a time; a pause the earlier one set was given back
+            // above, so the new delay (scaled time) can run.
             StopCoroutine(m_coroutineUI);
         }
         m_coroutineUI = StartCoroutine(OnPlayUI(ui, fDelay, fDuration, IsTimeStop));
@@ -317,6 +329,7 @@ public class GCameraEvent : MonoBehaviour
             if (IsTimeStop)
             {
                 Time.timeScale = 0.0f;
+                m_bTimeStop = true;
             }
 
             while (fRealTime + fDuration > Time.realtimeSinceStartup)
@@ -328,6 +341,7 @@ public class GCameraEvent : MonoBehaviour
             if (IsTimeStop)
             {
                 Time.timeScale = m_fTimeScale;
+                m_bTimeStop = false;
             }
         }
         m_coroutineUI = null;
