@@ -45,7 +45,10 @@ public class GCameraShake : MonoBehaviour
             if (m_IsShake != value)
             {
                 m_IsShake = value;
-                m_vPos = tmCache.localPosition;
+                if (value)
+                    m_vPos = tmCache.localPosition;
+                else
+                    tmCache.localPosition = m_vPos;
             }
 
             if (value)
