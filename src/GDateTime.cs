@@ -122,7 +122,7 @@ public class GDateTime : GSingletonMono<GDateTime>
 
 			// A jump of more than one second against the previous sample means the clock moved, as
 			// after a pause; the resume callback then runs and server time is marked stale.
-			if (1f < Mathf.Abs((float)dtNow.Subtract(m_dtTime.AddMilliseconds(fDelta)).TotalSeconds))
+			if (1f < Mathf.Abs((float)dtNow.Subtract(m_dtTime.AddSeconds(fDelta)).TotalSeconds))
 			{
 				if (null != m_callbackResume)
 				{
