@@ -290,6 +290,12 @@ public class GFX : UnityEngine.MonoBehaviour
 
 					if (null != onAddParticle)
 						onAddParticle(null, sound);
+					else if (stData.IsLoop)
+					{
+						if (null != m_soundLoop)
+							m_soundLoop.Destroy();
+						m_soundLoop = sound;
+					}
 				}
 			}
 		}
@@ -345,9 +351,8 @@ public class GFX : UnityEngine.MonoBehaviour
 			if (false == string.IsNullOrEmpty(m_stEffect.strPrefab))
 			{
 				GParticleManager.S_Data stA = GSingletonMono<GParticleManager>.Inst.Add(m_stEffect.strPrefab, m_stEffect.tmParent);
-				// Assumes Add returned a live object; unlike the coroutine path, go is not checked
-				// for null here.
-				if (true == m_stEffect.IsWorldPos)
+				// As in the coroutine path, the detach is skipped when Add returned no game object.
+				if (true == m_stEffect.IsWorldPos && null != stA.go)
 					stA.go.transform.parent = GSingletonMono<GParticleManager>.Inst.transform;
 
 				// Only looping particles are kept, so one-shot particles are left for the manager
