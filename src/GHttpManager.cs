@@ -111,6 +111,7 @@ public class GHttpManager : GSingletonMono<GHttpManager>
 
 				if (www.isDone && string.IsNullOrEmpty(www.error))
 				{
+					error = null;
 					if (null != onCallback)
 					{
 						onCallback(false, www.text);
