@@ -15,9 +15,9 @@ public class GIColliderCastCapsule : GIColliderCast
 
         // Height and offset are captured once here; later changes to the collider's height or
         // center are not picked up.
-        m_vHeight = Vector3.up * m_collider.height;
-        // Bottom point is the center minus half the height. Example: center (0,1,0) and height 2
-        // give (0,0,0) and (0,2,0).
+        m_vHeight = Vector3.up * Mathf.Max(0f, m_collider.height - m_collider.radius * 2f);
+        // Bottom point is the center minus half the distance between the hemisphere centers. Example:
+        // center (0,1,0), height 2 and radius 0.5 give (0,0.5,0) and (0,1.5,0).
         m_vLocal = m_collider.center - m_vHeight * 0.5f;
     }
 
