@@ -108,7 +108,7 @@ public class GIsoMetric
 	public static int GetSel2WallIdx(int nX, int nY, int nMaxHeight)
 	{
 		// Inverse of GetWallIdx2Sel; any cell with nX of 0 is treated as being on the left side.
-		return nX == 0 ? nMaxHeight - nY - 1 : nMaxHeight + nX - 1;
+		return nX == 0 ? nMaxHeight - nY - 1 : nMaxHeight + nX;
 	}
 
 	// Sel To Tile Idx
