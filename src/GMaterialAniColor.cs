@@ -162,8 +162,9 @@ public class GMaterialAniColor : MonoBehaviour
     //------------------------------------------------------------------------------
     public void PlayForward()
     {
-        // Unlike the alpha tween, m_fTime is not reset here; OnEnable clears it only if the
-        // component was disabled before.
+        // m_fTime is reset here so that a play started while the tween is running begins
+        // from the start.
+        m_fTime = 0;
         m_IsForward = true;
         m_colorFrom = m_colorFromSrc;
         m_colorTo = m_colorToSrc;
@@ -173,6 +174,7 @@ public class GMaterialAniColor : MonoBehaviour
     //------------------------------------------------------------------------------
     public void PlayReverse()
     {
+        m_fTime = 0;
         m_IsForward = false;
         m_colorFrom = m_colorToSrc;
         m_colorTo = m_colorFromSrc;
