@@ -265,8 +265,8 @@ public class GMath
     public static Vector2 GetRectToPos( Vector2 ptRect, Vector2 ptPos, float fRotate ) {
         float fVX = ptRect.x - ptPos.x;
         float fVY = ptRect.y - ptPos.y;
-        float fCos = Mathf.Cos( fRotate );
-        float fSin = Mathf.Sin( fRotate );
+        float fCos = Mathf.Cos( fRotate * Mathf.Deg2Rad );
+        float fSin = Mathf.Sin( fRotate * Mathf.Deg2Rad );
         Vector2 ptReturn = Vector2.zero;
         ptReturn.x = ptPos.x + ( fVX * fCos ) - ( fVY * fSin );
         ptReturn.y = ptPos.y + ( fVX * fSin ) + ( fVY * fCos );
