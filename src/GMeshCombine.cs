@@ -68,7 +68,10 @@ public class GMeshCombine : MonoBehaviour {
                         // 이전 메시와 동일하게 셋팅한다.
                         m_newMesh[j].vertices = m_skinnedMeshRenderer[j].sharedMesh.vertices;
                         m_newMesh[j].uv = m_skinnedMeshRenderer[j].sharedMesh.uv;
-                        m_newMesh[j].triangles = m_skinnedMeshRenderer[j].sharedMesh.triangles;
+                        m_newMesh[j].subMeshCount = m_skinnedMeshRenderer[j].sharedMesh.subMeshCount;
+                        for ( int s = 0; s < m_newMesh[j].subMeshCount; s++ ) {
+                            m_newMesh[j].SetTriangles( m_skinnedMeshRenderer[j].sharedMesh.GetTriangles( s ), s );
+                        }
                         m_newMesh[j].normals = m_skinnedMeshRenderer[j].sharedMesh.normals;
                         m_newMesh[j].tangents = m_skinnedMeshRenderer[j].sharedMesh.tangents;
                     
@@ -134,9 +137,9 @@ public class GMeshCombine : MonoBehaviour {
         if ( m_newMesh != null ) {
             for ( int i = 0; i < m_newMesh.Length; i++ ) {
                 if ( null != m_newMesh[i] ) {
-                    // This only clears the meshes and drops the references. The Mesh objects
-                    // themselves are not destroyed here.
+                    // This clears and destroys the meshes and drops the references.
                     m_newMesh[i].Clear();
+                    Destroy( m_newMesh[i] );
                     m_newMesh[i] = null;
                 }
             }
