@@ -240,7 +240,7 @@ public class GNavMeshAgent : MonoBehaviour
 					// A new spot is searched only after the target moves. It also needs this agent
 					// to be beyond stopDistance plus the target's radius, or its current spot to
 					// overlap another follower.
-					if(0.0001f < distance || null != _GetColliderRange(vTarget, m_fRaduis))
+					if(0.0001f < distance || null != _GetColliderRange(m_vDestination, m_fRaduis))
 					{
 						Vector3 vForward = vDistance.normalized;
 						float fStartDistance = stopDistance + target.raduis;
@@ -390,7 +390,7 @@ public class GNavMeshAgent : MonoBehaviour
 									vForward = v.normalized;
 								}
 
-								vPosition -= vForward.normalized * (v.magnitude - (m_fRaduis + nmObject.raduis));
+								vPosition -= vForward.normalized * ((m_fRaduis + nmObject.raduis) - v.magnitude);
 
 								if (IsValidPos(vPosition))
 								{
@@ -477,7 +477,7 @@ public class GNavMeshAgent : MonoBehaviour
 	{
 		NavMeshHit navMeshHit;
 
-		if (navMeshAgent.Raycast(position, out navMeshHit))
+		if (NavMesh.SamplePosition(position, out navMeshHit, navMeshAgent.radius, NavMesh.AllAreas))
 		{
 			return navMeshHit.mask;
 		}
