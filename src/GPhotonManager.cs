@@ -444,9 +444,9 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
       // This is reset first so that a pause outside a room leaves 0, and resume then skips the
       // callback.
       m_nPauseTimestamp = 0;
-      Disconnect(null, true);
       if (PhotonNetwork.inRoom)
         m_nPauseTimestamp = timeStamp;
+      Disconnect(null, true);
     }
     else if (0 != m_nPauseTimestamp && null != callbackResumeUpdate)
     {
@@ -473,7 +473,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     {
       // Room data is pushed to room properties only while this client is the sole connected player
       // in the room. The aim is that the room state is kept for players who rejoin later.
-      bool IsEnable = PhotonNetwork.inRoom && 1 == connectedUserCount && objMyPlayer.connected ? true : false;
+      bool IsEnable = PhotonNetwork.inRoom && 1 == connectedUserCount && null != objMyPlayer && objMyPlayer.connected ? true : false;
       if (IsUpdateRoomData != IsEnable)
       {
         if (IsEnable)
@@ -1029,7 +1029,10 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
     isRejoinRoom = isEnableRejoin;
 
     if (null != callbackConnect)
+    {
       callbackConnect(false, DisconnectCause.Exception);
+      callbackConnect = null;
+    }
     
     if (isRejoinRoom)
     {
