@@ -215,6 +215,8 @@ public class GPhotonObject : Photon.MonoBehaviour
 		{
 			m_listMoveTarget.Clear();
 			m_listMoveTarget.Add( value );
+			m_listMoveDir.Clear();
+			m_listMoveDir.Add( GMath.GetDistanceXZ( value, this.position ).normalized );
 		}
 	}
 
