@@ -133,6 +133,7 @@ public class GQuestManager<T>
         if (0 < m_hashData.Count)
         {
             m_hashData.Clear();
+            m_hashProgress.Clear();
             valueChanged.Destroy();
             valueChanged.Add(GValueChanged.E_TYPE.RemoveAll, 0);
         }
@@ -197,7 +198,7 @@ public class GQuestManager<T>
                 }
 
                 //도달 할 경우
-                if (data.value.value <= data.target.value && data.complete)
+                if (data.complete)
                 {
                     if (null != callbackComplete)
                     {
