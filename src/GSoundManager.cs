@@ -186,6 +186,9 @@ public class GSoundManager : GSingletonMono<GSoundManager>
                 }
             }
         }
+
+        m_soundBGM = null;
+        m_strBGM = null;
     }
 
     public void PlayBGM(string strResID, float volume = 1f)
