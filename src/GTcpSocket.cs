@@ -15,6 +15,7 @@ public class GTcpSocket : MonoBehaviour
     private GList<byte>     m_listBuffer = new GList<byte>();
     private OnRecvSuccessFunc m_func = null;
     private bool            m_IsConnected = false;
+    private readonly object m_lock = new object();
 
     #region PROPERTIES
 
@@ -53,11 +54,12 @@ public class GTcpSocket : MonoBehaviour
         try
         {
             IPAddress[] IPs = Dns.GetHostAddresses(strIP);
-            m_socket.Connect(IPs[0], nPort);
+            m_socket.EndConnect(m_socket.BeginConnect(IPs[0], nPort, null, null));
         }
         catch (SocketException se)
         {
             Debug.Log(se.Message);
+            return;
         }            
 
         m_socket.BeginReceive(m_recvBuffer, 0, m_recvBuffer.Length, SocketFlags.None, _OnRecvPacketCB, null);
@@ -71,7 +73,10 @@ public class GTcpSocket : MonoBehaviour
         // true keeps the socket reusable. Pooling needs this because m_socket is created once per
         // component.
         m_socket.Disconnect(true);
-        m_listBuffer.Clear();
+        lock (m_lock)
+        {
+            m_listBuffer.Clear();
+        }
     }
 
     public void SendPacket(byte[] data)
@@ -86,13 +91,25 @@ public class GTcpSocket : MonoBehaviour
     {
         // Runs on a thread-pool thread, so the recv callback is also called off Unity's main
         // thread.
-        int nSize = m_socket.EndReceive(AR);
-        // Zero bytes means the peer closed, and returning here ends the receive loop.
-        if (0 >= nSize) return;
-        m_listBuffer.AddRange(m_recvBuffer, nSize);
-        _OnRecvSuccess();   // 콜백함수에다가 넘겨주기
+        try
+        {
+            int nSize = m_socket.EndReceive(AR);
+            // Zero bytes means the peer closed, and returning here ends the receive loop.
+            if (0 >= nSize) return;
+            lock (m_lock)
+            {
+                m_listBuffer.AddRange(m_recvBuffer, nSize);
+                _OnRecvSuccess();   // 콜백함수에다가 넘겨주기
+            }
 
-        m_socket.BeginReceive(m_recvBuffer, 0, m_recvBuffer.Length, SocketFlags.None, _OnRecvPacketCB, null);
+            m_socket.BeginReceive(m_recvBuffer, 0, m_recvBuffer.Length, SocketFlags.None, _OnRecvPacketCB, null);
+        }
+        catch (SocketException)
+        {
+        }
+        catch (ObjectDisposedException)
+        {
+        }
     }
 
     private void _OnRecvSuccess()
