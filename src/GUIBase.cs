@@ -310,6 +310,7 @@ public class GUIBase : MonoBehaviour
                 // The object stays active during a hide animation. OnFinishAnimation deactivates
                 // it once the animation ends.
                 gameObject.SetActive(true);
+                m_IsShow = IsShow;
                 m_uiPlayAnimation.play = IsShow;
             }
 
