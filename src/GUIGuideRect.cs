@@ -96,10 +96,10 @@ public class GUIGuideRect : MonoBehaviour
                 m_fTime += unscaledTime ? Time.unscaledDeltaTime : Time.smoothDeltaTime;
                 if (RECT_ANI_DURATION <= m_fTime)
                 {
-                    if (null != callbackEnd)
-                        callbackEnd(m_eDir);
                     // After shrinking in, it goes straight into the pulse.
                     m_eDir = E_DIR.Loop;
+                    if (null != callbackEnd)
+                        callbackEnd(E_DIR.Forward);
                 }
                 break;
             case E_DIR.Reverse:
@@ -107,9 +107,9 @@ public class GUIGuideRect : MonoBehaviour
                 m_fTime += unscaledTime ? Time.unscaledDeltaTime : Time.smoothDeltaTime;
                 if (RECT_ANI_DURATION <= m_fTime)
                 {
-                    if (null != callbackEnd)
-                        callbackEnd(m_eDir);
                     m_eDir = E_DIR.None;
+                    if (null != callbackEnd)
+                        callbackEnd(E_DIR.Reverse);
                 }
                 break;
             case E_DIR.Loop:
