@@ -221,6 +221,9 @@ public class GUIManager : GSingletonMono<GUIManager>
                     arrGUIManager[i].m_hashStep = m_hashStep;
                     arrGUIManager[i].m_listDestroy = m_listDestroy;
                     arrGUIManager[i].m_hashFontPath = m_hashFontPath;
+                    arrGUIManager[i].m_listShowUI = m_listShowUI;
+                    arrGUIManager[i].m_listShowList = m_listShowList;
+                    arrGUIManager[i].m_uiUnique = m_uiUnique;
                     Destroy(gameObject);
                     // The singleton is repointed to the surviving manager; Destroy takes effect at
                     // the end of the frame, so the rest of this call still runs.
