@@ -258,7 +258,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
         }
         else if (m_nFirst > (m_nDataCount - viewItemTotal))
         {
-            nDataIndex = (m_nDataCount - viewItemTotal);
+            nDataIndex = Mathf.Max(0, m_nDataCount - viewItemTotal);
         }
         else
         {
@@ -421,7 +421,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
             // クリップオフセット設定
             int index = 0;
             // Same pinning to the last full view as for m_nFirst above.
-            if (nIndex >= (nCount - m_nViewItemCount))
+            if (nInit >= (nCount - m_nViewItemCount))
             {
                 index = nCount - m_nViewItemCount;
             }
@@ -601,7 +601,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                 }
                 else
                 {
-                    callbackSet((m_nDataCount - 1) - (m_nEnd), cls);
+                    callbackSet((m_nDataCount - 1) - (m_nEnd - 1), cls);
                 }
             }
 
@@ -643,7 +643,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                         }
                         else
                         {
-                            callbackSet((m_nDataCount - 1) - (m_nEnd), clsLine);
+                            callbackSet((m_nDataCount - 1) - (m_nEnd - 1), clsLine);
                         }
                     }
                 }
@@ -697,7 +697,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                 }
                 else
                 {
-                    callbackSet((m_nDataCount) - (m_nFirst), cls);
+                    callbackSet((m_nDataCount - 1) - (m_nFirst), cls);
                 }
             }
 
@@ -730,7 +730,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                     }
                     else
                     {
-                        callbackSet((m_nDataCount - 1) - (m_nEnd), cls);
+                        callbackSet((m_nDataCount - 1) - (m_nFirst), cls);
                     }
                 }
 
