@@ -110,6 +110,7 @@ public class GUIValueAnimation : MonoBehaviour
             // With a duration of 0 the division gives infinity or NaN, and Clamp01 then yields 1
             // or 0.
             float   t       = Mathf.Clamp01(fTime / duration);
+            float   fRatio  = t;
 
             if (null != animationCurve)
             {
@@ -129,7 +130,7 @@ public class GUIValueAnimation : MonoBehaviour
 
             // Stops once the curve output reaches 1; a curve that never reaches 1 keeps running
             // until time clamps it.
-            if (1.0f <= t)
+            if (1.0f <= t || 1.0f <= fRatio)
             {
                 break;
             }
