@@ -65,7 +65,7 @@ public class SACSVInGameItemBox : GCSVParser
 		// exactly 10000.
 		for( int i = 0; i < data.itemRate.Length; i++ )
 		{
-			data.itemRate[ i ].value = data.itemRateCount[ i ].value * 10000 / iAllRate;
+			data.itemRate[ i ].value = iAllRate != 0 ? data.itemRateCount[ i ].value * 10000 / iAllRate : 0;
 		}
 		data.destroySound.value		= GetItem_Str(hashValue, "itembox_sound");
 
