@@ -67,9 +67,8 @@ public class SACSVMonster : GCSVParser
         s_Data.hp.value = GetItem_Int(hashValue, "hp");
         s_Data.attack.value = GetItem_Int(hashValue, "attack");
         s_Data.bulletID.value = GetItem_Int(hashValue, "bullet_id");
-        // The size column is parsed as an int and stored in a float field, so fractional sizes in
-        // the file are not kept.
-        s_Data.size.value = GetItem_Int(hashValue, "size");
+        // The size column is parsed as a float, so fractional sizes in the file are kept.
+        s_Data.size.value = GetItem_Float(hashValue, "size");
 
         // A repeated id throws on Add during load.
         m_hashList.Add(s_Data.id.value, s_Data);
