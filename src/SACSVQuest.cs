@@ -167,6 +167,12 @@ public class SACSVQuest : GCSVParser
     {
         List<int> listGradeKey = GetDataArena(arenaGrade);
 
+        if (listGradeKey.Count == 0)
+        {
+            targetID = 0;
+            return 0;
+        }
+
         // Random.Range with int arguments excludes the upper bound, so the pick is a valid
         // position when the list is not empty.
         int random = Random.Range(0, listGradeKey.Count);
