@@ -176,7 +176,9 @@ public class SALikeManager
         var enm = m_hashData.GetEnumerator();
         while (enm.MoveNext())
         {
-            // Unlike the other loops, this one has no null check on the value.
+            // Like the other loops, null or destroyed values are skipped.
+            if (null == enm.Current.Value)
+                continue;
             float distance_temp = (enm.Current.Value.tmCache.position - pos).magnitude;
             if (distance >= distance_temp)
             {

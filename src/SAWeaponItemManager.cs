@@ -235,7 +235,7 @@ public class SAWeaponItemManager
 		var e = m_hashData.GetEnumerator();
 		while( e.MoveNext() )
 		{
-			if( e.Current.Value.roomIndex == roomIndex )
+			if( null != e.Current.Value && e.Current.Value.roomIndex == roomIndex )
 			{
 				m_listSearchItem.Add( e.Current.Value );
 			}
