@@ -178,7 +178,7 @@ public class SAMap : MonoBehaviour
 		{
 			for( int i = 0; i < itemBox.Length; ++i )
 			{
-				itemBox[i].enabled = true;
+				if( null != itemBox[i] ) itemBox[i].enabled = true;
 			}
 		}
 	}
@@ -192,7 +192,7 @@ public class SAMap : MonoBehaviour
 		{
 			for( int i = 0; i < itemBox.Length; ++i )
 			{
-				itemBox[i].enabled = false;
+				if( null != itemBox[i] ) itemBox[i].enabled = false;
 			}
 		}
 	}
@@ -210,7 +210,7 @@ public class SAMap : MonoBehaviour
 			{
 				for( int i = 0; i < itemBox.Length; ++i )
 				{
-					itemBox[i].CheckCreate();
+					if( null != itemBox[i] ) itemBox[i].CheckCreate();
 				}
 			}
 		}
@@ -231,7 +231,7 @@ public class SAMap : MonoBehaviour
 			{
 				for( int i = 0; i < itemBox.Length; ++i )
 				{
-					itemBox[i].Destroy();
+					if( null != itemBox[i] ) itemBox[i].Destroy();
 				}
 			}
 		}

@@ -735,6 +735,9 @@ public class SAObjectAI : SANavMeshAgent
 		// 가장 근접한 아이템 박스를 찾는다.
 		for (int i = 0; i < GSingletonMono<SAPlayManager>.Inst.map.itemBox.Length; ++i)
 		{
+			if (null == GSingletonMono<SAPlayManager>.Inst.map.itemBox[i])
+				continue;
+
 			var itemBoxID = GSingletonMono<SAPlayManager>.Inst.map.itemBox[i].itemBoxID;
 			// An entry with a box id is an unopened box; otherwise, if it has an item id, it is a
 			// dropped item. An entry with both ids zero is skipped.
