@@ -284,6 +284,9 @@ public class SAMapAntenna : SAMap
 			{
 				for( int i = 0; i < healBox.Length; ++i )
 				{
+					if( null == healBox[i] )
+						continue;
+
 					healBox[i].CheckCreate();
 				}
 			}
@@ -466,7 +469,7 @@ public class SAMapAntenna : SAMap
 				for( int i = 0; i < rocketList.Length; i++ )
 				{
 					// 살아있는가?
-					if( GSingletonPun<GPhotonManager>.Inst.serverTimestamp < rocketList[i].activeTimestamp )
+					if( null == rocketList[i] || GSingletonPun<GPhotonManager>.Inst.serverTimestamp < rocketList[i].activeTimestamp )
 						continue;
 
 					// 리스폰 상태라면 패스

@@ -850,7 +850,7 @@ public class SAObjectAIAntenna : SAObjectAI {
 		SAMapAntenna map = GSingletonMono< SAPlayManager>.Inst.map as SAMapAntenna;
 		m_listSearchHealItem.Clear();
 		for( int i = 0; i < map.healBox.Length; ++i){
-			if( 0 != map.healBox[ i].itemID){
+			if( null != map.healBox[ i] && 0 != map.healBox[ i].itemID){
 				Vector3	tmBoxPos = map.healBox[ i].tmCache.position;
 				float fDistance = ( tmBoxPos - tmPos).magnitude;
 				Vector3	tmAntennaPos = mapObjAntenna.tmCache.position - tmBoxPos;
