@@ -198,9 +198,12 @@ public class SAMapObjectDefence : MonoBehaviour
         // Both timers start cleared; objDefence is created here on first access.
         attackTimestamp     = 0;
 
-        objDefence.team = team;
-        objDefence.hp   = objDefence.maxHP;
-        objDefence.SetState(SAObjectDefence.E_STATE.Hide, false);
+        if (null != objDefence)
+        {
+            objDefence.team = team;
+            objDefence.hp   = objDefence.maxHP;
+            objDefence.SetState(SAObjectDefence.E_STATE.Hide, false);
+        }
     }
 
     void    OnEnable()
