@@ -162,15 +162,15 @@ public class SAMapObjectHealBox : MonoBehaviour
                                     }
                                     if (!i.Value.gameObject.activeSelf || 0 >= i.Value.hp)
                                         continue;
-                                    // Every player in range calls send, and myIndex ends up
-                                    // holding the last one, because nothing breaks out of the loop
-                                    // after a claim.
+                                    // The first player in range claims the item, and the loop
+                                    // stops after that claim.
                                     if (m_objItem.size >= (pos - i.Value.tmCache.position).magnitude)
                                     {
                                         int nPeriod = Mathf.CeilToInt(GSingletonMono<SAPlayManager>.Inst.csvMap.hpItemPeriod.value * 1000);
                                         myIndex = i.Value.index;
                                         createItemTimestamp = GSingletonPun<GPhotonManager>.Inst.timeStamp + nPeriod;
                                         GSingletonMono<SAPlayManager>.Inst.myPlayer.SendGetHealItem(myIndex, index, itemID, createItemTimestamp);
+                                        break;
                                     }
                                 }
                             }
