@@ -208,6 +208,7 @@ public class SAMapObjectItemBox : MonoBehaviour
                                     myIndex = i.Value.index;
                                     createItemBoxTimestamp = GSingletonPun<GPhotonManager>.Inst.timeStamp + nPeriod;
                                     GSingletonMono<SAPlayManager>.Inst.myPlayer.SendGetItem(myIndex, index, createItemBoxTimestamp, itemID);
+                                    break;
                                 }
                             }
                         }
