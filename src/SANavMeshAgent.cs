@@ -41,10 +41,8 @@ public class SANavMeshAgent : MonoBehaviour
 		m_vTargetPos = objSrc.tmCache.position;
 		for(int i=0; i<path.Length; ++i)
 		{
-			if(false == _CalculatePath(m_vTargetPos, path[i]))
-			{
-				m_vTargetPos = path[i];
-			}
+			_CalculatePath(m_vTargetPos, path[i]);
+			m_vTargetPos = path[i];
 		}
     }
 
@@ -100,7 +98,7 @@ public class SANavMeshAgent : MonoBehaviour
 				Vector3 vDist = GMath.GetDistanceXZ(vTarget, vPos);
 				Vector3 vDir = vDist.normalized;
                 float fDistParam = vDist.magnitude;
-                float fDistance = fDist;
+                float fDistance = Mathf.Min(fDist, fDistParam);
 
                 bool bCollision_Inv;
                 if(SAObject.E_COLLISION.None == objSrc.IsCollsion(vPos, vDir, quatRot, fDistance, m_nColLayerMask))
@@ -126,6 +124,7 @@ public class SANavMeshAgent : MonoBehaviour
 						m_listColPos.Add(vPos);
 						fDistance = (objSrc.tmCache.position-vPos).magnitude;
 						m_listPath.Clear();
+						m_nSelPath = 0;
 						_CalculatePath(objSrc.tmCache.position, m_vTargetPos);
 					}
                     else
