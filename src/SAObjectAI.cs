@@ -1413,7 +1413,7 @@ public class SAObjectAI : SANavMeshAgent
 						var stCSVBullet = GSingleton<SACSVManager>.Inst.bullet.GetData(stCSVSkillLevel.bulletID.value);
 						if (1 < stCSVBullet.count.value)
 						{
-							return stCSVBullet.dirAngle.value * 0.5f;
+							return stCSVSkill.distance.value * 0.5f;
 						}
 
 					}
