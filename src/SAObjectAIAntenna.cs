@@ -645,14 +645,14 @@ public class SAObjectAIAntenna : SAObjectAI {
 			}
 		}
 		m_hashActionThinkRate[ E_ACTION.MovingAntenna] += ( int)( ( 1f - fRateHp) * 5000);
-		if( 0 != mapObjAntenna.repairEndTimestamp && 10 <= objPlayer.likePoint){
+		if( 0 != mapObjAntenna.repairEndTimestamp && null != objPlayer && 10 <= objPlayer.likePoint){
 			m_hashActionThinkRate[ E_ACTION.MovingAntenna] += 3000;
 		}
 		if( _IsEnableAction( seed + 4, E_ACTION.MovingAntenna)){
 			m_listAction.Add( E_ACTION.MovingAntenna);
 		}
 		m_hashActionThinkRate[ E_ACTION.MovingDefence] += ( int)( ( 1f - fRateHp) * 5000);
-		if( 0 != mapObjAntenna.repairEndTimestamp && 10 <= objPlayer.likePoint){
+		if( 0 != mapObjAntenna.repairEndTimestamp && null != objPlayer && 10 <= objPlayer.likePoint){
 			m_hashActionThinkRate[ E_ACTION.MovingDefence] += 3000;
 		}
 		if( nNearTeamCount < nNearEnemyCount){
@@ -671,7 +671,7 @@ public class SAObjectAIAntenna : SAObjectAI {
 		{
 			m_hashActionThinkRate[ E_ACTION.MovingTeamPlayer] += 5000;
 		}
-		if( 0 != mapObjAntenna.repairEndTimestamp && 10 <= objPlayer.likePoint){
+		if( 0 != mapObjAntenna.repairEndTimestamp && null != objPlayer && 10 <= objPlayer.likePoint){
 			m_hashActionThinkRate[ E_ACTION.MovingTeamPlayer] += 3000;
 		}
 		m_hashActionThinkRate[ E_ACTION.MovingTeamPlayer] += ( int)( ( 1f - fRateHp) * 5000);
