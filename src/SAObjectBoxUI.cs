@@ -142,6 +142,7 @@ public class SAObjectBoxUI : MonoBehaviour {
 	private void OnDisable() {
 		// Reset so the next action assignment after re-enable is always seen as a change.
 		m_eAction = E_ACTION.Total;
+		GSingletonMono<GSoundManager>.Inst.Remove( m_sound );
 	}
 
 	/*
