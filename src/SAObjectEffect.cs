@@ -166,7 +166,11 @@ public class SAObjectEffect : SAObject
 		SAObjectEffect kObject = GSingletonMono<SAPlayManager>.Inst.pool.Add<SAObjectEffect>(prefab, true, GSingletonMono<SAPlayManager>.Inst.tmCache);
 		if (null != kObject)
 		{
-			// A duration of 0 makes OnEnable use the clip length instead.
+			// A duration of 0 uses the length of the current clip instead.
+			if (Mathf.Approximately(duration, 0f))
+			{
+				duration = kObject.animator.GetCurrentAnimatorStateInfo(0).length;
+			}//if
 			kObject.destroyDuration = duration;
 			kObject.loop = false;
 			kObject.tmCache.position = vPos;
