@@ -144,7 +144,7 @@ public class SAMapObjectHealBox : MonoBehaviour
                             }
                             // Other players are checked only if the local player made no claim.
                             // This also skips players that are still connecting.
-                            if (0 == myIndex)
+                            if (0 == myIndex && null != GSingletonMono<SAPlayManager>.Inst.myPlayer)
                             {
                                 foreach (var i in GSingletonMono<SAPlayManager>.Inst.hashPlayer)
                                 {

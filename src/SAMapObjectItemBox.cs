@@ -184,7 +184,7 @@ public class SAMapObjectItemBox : MonoBehaviour
                                 GSingletonMono<SAPlayManager>.Inst.myPlayer.SendGetItem(myIndex, index, createItemBoxTimestamp, itemID);
                             }
                         }
-                        if (0 == myIndex)
+                        if (0 == myIndex && null != GSingletonMono<SAPlayManager>.Inst.myPlayer)
                         {
                             foreach (var i in GSingletonMono<SAPlayManager>.Inst.hashPlayer)
                             {

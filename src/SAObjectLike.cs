@@ -210,7 +210,8 @@ public class SAObjectLike : SAObject
 
 								if( player.Value.gameObject.activeSelf == false )	continue;
 								if( 0 >= player.Value.hp )							continue;
-								if( player.Value.size >= ( vPos - player.Value.tmCache.position ).magnitude )
+								if( null != GSingletonMono<SAPlayManager>.Inst.myPlayer
+									&& player.Value.size >= ( vPos - player.Value.tmCache.position ).magnitude )
 								{
 									// Other players' pickups are also sent through the local
 									// player's RPC, so any client in range reports the collection.

@@ -114,7 +114,7 @@ public class SAObjectWeaponItem : SAObjectItem
           }
         }
 
-        if (true == enabled)
+        if (true == enabled && null != GSingletonMono<SAPlayManager>.Inst.myPlayer)
         {
           foreach (KeyValuePair<int,SAObjectPlayer> kvp in GSingletonMono<SAPlayManager>.Inst.hashPlayer)
           {
