@@ -1568,7 +1568,7 @@ public class SAObjectSkill : MonoBehaviour
 					if (0 < listSearch.Count)
 					{
 						if ((0 < damage) || (0 < heal))
-							AddQueueDamage(Mathf.CeilToInt(csv.delay.value * 1000.0f), damage, heal, seq, GSingletonMono<SAPlayManager>.Inst.GetObjectListToIndexList(listSearch), SAObject.E_OBJECT.Player, senderIndex, objSrc.id, csv.id.value, buffID, costumeBuffID, nTimestamp + Mathf.CeilToInt(csv.delay.value * 1000.0f));
+							AddQueueDamage(Mathf.CeilToInt(csv.delay.value * 1000.0f), damage, heal, seq, GSingletonMono<SAPlayManager>.Inst.GetObjectListToIndexList(listSearch), SAObject.E_OBJECT.Player, senderIndex, objSrc.id, csv.id.value, buffID, costumeBuffID, nTimestamp);
 						objSrc.ResetTargetCheck();
 						delay = 0.0f;
 					}
