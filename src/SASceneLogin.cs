@@ -145,10 +145,11 @@ public class SASceneLogin : MonoBehaviour
         {
             m_uiLogin.SetPatchState(Localization.Get("TEXT_CHECK_VERSION"));
             HTTPRequest request = new HTTPRequest(new Uri(CONF_VERSION_URL), HTTPMethods.Get, OnWebResponseS3CondfigCB);
+            request.RedirectCount = SAWeb.MAX_RETRY;
             request.Send();
             request = null;
-            // If the config request never succeeds and no redirects remain, m_stClientConfig stays
-            // null and this loop never ends.
+            // Until the config request succeeds, m_stClientConfig stays null and this loop keeps
+            // waiting.
             while(null == m_stClientConfig)
                 yield return null;
             m_uiLogin.SetPatchState(null);
@@ -316,6 +317,11 @@ public class SASceneLogin : MonoBehaviour
             {
                 req.RedirectCount--;
                 req.Send();
+            }
+            else
+            {
+                // Retries spent: the player is told, and the button asks for the config again.
+                GSingletonMono<GNativeMessageBox>.Inst.ShowMessageBox(Localization.Get("TEXT_NETWORK_ERROR_TITLE"), Localization.Get("TEXT_NETWORK_ERROR_DESC"), Localization.Get("TEXT_NETWORK_ERROR_RE"), _buttonPressed => req.Send());
             }
         }
         else

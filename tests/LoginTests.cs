@@ -83,7 +83,8 @@ public class LoginTests
 	}
 
 	// J2: a client older than the config's version is stopped with the store dialog; inside the
-	// maintenance window (config times in UTC+9) it is stopped with the server-down dialog.
+	// maintenance window (config times in UTC+9) it is stopped with the server-down dialog; a config
+	// that can't be had is asked again and then told as a network error.
 	[Fact]
 	public void ConfigGateStopsOldVersionAndMaintenance()
 	{
@@ -114,6 +115,10 @@ public class LoginTests
 			Assert.True(Shown(Localization.Get("TEXT_SERVER_OPEN_TIME_DESC").Split('{')[0]));
 			Assert.True(Shown(DateTime.SpecifyKind(kst.AddHours(1 - 9), DateTimeKind.Utc).ToLocalTime().ToString("HH:mm")), "the end time not shown");
 			Assert.Equal(SAUISceneLogin.E_STATE.Version, Ui.state);
+
+			HostMap.Set("config.example", "127.0.0.1:1");
+			Game.Start("SceneIntro");
+			Assert.True(Game.Wait(() => Shown(Localization.Get("TEXT_NETWORK_ERROR_DESC"))), "config failure not told");
 		}
 		finally
 		{
