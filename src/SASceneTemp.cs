@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class SASceneTemp : MonoBehaviour
 {
     private bool m_IsEndAd = true;
+    private bool m_IsNextSceneStarted = false;
 	private IEnumerator Start()
     {
         yield return null;
@@ -40,6 +41,9 @@ public class SASceneTemp : MonoBehaviour
     {
         while(false == m_IsEndAd) yield return null;
 
+        if(true == m_IsNextSceneStarted) yield break;
+        m_IsNextSceneStarted = true;
+
         GSingletonMono<GUIManager>.Inst.Get<SAUISceneLoading>().SetLoadingState(1.0f);
         while(false == GSingletonMono<GUIManager>.Inst.Get<SAUISceneLoading>().completeLoading)
             yield return null;
@@ -54,8 +58,8 @@ public class SASceneTemp : MonoBehaviour
         if(false == error)
             GSingletonMono<SAUserManager>.Inst.ResetPlayCount(GSingletonMono<SAPlayManager>.Inst.csvMap.type.value);
         m_IsEndAd = true;
-        // This starts a second OnNextScene while the one from Start is still waiting. Both load
-        // SceneLobby once loading completes.
+        // This starts a second OnNextScene while the one from Start is still waiting. Only the
+        // first to pass the wait loads SceneLobby.
         StartCoroutine(OnNextScene());
     }
 }
