@@ -155,21 +155,21 @@ public class SASummonManager {
       //!< 최대 개수를 넘으면 오래된 것부터 제거
       var eList = m_hashData.GetEnumerator();
       while (eList.MoveNext()) {
-        if (eList.Current.Value.senderIndex != senderID)
+        if (eList.Current.Value.senderIndex != senderID || eList.Current.Key == index)
           continue;
+
+        m_listDelete.Add(eList.Current.Key);
 
         // Once maxCount of this sender's keys are collected, the oldest of them is removed and the
         // loop stops, freeing one slot for the incoming summon. Dictionary order stands in for age
-        // here. With maxCount 3, the fourth matching entry triggers removal of the first collected
+        // here. With maxCount 3, the third matching entry triggers removal of the first collected
         // key.
-        if (csv.maxCount.value - 1 < m_listDelete.Count) {
+        if (csv.maxCount.value <= m_listDelete.Count) {
           // Remove(int) also calls m_hashData.Remove, but the break right after means the
           // enumerator is never advanced past a modified dictionary.
           Remove(m_listDelete[0]);
           break;
         }
-
-        m_listDelete.Add(eList.Current.Key);
       }
     }
 
