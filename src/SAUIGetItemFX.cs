@@ -169,7 +169,7 @@ public class SAUIGetItemFX : GUIBase
         this.tmCache.position = vPos;
         // The scatter point is a random offset within minDistaance to maxDistaance of the start,
         // measured in this object's space.
-        vTarget = this.tmCache.TransformPoint(this.tmStart.localPosition + new Vector3(ptDir.x, ptDir.y, 0) * fDistance);
+        vTarget = this.tmCache.TransformPoint(new Vector3(ptDir.x, ptDir.y, 0) * fDistance);
         vRotate = UnityEngine.Random.insideUnitSphere;
         fTime = 0.0f;
 
