@@ -210,6 +210,7 @@ public class SAUILobbyArenaGradeItem : GUIBase
             m_listItem[i].tmCache.parent = GSingletonMono<GUIManager>.Inst.tmCache;
             m_listItem[i].Show(false, GUIBase.E_POPUP_TYPE.Total, GUIBase.E_SHOW_TYPE.Hide);
         }
+        m_listItem.Clear();
 
         uiGridUnlockChar.Reposition();
         uiGridUnlockWeapon.Reposition();
