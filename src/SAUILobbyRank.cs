@@ -51,7 +51,7 @@ public partial class SAUILobbyRank : GUIBase
                             // The drag area is moved onto the visible list so dragging scrolls the
                             // shown tab.
                             uiDragScrollView.scrollView = uiScrollViewTop100;
-                            uiToggleTop100.value = false;
+                            uiToggleTop100.value = true;
                             uiScrollViewTop100.gameObject.SetActive(true);
                             uiScrollViewFriend.gameObject.SetActive(false);
 
@@ -61,7 +61,7 @@ public partial class SAUILobbyRank : GUIBase
                     case E_TAB.Friend:
                         {
                             uiDragScrollView.scrollView = uiScrollViewFriend;
-                            uiToggleFriend.value = false;
+                            uiToggleFriend.value = true;
                             uiScrollViewTop100.gameObject.SetActive(false);
                             uiScrollViewFriend.gameObject.SetActive(true);
 
