@@ -515,7 +515,7 @@ public class SAUILobbyShop : GUIBase
 		if(secRemain <= 0)
 		{
 			DateTime tomorrow = GMT.AddDays(1);
-			resetTimeToday = new DateTime(GMT.Year, GMT.Month, tomorrow.Day, resetHour, 0, 0);
+			resetTimeToday = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, resetHour, 0, 0);
 			
 			secRemain = (int)(resetTimeToday - GMT).TotalSeconds;
 		}

@@ -184,6 +184,12 @@ public class ShopTests
 		Assert.Equal(gold - paid.price, User.gold);
 		Assert.True(Game.Wait(() => paid.data.buyComplete), "gold pieces not bought");
 		Assert.True(WeaponPieces() > weapons);
+
+		// On a month's last day, just past the reset hour (GMT+9), the countdown runs to the next
+		// month's first day.
+		GDateTime.ServerTime = TimeZoneInfo.ConvertTimeFromUtc(new DateTime(2027, 1, 31, 0, 0, 10), TimeZoneInfo.Local);
+		Game.Run(() => false, 45);
+		Assert.Equal(Localization.Get("TEXT_SHOP_CATEGORY_PIECE_DESC") + SAConfig.TimeToString(86340), UI<SAUILobbyShop>().uiLabelTime.text);
 	}
 
 	// J16: with the licence check refusing, the in-app goods stay greyed and a touch opens nothing;
