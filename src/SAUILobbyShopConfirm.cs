@@ -724,10 +724,10 @@ public class SAUILobbyShopConfirm : GUIBase
                         float fMax = 0.0f;
                         float fBefore = 0.0f;
 
-                        // The Chars, Weapons and Costumes arrays are each checked for an Id array,
-                        // but not for a null container. When more than one category is present,
+                        // The Chars, Weapons and Costumes containers are each checked for null and
+                        // for an Id array. When more than one category is present,
                         // the last one processed sets the values that are animated.
-                        if(null!=ack.Rewards.Chars.Id)
+                        if(null!=ack.Rewards.Chars && null!=ack.Rewards.Chars.Id)
                         {
                             iID = ack.Rewards.Chars.Id[0];
                             iGetCnt = ack.Rewards.Chars.Cnt[0];
@@ -745,7 +745,7 @@ public class SAUILobbyShopConfirm : GUIBase
                             fBefore = fAmount - iGetCnt;
                         }
 
-                        if (null != ack.Rewards.Weapons.Id)
+                        if (null != ack.Rewards.Weapons && null != ack.Rewards.Weapons.Id)
                         {
                             iID = ack.Rewards.Weapons.Id[0];
                             iGetCnt = ack.Rewards.Weapons.Cnt[0];
@@ -760,7 +760,7 @@ public class SAUILobbyShopConfirm : GUIBase
                             fBefore = fAmount - iGetCnt;
                         }
 
-                        if (null != ack.Rewards.Costumes.Id)
+                        if (null != ack.Rewards.Costumes && null != ack.Rewards.Costumes.Id)
                         {
                             iID = ack.Rewards.Costumes.Id[0];
                             iGetCnt = ack.Rewards.Costumes.Cnt[0];
