@@ -245,9 +245,8 @@ public class SAUIManagementInfo : GUIBase
 		{
 			// This polls every 0.1 s so the gold check follows gold changes made elsewhere, such
 			// as a shop purchase. PieceLack is left alone because only a full refresh through id
-			// can clear it. MaxLevel is not skipped, so it can be overwritten with Enable or
-			// GoldLack here.
-			if(buttonState != E_BUTTON_STATE.PieceLack)
+			// can clear it. MaxLevel is left alone as well, since no price applies to it.
+			if(buttonState != E_BUTTON_STATE.PieceLack && buttonState != E_BUTTON_STATE.MaxLevel)
 			{
 				// This compares against the price cached by the last id refresh. At max level that
 				// price is not updated and keeps the value from the last item that was not maxed.
