@@ -46,6 +46,7 @@ public class SAUIManagementList : GUIBase
             if(m_eType != value)
             {
                 m_eType = value;
+                m_nSelectID = -1;
                 switch(value)
                 {
                     case SACSVArenaUnlock.E_TYPE.Character:
@@ -434,6 +435,11 @@ public class SAUIManagementList : GUIBase
                 return 0;
             }
         );
+
+        for(int n = 0; n < m_listSelect.Count; ++n)
+        {
+            if(m_listSelect[n].id == m_nSelectID) m_nSelList = n;
+        }
     }
 
     /// <summary>
