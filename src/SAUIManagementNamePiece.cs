@@ -99,6 +99,7 @@ public class SAUIManagementNamePiece : SAUIManagementSimpleInfo
             {
                 tweenScalePieceAmount           .enabled        = false;
                 uiValueAniAmount                .enabled        = false;
+                _ReleaseSound();
             }
         }
     }
@@ -119,6 +120,7 @@ public class SAUIManagementNamePiece : SAUIManagementSimpleInfo
         {
             uiValueAniAmount        .enabled        = false;
             tweenScalePieceAmount   .enabled        = false;
+            _ReleaseSound();
         }
 
         return true;
