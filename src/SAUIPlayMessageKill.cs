@@ -63,10 +63,10 @@ public class SAUIPlayMessageKill : GUIBase
 				kill = SAUIPlayMessageKillItem.E_TYPE.Player;
 				break;
 
-			// A summon's kill is credited to its owner, so the right side shows the owning player.
+			// A summon's kill is credited to its owner, so the left side shows the owning player.
 			case SAObject.E_OBJECT.Summon:
 				kill		= SAUIPlayMessageKillItem.E_TYPE.Player;
-				killIndex	= GSingletonMono< SAPlayManager >.Inst.summon.GetPlayerIndex( killIndex );
+				sendIndex	= GSingletonMono< SAPlayManager >.Inst.summon.GetPlayerIndex( sendIndex );
 				break;
 
 			case SAObject.E_OBJECT.Defence:
