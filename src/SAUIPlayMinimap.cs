@@ -150,8 +150,8 @@ public class SAUIPlayMinimap : GUIBase
 	{
 		for( int i = 0; i < uiSpritePlayer.Length; ++i )
 		{
-			// An inactive sprite is free; taking one activates it, which marks it used.
-			if( false == uiSpritePlayer[i].gameObject.activeSelf )
+			// A sprite not held by any player is free; taking one activates it.
+			if( false == m_hashPlayer.ContainsValue( uiSpritePlayer[i] ) )
 			{
 				uiSpritePlayer[i].gameObject.SetActive( true );
 				return uiSpritePlayer[i];
