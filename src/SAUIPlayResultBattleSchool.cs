@@ -53,7 +53,7 @@ public class SAUIPlayResultBattleSchool : GUIBase
             sendParameter["TurretCrash"] = 0;
             sendParameter["CannonRide"] = 0;
             sendParameter["Rank"] = rank;
-            sendParameter["SupplyGain"] = SAPlayManager.Inst.myPlayer.getWeaponChangeItemCount;
+            sendParameter["SupplyGain"] = null != SAPlayManager.Inst.myPlayer ? SAPlayManager.Inst.myPlayer.getWeaponChangeItemCount : 0;
             return sendParameter;
         }
     }
@@ -176,6 +176,8 @@ public class SAUIPlayResultBattleSchool : GUIBase
                 m_listItem.Clear();
             }
 
+            m_uiMyItem = null;
+
             // 유저 카운트를 갱신하여 적용
             List<int> listWaitPlayer = new List<int>();
             // Dead players come first, in death-list order, and living players follow. Contains()
@@ -272,9 +274,9 @@ public class SAUIPlayResultBattleSchool : GUIBase
 
             uiGrid.Reposition();
             
-            // Expects m_uiMyItem to be set, meaning the own player has a row, so the scroll view
-            // can centre on it.
-            GUIManager.SetScrollViewPosRect(uiScrollView, m_uiMyItem.tmCache, m_uiMyItem.bounds);
+            // When the own player has a row (m_uiMyItem is set), the scroll view centres on it.
+            if (null != m_uiMyItem)
+                GUIManager.SetScrollViewPosRect(uiScrollView, m_uiMyItem.tmCache, m_uiMyItem.bounds);
 
             // Recorded only after a full rebuild, so the next rebuild waits for another death.
             m_nDeathTimeCount = SAPlayManager.Inst.deathTimeCount;
@@ -290,7 +292,7 @@ public class SAUIPlayResultBattleSchool : GUIBase
             
             GSingletonMono<GUIManager>.Inst.Get<SAUIDailyGoldReward>().aniAmount = SAUserManager.Inst.dailyGoldReward - addGoldAmount;
 
-            if (0 < m_recvData.Gold)
+            if (0 < m_recvData.Gold && null != m_uiMyItem)
             {
                 m_uiGetItemFX = SAUIGetItemFX.Create(SAUIGetItemFX.E_TYPE.Gold, m_recvData.Gold, m_uiMyItem.goSelect.transform, GSingletonMono<GUIManager>.Inst.Get<SAUIDailyGoldReward>().uiSpriteGoldIcon.cachedTransform, OnGetItemFxChangeCB);
                 // The counter animation is timed to the flying-gold effect: it starts when the
