@@ -424,8 +424,8 @@ public class SAUIPlayResultTeam : GUIBase
 			item.Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
 			listItem.Add(item);
 
-			// Uses myPlayer without a null check, unlike sendData and dailyBoxPoint.
-			if (team == GSingletonMono<SAPlayManager>.Inst.myPlayer.team)
+			// Skips the team check when myPlayer is null, like sendData and dailyBoxPoint.
+			if (null != GSingletonMono<SAPlayManager>.Inst.myPlayer && team == GSingletonMono<SAPlayManager>.Inst.myPlayer.team)
 				m_listMyTeam.Add(iter.Current.Value.index);
 		}
 		// Reposition after all items are parented so the grid lays them out in one pass.
