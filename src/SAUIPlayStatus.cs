@@ -346,8 +346,11 @@ public class SAUIPlayStatus : GUIBase
     //=========================================================
     public void OnUpdateScoreBlueCB(int value)
     {
-        // The score is capped at the map target, so the bar never passes full.
-        value = Mathf.Min(value, GSingletonMono<SAPlayManager>.Inst.csvMap.target.value);
+        // When a target is set, the score is capped at it, so the bar never passes full.
+        if(0 < GSingletonMono<SAPlayManager>.Inst.csvMap.target.value)
+        {
+            value = Mathf.Min(value, GSingletonMono<SAPlayManager>.Inst.csvMap.target.value);
+        }
 
         if(0 != value)
         {
@@ -375,7 +378,10 @@ public class SAUIPlayStatus : GUIBase
     }
     public void OnUpdateScoreRedCB(int value)
     {
-        value = Mathf.Min(value, GSingletonMono<SAPlayManager>.Inst.csvMap.target.value);
+        if(0 < GSingletonMono<SAPlayManager>.Inst.csvMap.target.value)
+        {
+            value = Mathf.Min(value, GSingletonMono<SAPlayManager>.Inst.csvMap.target.value);
+        }
 
         if(0 != value)
         {
