@@ -89,7 +89,7 @@ public class SAUIPlayWatchMode : GUIBase
 			m_listPlayer.Add(ie.Current.Key);
 		}
 
-		m_nPlayerCount = GSingletonPun<GPhotonManager>.Inst.roomPlayerList.Length;
+		m_nPlayerCount = GSingletonMono<SAPlayManager>.Inst.hashPlayer.Count;
 		m_nDeathCount = GSingletonMono<SAPlayManager>.Inst.deathTimeCount;
 
 		_SetPlayerTarget();
