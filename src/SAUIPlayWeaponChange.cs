@@ -49,7 +49,9 @@ public class SAUIPlayWeaponChange : GUIBase
 				if(0 < listWeapon.Count)
 				{
 					// 리프레시 시간 타임스탬프(소수라서 케시 적용 X)와 플레이어 인덱스 및 플레이어별 리프레쉬 시드값을 결합한 후 무기 슬롯수만큼 난수화
-					int nSeed = GSingletonPun<GPhotonManager>.Inst.roomUpdateTimestamp + (GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.index * 10000) + (GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.weaponChangeSeed * 10) + i;
+					int nSeed = GSingletonPun<GPhotonManager>.Inst.roomUpdateTimestamp + i;
+					if(null != GSingletonMono<SAPlayManager>.Inst.objPlayerTarget)
+						nSeed += (GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.index * 10000) + (GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.weaponChangeSeed * 10);
 
 					UnityEngine.Random.InitState(nSeed);
 
