@@ -59,10 +59,11 @@ public class SAUISceneLobby : GUIBase
     private Camera m_cameraSub = null;
     private SAUIGetItemFX m_uiGetItemFXExp = null;
 
+    private E_MENU m_eMenuReserve = E_MENU.Total;
     public E_MENU menuReserve
     {
-        set;
-        get;
+        set { m_eMenuReserve = value; }
+        get { return m_eMenuReserve; }
     }
 
     public Animator animatorCamera
