@@ -88,7 +88,7 @@ public class SAUITeamWait : GUIBase
 		return false;
 	}
 	/// <summary>
-	/// Returns the first inviting slot; the uid argument is not compared.
+	/// Returns the inviting slot whose uid matches the argument.
 	/// </summary>
 	public SAUITeamMakeItem GetInvitingUid(string uid)
 	{
@@ -96,7 +96,7 @@ public class SAUITeamWait : GUIBase
 		int count = m_listTeam.Count;
 		while (i < count)
 		{
-			if (m_listTeam[i].state == SAUITeamMakeItem.E_STATE.Inviting)
+			if (m_listTeam[i].state == SAUITeamMakeItem.E_STATE.Inviting && m_listTeam[i].uid == uid)
 			{
 				return m_listTeam[i];
 			}
