@@ -33,7 +33,7 @@ public class SAUITutorialClickBG : GUIBase
 		{
 			goButton.SetActive(false);
 		}
-		else if (goButton.activeSelf)
+		else
 		{
 			goButton.SetActive(true);
 			UICamera.SetCheckPressed(goButton);
