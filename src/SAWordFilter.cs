@@ -280,15 +280,14 @@ public static class SAWordFilter {
                     }
                 }
                 else {
-                    ndCurrent = ndTmp;
-                    ++nNextValue;
+                    return isException ? -nRet : nRet;
                 }
                 continue;
             }
             else {
                 ndTmp = ndCurrent;
-                if (ndCurrent.isException == true) {
-                    isException = true;
+                if (ndCurrent.isLeaf) {
+                    isException = ndCurrent.isException;
                 }
                 if (ndCurrent.isLeaf) {
                     isAmbiguous = isCheckAmbiguous;

@@ -271,6 +271,7 @@ public class FrameworkTests
 		SAWordFilter.Load();
 		Assert.Equal("you **** and ****!", SAWordFilter.Filter("you fool and FOOL!").ToLower());
 		Assert.Equal("foolproof plan", SAWordFilter.Filter("foolproof plan"));
+		Assert.Equal("****pro x", SAWordFilter.Filter("foolpro x"));
 		Assert.True(SAWordFilter.HasBadWord("xxIdiotxx"));
 		Assert.False(SAWordFilter.HasBadWord("friendly"));
 		Assert.True(SAWordFilter.IsValidNickname("Gamer12"));
