@@ -1,4 +1,4 @@
-// Jobs J6-J11: heartbeat, nickname, device link, options, crash dump, local notifications.
+// Heartbeat, nickname, device link, options, crash dump, local notifications.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -10,7 +10,7 @@ using Xunit;
 
 public class AccountTests
 {
-	// J10: with the server's config asking for crash logs, an error becomes a crash file; at the next
+	// With the server's config asking for crash logs, an error becomes a crash file; at the next
 	// start the login uploads it to the server's S3 and deletes it.
 	[Fact]
 	public void CrashFileIsUploadedAndDeleted()
@@ -22,7 +22,7 @@ public class AccountTests
 				Directory.Delete(dir, true);
 			ServerLobby();
 			Assert.True(SADumpManager.Inst.enabledLog);
-			UnityEngine.Debug.LogError("J10 crash line");
+			UnityEngine.Debug.LogError("test crash line");
 			string[] files = Directory.GetFiles(dir);
 			Assert.Single(files);
 			Assert.Contains("uid = " + SAWeb.UID, File.ReadAllText(files[0]));
@@ -30,12 +30,12 @@ public class AccountTests
 			Game.Start("SceneIntro");
 			string uploaded = Path.Combine(server.uploads, SAConfig.AWS_S3_BUCKET, SAConfig.AWS_S3_CRASH, Path.GetFileName(files[0]));
 			Assert.True(Game.Wait(() => File.Exists(uploaded) && !File.Exists(files[0]), 30));
-			Assert.Contains("J10 crash line", File.ReadAllText(uploaded));
+			Assert.Contains("test crash line", File.ReadAllText(uploaded));
 		}
 		SADumpManager.Inst.enabledLog = false;
 	}
 
-	// J9: the options screen mutes BGM and SFX, sets auto-target and changes the language: each is applied and saved.
+	// The options screen mutes BGM and SFX, sets auto-target and changes the language: each is applied and saved.
 	[Fact]
 	public void OptionsAreAppliedAndSaved()
 	{
@@ -78,7 +78,7 @@ public class AccountTests
 		Localization.language = language;
 	}
 
-	// J6: the heartbeat brings the server's daily reset (shop pieces, new quest, daily limits cleared) and
+	// The heartbeat brings the server's daily reset (shop pieces, new quest, daily limits cleared) and
 	// the quest progress the server counted for an opened box.
 	[Fact]
 	public void HeartBeatAppliesDailyResetAndQuestProgress()
@@ -113,7 +113,7 @@ public class AccountTests
 		}
 	}
 
-	// J7: a nickname is checked (length, characters, bad words) before it is sent; the server refuses one
+	// A nickname is checked (length, characters, bad words) before it is sent; the server refuses one
 	// that another player has, and takes a free one.
 	[Fact]
 	public void NicknameIsCheckedThenSet()
@@ -157,7 +157,7 @@ public class AccountTests
 		}
 	}
 
-	// J8: the options screen shows a link code from the server and counts it down; on another device the
+	// The options screen shows a link code from the server and counts it down; on another device the
 	// code is sent from the login screen, and that device then signs in to the first one's account.
 	[Fact]
 	public void DeviceLinkCodeIsShownAndSent()
@@ -203,7 +203,7 @@ public class AccountTests
 		}
 	}
 
-	// J8/J3: another device signs in to this account: the next heartbeat ends the session, the game is
+	// Another device signs in to this account: the next heartbeat ends the session, the game is
 	// back at the login, and the login there (patch tables read again) reaches the lobby once more.
 	[Fact]
 	public void TakenOverSessionEndsAndSecondLoginReachesLobby()
@@ -221,7 +221,7 @@ public class AccountTests
 		}
 	}
 
-	// J11: at login the shop-refresh notice is scheduled for the next seven midnights; a box whose timer
+	// At login the shop-refresh notice is scheduled for the next seven midnights; a box whose timer
 	// starts gets its box-done notice, a claimed one cancels it, and a new box waiting gets the empty-slot notice.
 	[Fact]
 	public void NoticesAreScheduled()

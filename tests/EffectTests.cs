@@ -1,5 +1,5 @@
-// J47 camera and screen effects (slow motion, event camera, shake and grayscale in a match, material
-// animations) and J50 (Test.cs: click-to-move for SANavMeshAgent through Physics.Raycast). The
+// Camera and screen effects (slow motion, event camera, shake and grayscale in a match, material
+// animations) and Test.cs (click-to-move for SANavMeshAgent through Physics.Raycast). The
 // screen blur under popups has its test in FrameworkTests (ScreensStackAndBackClosesTheTop), and
 // GCameraShake in FrameworkTests (CameraShakeSwingsAndReturns).
 using System;
@@ -192,7 +192,7 @@ public class EffectTests
 		Assert.Equal(GMaterial.E_TYPE.Normal, material.type);
 	}
 
-	// J50: the Test scene as a developer sets it up (camera, a floor on the Wall layer, an agent
+	// The Test scene as a developer sets it up (camera, a floor on the Wall layer, an agent
 	// with SAObject, a capsule, SANavMeshAgent and Test): a left click on the floor's screen point
 	// goes through Physics.Raycast on the Wall mask, and the agent walks there over the frames.
 	[Fact]

@@ -7,8 +7,8 @@ public class FrameworkTests
 {
 	static GUIManager UI { get { return GSingletonMono<GUIManager>.Inst; } }
 
-	// J44: a popup shown over another buries it under the top camera's parent; back (IsEmptyList)
-	// closes the top one and brings the buried one back, then reports empty. J47: the first popup
+	// A popup shown over another buries it under the top camera's parent; back (IsEmptyList)
+	// closes the top one and brings the buried one back, then reports empty. The first popup
 	// blurs the UI camera through SAUIScreenBlur and GBlurManager: the camera's GBlur fades in over
 	// the blur duration (not at once), and the back closing the last popup fades it out and takes it
 	// off the camera.
@@ -95,7 +95,7 @@ public class FrameworkTests
 		Assert.True(Game.Run(() => 0f == toast.nguiPanel.alpha, 45));
 	}
 
-	// J45: the saved BGM mute holds from the start (intro loads it, login's title BGM plays muted);
+	// The saved BGM mute holds from the start (intro loads it, login's title BGM plays muted);
 	// unmuting reaches the playing source and is saved; the same BGM is not restarted; StopBGM
 	// hands the source back; a one-shot effect returns to the pool after its clip and is reused.
 	[Fact]
@@ -152,7 +152,7 @@ public class FrameworkTests
 		Game.Run(() => false, 1);
 	}
 
-	// J46: touches set on the Input stand-in reach a registered GInput as press, click, double
+	// Touches set on the Input stand-in reach a registered GInput as press, click, double
 	// click (second tap close by), drag (past the 40 px threshold, not a click), two-finger zoom
 	// (fingers apart) and rotate (fingers moving together); a disabled GInput gets nothing.
 	[Fact]
@@ -194,7 +194,7 @@ public class FrameworkTests
 		Assert.Empty(input.log);
 	}
 
-	// J49: AES round trip (text and bytes; another key does not give the text back) and RSA with
+	// AES round trip (text and bytes; another key does not give the text back) and RSA with
 	// a base64 XML key pair.
 	[Fact]
 	public void CryptAesAndRsaRoundTrip()
@@ -298,7 +298,7 @@ public class FrameworkTests
 		GDateTime.recvServerTime = false;
 	}
 
-	// J48: the uploader as placed in a scene posts each listed bundle to the stand-in server's S3
+	// The uploader as placed in a scene posts each listed bundle to the stand-in server's S3
 	// (client/data/<name> in the bucket); a missing file comes back as an error without a request.
 	[Fact]
 	public void BundleUploaderPostsToS3()
@@ -383,7 +383,7 @@ public class FrameworkTests
 		}
 	}
 
-	// J47: a camera shake swings the main camera about its place, alternating sides along its
+	// A camera shake swings the main camera about its place, alternating sides along its
 	// right axis, for the set count, then puts it back and switches itself off.
 	[Fact]
 	public void CameraShakeSwingsAndReturns()

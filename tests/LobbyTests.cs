@@ -1,4 +1,4 @@
-// Jobs J12-J19 in the lobby reached by local guest login: menus and back, attendance, shop goods,
+// In the lobby reached by local guest login: menus and back, attendance, shop goods,
 // daily pieces, in-app goods, box slots, star box, mail.
 using System;
 using System.Linq;
@@ -17,7 +17,7 @@ public class LobbyTests
 		Assert.True(Game.Run(() => SAUISceneLobby.E_STATE.Total == Scene.state && false == Scene.isTweening, 300), "lobby slide did not end");
 	}
 
-	// J12: the menu's shop button slides the shop in; the state bar's back button returns to the lobby.
+	// The menu's shop button slides the shop in; the state bar's back button returns to the lobby.
 	[Fact]
 	public void ShopMenuAndBackReturnToLobby()
 	{
@@ -38,7 +38,7 @@ public class LobbyTests
 		Assert.False(UI<SAUILobbyShop>().isShow);
 	}
 
-	// J12: a touch on back while the panels slide is ignored; the state bar's gold and cash buttons
+	// A touch on back while the panels slide is ignored; the state bar's gold and cash buttons
 	// open the shop on that tab, and once in the shop only switch tabs, so one back leaves it.
 	[Fact]
 	public void BackMidSlideIgnoredAndShopTabsAddNoHistory()
@@ -61,7 +61,7 @@ public class LobbyTests
 		Assert.Equal(SAUISceneLobby.E_MENU.Lobby, Scene.menu);
 	}
 
-	// J13: the day pass asks for attendance; OK on the notice builds the calendar, today's reward
+	// The day pass asks for attendance; OK on the notice builds the calendar, today's reward
 	// (day 1 of cycle 1: 100 gold) is credited once and the day is marked.
 	[Fact]
 	public void AttendanceCreditsTodayOnce()
@@ -89,7 +89,7 @@ public class LobbyTests
 		Assert.True(Game.Run(() => false == UI<SAUILobbyAttendPopup>().isShow, 600), "attendance popup did not finish");
 	}
 
-	// J19: one mail claimed from its row, then the rest with claim-all (local claim-all leaves box
+	// One mail claimed from its row, then the rest with claim-all (local claim-all leaves box
 	// mails); each reward credited once; a mail past its time removes itself from the open box.
 	[Fact]
 	public void MailOneThenAllIsClaimedAndExpiredMailGoes()

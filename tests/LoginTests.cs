@@ -27,7 +27,7 @@ public class LoginTests
 			return AndroidDevice.calls.Exists(c => c.StartsWith("com.taltevik.unitysdk.CommonUtil._ShowMessageBox(") && c.Contains(text));
 	}
 
-	// J1: the intro asks the device for both permissions (the user grants them), takes the saved
+	// The intro asks the device for both permissions (the user grants them), takes the saved
 	// language over the device's, and opens the login scene once.
 	[Fact]
 	public void StartUpGrantsPermissionsUsesSavedLanguageAndOpensLoginOnce()
@@ -54,7 +54,7 @@ public class LoginTests
 			Assert.True(AndroidDevice.granted.SetEquals(PERMISSIONS));
 	}
 
-	// J1: with the permissions already granted no request box is shown, and without a saved
+	// With the permissions already granted no request box is shown, and without a saved
 	// language the device's language decides (Korean has its own; others start in English).
 	[Fact]
 	public void StartUpSkipsTheAskWhenGrantedAndFollowsTheDeviceLanguage()
@@ -82,7 +82,7 @@ public class LoginTests
 		}
 	}
 
-	// J2: a client older than the config's version is stopped with the store dialog; inside the
+	// A client older than the config's version is stopped with the store dialog; inside the
 	// maintenance window (config times in UTC+9) it is stopped with the server-down dialog; a config
 	// that can't be had is asked again and then told as a network error.
 	[Fact]
@@ -127,7 +127,7 @@ public class LoginTests
 		}
 	}
 
-	// J3: the patch list names the "data" bundle, it is downloaded to the save folder and loaded:
+	// The patch list names the "data" bundle, it is downloaded to the save folder and loaded:
 	// localization, the word filter and the tables answer.
 	[Fact]
 	public void PatchDownloadsTheDataBundleAndLoadsTheTables()
@@ -143,7 +143,7 @@ public class LoginTests
 		Assert.Equal("New version", Localization.Get("TEXT_NEW_VERSION"));
 	}
 
-	// J4 (local): a guest logs in through the login screen and the lobby opens with the user's data.
+	// Local: a guest logs in through the login screen and the lobby opens with the user's data.
 	[Fact]
 	public void LocalGuestReachesLobby()
 	{
@@ -152,7 +152,7 @@ public class LoginTests
 		Assert.Equal(9999999, GSingletonMono<SAUserManager>.Inst.gold);
 	}
 
-	// J4 (server): with sign-in cancelled the guest button (after its warning) creates an account on
+	// Server: with sign-in cancelled the guest button (after its warning) creates an account on
 	// the server and opens the lobby; started again, the saved guest logs in by itself to the same account.
 	[Fact]
 	public void ServerGuestCreatesAccountAndReturnsByItself()
@@ -180,7 +180,7 @@ public class LoginTests
 		Assert.Equal(uid, SAWeb.UID);
 	}
 
-	// J5: game-services sign-in gives the user id and login goes on to the touch to start; a
+	// Game-services sign-in gives the user id and login goes on to the touch to start; a
 	// cancelled sign-in leaves the platform choice (Google or guest) on screen with no user.
 	[Fact]
 	public void GameServicesSignIn()

@@ -1,4 +1,4 @@
-// Match jobs J26-J30: from the lobby's mode select through matching, the wait room and the loading
+// Matches: from the lobby's mode select through matching, the wait room and the loading
 // scene to the map's scene with the players, and the room state sent to players who join late.
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ public class MatchTests
 	static SAPlayManager Play { get { return GSingletonMono<SAPlayManager>.Inst; } }
 	static GPhotonManager Photon { get { return GSingletonPun<GPhotonManager>.Inst; } }
 
-	// J26: the survival tile matches at once: a room of map 1 is made, event 1 (join time) and event 2
+	// The survival tile matches at once: a room of map 1 is made, event 1 (join time) and event 2
 	// (setting enter time) arrive, the match popup gives way to the countdown, the master fills the
 	// room with AI players and the wait room opens; leaving it takes the lobby back and clears the match.
 	[Fact]
@@ -47,7 +47,7 @@ public class MatchTests
 		Assert.Equal("SceneLobby", SceneManager.GetActiveScene().name);
 	}
 
-	// J28: the wait room takes the pick of another character the player has, the player list follows
+	// The wait room takes the pick of another character the player has, the player list follows
 	// it; ready sends the pick (an RPC to the player's sync object) and the match loads with it.
 	[Fact]
 	public void WaitRoomPickAndReadyLoadTheMatchWithIt()
@@ -83,7 +83,7 @@ public class MatchTests
 		Assert.Equal(other, Play.myPlayer.csvChar.id.value);
 	}
 
-	// J29: the team match loads the Antenna map with the local player and the AI players, three a
+	// The team match loads the Antenna map with the local player and the AI players, three a
 	// side, each at a start point of its own team's end of the field.
 	[Fact]
 	public void AntennaLoadsBothTeamsAtTheirOwnStarts()
@@ -111,7 +111,7 @@ public class MatchTests
 		Assert.Equal(6, starts.Count);
 	}
 
-	// J29: Blackout is every one for himself: eight players, no team, each in a start group of its own.
+	// Blackout is every one for himself: eight players, no team, each in a start group of its own.
 	[Fact]
 	public void BlackoutLoadsEightPlayersWithoutTeamsApart()
 	{
@@ -128,7 +128,7 @@ public class MatchTests
 		Assert.NotEqual(-1, (Play.map as SAMapBlackout).GetRoomIndex(Play.myPlayer.tmCache.position));
 	}
 
-	// J30: the room state handed to a late joiner (S_Room through ZeroFormatter) carries the scores,
+	// The room state handed to a late joiner (S_Room through ZeroFormatter) carries the scores,
 	// the counters and each player's hp and place, and applying it puts them back.
 	[Fact]
 	public void RoomStateRoundTripsThroughSRoom()
@@ -155,7 +155,7 @@ public class MatchTests
 		Assert.True(Vector3.Distance(place, bot.tmCache.position) < 0.5f, "player not put back at his place");
 	}
 
-	// J27: another player's party invite comes in on the web socket and the invite banner shows; a
+	// Another player's party invite comes in on the web socket and the invite banner shows; a
 	// refusal goes back to him; on a second invite the accept joins his team (he is its owner) and
 	// opens the match popup for his map; his kick takes the player out of the team again and closes it.
 	[Fact]
@@ -195,7 +195,7 @@ public class MatchTests
 		}
 	}
 
-	// J27: the team screen lists a friend who is in the lobby; the invite reaches him on the web socket
+	// The team screen lists a friend who is in the lobby; the invite reaches him on the web socket
 	// with the map; his accept puts him in the team, and the kick sends him out of it again.
 	[Fact]
 	public void TeamInviteAcceptedThenKickedOut()
@@ -255,7 +255,7 @@ public class MatchTests
 		return null;
 	}
 
-	// J26 with the game server: the team tile's match asks the server (WebRpc GameMatch through Photon's
+	// With the game server: the team tile's match asks the server (WebRpc GameMatch through Photon's
 	// web hook), the server names the room on the web socket, the game meets there and goes on to the
 	// wait room of map 2.
 	[Fact]

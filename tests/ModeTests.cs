@@ -51,7 +51,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J37: each team's antenna scores view points every view period; like points put in at one's own
+	/// Each team's antenna scores view points every view period; like points put in at one's own
 	/// antenna go to the team's score; an antenna brought down by an enemy waits its repair time,
 	/// batteries cut it, and it comes back with full HP. (The like place is found by distance; the
 	/// put-in and battery are the RPCs the progress bars end in.)
@@ -122,7 +122,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J37: a defence tower wakes for an enemy in its search range, attacks it after its wake delay
+	/// A defence tower wakes for an enemy in its search range, attacks it after its wake delay
 	/// (the attack RPC sets its attack time and the tower fires its bullet), and once brought down waits its regen time before it
 	/// stands again with full HP. A rocket is unusable until the room's start delay and active time
 	/// have passed; a ride (the RPC the rocket's progress bar ends in) seats the rider, picks the
@@ -189,7 +189,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J38, J35: a dead player's weapon items land on the room's floor (SAPlayManager.GetFloorPos),
+	/// A dead player's weapon items land on the room's floor (SAPlayManager.GetFloorPos),
 	/// also where an item lies or someone stands, and inside the walls, so that walking there picks
 	/// them up (the AI players go for them); the walls hold the players in as well, on the rooms' floors.
 	/// </summary>
@@ -206,7 +206,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J38: in Blackout each room starts with a weapon item; every 25-34 s (drawn from the room's
+	/// In Blackout each room starts with a weapon item; every 25-34 s (drawn from the room's
 	/// seed) a door closes, of a room with the fewest open doors (picked from the room's seed); a
 	/// room with all doors closed loses its item and kills the AI players standing in it, in the
 	/// order of death; once all rooms are sealed everyone loses 1% of max HP a second. (The rooms
@@ -338,7 +338,7 @@ public class ModeTests
 	static T UI<T>() where T : GUIBase { return GSingletonMono<GUIManager>.Inst.Get<T>(); }
 
 	/// <summary>
-	/// J40: the play HUD of a Blackout match: status, room minimap and controls up once the ready
+	/// The play HUD of a Blackout match: status, room minimap and controls up once the ready
 	/// countdown ends; a hit shows its damage number, a kill the kill line and one player less
 	/// remaining; the local player's death
 	/// puts up the watch mode.
@@ -379,7 +379,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J41: the local player's death ends its Blackout match: the result screen comes up, the
+	/// The local player's death ends its Blackout match: the result screen comes up, the
 	/// result goes out as the "GameUpdate" web RPC once, and Exit leaves the room through SceneTemp
 	/// back to the lobby.
 	/// </summary>
@@ -426,7 +426,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J39: a new account with the tutorial on starts tutorial 1 on its first lobby entry: it joins
+	/// A new account with the tutorial on starts tutorial 1 on its first lobby entry: it joins
 	/// practice map 3 by itself, and each step moves on from the SAActon.Log the game makes when the
 	/// player does it (three normal attacks pressed one after another on the attack button, SAUIPlayInput.OnPressSkill/OnUnpressSkill; a
 	/// charge attack not counting for them, and a charge attack as the attack button sends it through SAObjectSkill.SendSkillReady; a
@@ -502,7 +502,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J39, J26: leaving the practice tutorial midway (the practice exit) stops it uncompleted, so
+	/// Leaving the practice tutorial midway (the practice exit) stops it uncompleted, so
 	/// back in the lobby's mode select a mode starts.
 	/// </summary>
 	[Fact]
@@ -520,7 +520,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J39, J34: the survival mode chosen the first time (SAActon BattleSchool) starts tutorial 2 on
+	/// The survival mode chosen the first time (SAActon BattleSchool) starts tutorial 2 on
 	/// the Blackout map with weapon 1002, whose skill on the skill button (after a practice match
 	/// with weapon 1001) drops the player's summon and moves on to a monster (SAPlayFuncManager.CreateDummy);
 	/// its death brings the result, and the tutorial is complete.
@@ -548,7 +548,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J39: no room of the battle school closes under tutorial 2; the player dead before its end
+	/// No room of the battle school closes under tutorial 2; the player dead before its end
 	/// leaves it through the result stopped and uncompleted, so the survival mode starts it again.
 	/// </summary>
 	[Fact]
@@ -569,7 +569,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J42: the ping guard, shown by the play scene: a high ping alone in the room never drops it
+	/// The ping guard, shown by the play scene: a high ping alone in the room never drops it
 	/// and puts up no warning; a connection lost for good puts up the warning, and after 10 s of it
 	/// the game ends the session (SAWeb.Disconnect) and goes back to the login scene.
 	/// </summary>
@@ -595,7 +595,7 @@ public class ModeTests
 	}
 
 	/// <summary>
-	/// J42, J30: a lost connection in a match puts up the warning; GPhotonManager reconnects and
+	/// A lost connection in a match puts up the warning; GPhotonManager reconnects and
 	/// rejoins the same room, the room data from the room properties is applied (SAPlayManager's
 	/// S_Room), and the player syncs again: the warning goes, the session goes on past the
 	/// warning's 10 s and the player moves.

@@ -1,4 +1,4 @@
-// J31-J36: the play field of a match started from the lobby (Game.Match): movement, skills and
+// The play field of a match started from the lobby (Game.Match): movement, skills and
 // damage, buffs, bullets/summons/monsters, AI players, items. Physics and NavMesh are plain in the
 // engine stand-in: where a rule rests on a hit, the test drives the game's own call as its caller
 // does (named so in the test).
@@ -58,7 +58,7 @@ public class PlayTests
 		Game.Run(() => false, n);
 	}
 
-	// J31: the direction pad moves the local player (SAUIPlayInput -> SetMoving -> sync -> transform);
+	// The direction pad moves the local player (SAUIPlayInput -> SetMoving -> sync -> transform);
 	// a stun, a skill's RPC on its way and death stop it.
 	[Fact]
 	public void DPadMovesPlayer_StunSkillAndDeathStopIt()
@@ -103,7 +103,7 @@ public class PlayTests
 		pad.isPressed = false;
 	}
 
-	// J47: the play camera's rig follows its player over Blackout's rooms (x -5..25, z -15..5) and stops
+	// The play camera's rig follows its player over Blackout's rooms (x -5..25, z -15..5) and stops
 	// where its view meets the map's edge (SACSVMap's scroll size, centred on the origin).
 	[Fact]
 	public void CameraFollowsItsPlayerAndStopsAtTheMapsEdge()
@@ -123,7 +123,7 @@ public class PlayTests
 		Assert.InRange(rig.position.z, 15f, 20f);
 	}
 
-	// J32: skills as the skill buttons send them (SAObjectSkill.SendSkillUse): the weapon skill
+	// Skills as the skill buttons send them (SAObjectSkill.SendSkillUse): the weapon skill
 	// costs its mp and hits the enemy in reach with the table damage, and is not ready without the
 	// mp; the attack misses an enemy out of reach; the killing hit is counted for both sides and
 	// the dead player comes back after the respawn time with full hp.
@@ -185,7 +185,7 @@ public class PlayTests
 		Assert.True(enemy.buff.Has(SACSVBuff.E_TYPE.Invincibility));
 	}
 
-	// J32: mp in the scale of its refill (a point each 7 s) and of the pips over the player (one a
+	// Mp in the scale of its refill (a point each 7 s) and of the pips over the player (one a
 	// point): the weapon skill, used with all the mp spent, is ready again well within the match.
 	[Fact]
 	public void WeaponSkillReadyAgainAsMpRefills()
@@ -198,7 +198,7 @@ public class PlayTests
 		Assert.True(Game.Run(() => my.IsSkillReady(skill, true), 30 * 30), "mp " + my.skillSlot.mp + " of " + my.skillSlot.maxMP);
 	}
 
-	// J32 rules: a shield takes a hit, invincibility refuses it (and the stun it carries), a heal
+	// Buff rules: a shield takes a hit, invincibility refuses it (and the stun it carries), a heal
 	// stops at max hp and does not raise the dead; hits and heals as the skill queue sends them
 	// (SetDamage/SetHeal with the RPC pass).
 	[Fact]
@@ -241,7 +241,7 @@ public class PlayTests
 		Assert.Equal(0, my.hp);
 	}
 
-	// J33: each buff kind on the local player, added as the game adds them (SABuffManager.Add at
+	// Each buff kind on the local player, added as the game adds them (SABuffManager.Add at
 	// the shared time), acting over time and ending at its duration.
 	[Fact]
 	public void EachBuffKindActsAndEnds()
@@ -300,7 +300,7 @@ public class PlayTests
 		Assert.False(my.buff.Has(SACSVBuff.E_TYPE.Ward));
 	}
 
-	// J34: a bullet skill (weapon 1002's attack) sends its bullet through SABulletManager to the
+	// A bullet skill (weapon 1002's attack) sends its bullet through SABulletManager to the
 	// enemy in front, which takes the hit; the summon skill (weapon 1002's skill: its bullet drops
 	// a summon) leaves a summon in SASummonManager that ends at its duration; a monster added to
 	// SAMonsterManager takes hits and dies out of it. Skills sent as the skill button sends them.
@@ -339,7 +339,7 @@ public class PlayTests
 		return null;
 	}
 
-	// J34: a monster of the Blackout map (the practice dummy SAPlayFuncManager.CreateDummy puts in
+	// A monster of the Blackout map (the practice dummy SAPlayFuncManager.CreateDummy puts in
 	// a room) takes hits as the skill queue sends them and dies out of SAMonsterManager.
 	[Fact]
 	public void MonsterTakesHitsAndDies()
@@ -359,7 +359,7 @@ public class PlayTests
 		Assert.True(Game.Run(() => 0 == Play.monster.hashData.Count, 30 * 5));
 	}
 
-	// J35: the AI players of the match act on their own: they move and go on using their skills
+	// The AI players of the match act on their own: they move and go on using their skills
 	// (more than two uses an AI player on the whole; a skill lock that never clears stops each at one).
 	[Fact]
 	public void AIPlayersMoveAndAttack()
@@ -400,7 +400,7 @@ public class PlayTests
 		my.objSync.ResetPos();
 	}
 
-	// J36: walking onto an item picks it up (SAPlayManager.GetItem): the heal box's heal, the drop
+	// Walking onto an item picks it up (SAPlayManager.GetItem): the heal box's heal, the drop
 	// of a broken item box (its last hit as the skill queue sends it), a weapon item, a like.
 	[Fact]
 	public void ItemsArePickedUpByWalkingOnThem()
@@ -466,7 +466,7 @@ public class PlayTests
 		Assert.Null(Play.like.Find(901));
 	}
 
-	// J39: an emotion ends when the animator is back in a state tagged "Ready" (the emotion
+	// An emotion ends when the animator is back in a state tagged "Ready" (the emotion
 	// controller's states): the practice dummy cries when hit and then walks on.
 	[Fact]
 	public void DummysCryEnds_ItWalksOn()
@@ -480,7 +480,7 @@ public class PlayTests
 		Assert.True(Game.Run(() => pos != dummy.tmCache.position, 150), "the dummy stands still");
 	}
 
-	// J36: a like another player picks up in its last 3 s (with one player in the room the pick-up
+	// A like another player picks up in its last 3 s (with one player in the room the pick-up
 	// RPC runs at once and the like is back in the pool) starts no blinking on the inactive like.
 	[Fact]
 	public void LikeTakenInItsLastSeconds_NoCoroutineOnThePooledLike()

@@ -1,4 +1,4 @@
-// Jobs J14-J18 in the lobby: shop goods, daily pieces, in-app goods, box slots, star box. The
+// In the lobby: shop goods, daily pieces, in-app goods, box slots, star box. The
 // purchases and box openings that the server answers run against the server stand-in (Game.Server),
 // with a fresh account per test (a fresh device id signs in).
 using System;
@@ -90,7 +90,7 @@ public class ShopTests
 		return GSingleton<SACSVManager>.Inst.weapon.hashList.Keys.Sum(id => User.GetWeaponPieceAmount(id));
 	}
 
-	// J14: a box bought for cash opens at once on the box screen and its contents are credited; gold
+	// A box bought for cash opens at once on the box screen and its contents are credited; gold
 	// bought for cash is credited; each price is taken from the balance.
 	[Fact]
 	public void ShopGoodsTakeThePriceAndCreditTheGoods()
@@ -118,7 +118,7 @@ public class ShopTests
 		Assert.False(UI<SAUILobbyShopConfirm>().isShow);
 	}
 
-	// J14: with too little cash the purchase is refused with the lack-of-cash message (nothing taken,
+	// With too little cash the purchase is refused with the lack-of-cash message (nothing taken,
 	// no box screen), whose "yes" leads to the cash tab; a tile above the player's arena grade is locked.
 	[Fact]
 	public void ShopRefusesShortBalanceAndLockedGrade()
@@ -142,7 +142,7 @@ public class ShopTests
 		Assert.False(UI<SAUILobbyShopConfirm>().isShow);
 	}
 
-	// J15: the daily piece slots: the free one credits its pieces, the ad one opens the ad's box,
+	// The daily piece slots: the free one credits its pieces, the ad one opens the ad's box,
 	// the gold one takes its price; each slot is then marked bought and a second touch does nothing.
 	[Fact]
 	public void DailyPieceSlotsFreeAdAndGold()
@@ -192,7 +192,7 @@ public class ShopTests
 		Assert.Equal(Localization.Get("TEXT_SHOP_CATEGORY_PIECE_DESC") + SAConfig.TimeToString(86340), UI<SAUILobbyShop>().uiLabelTime.text);
 	}
 
-	// J16: with the licence check refusing, the in-app goods stay greyed and a touch opens nothing;
+	// With the licence check refusing, the in-app goods stay greyed and a touch opens nothing;
 	// no cash is granted.
 	[Fact]
 	public void InAppGoodsGreyedAndNothingGranted()
@@ -209,7 +209,7 @@ public class ShopTests
 		Assert.Equal(cash, User.cash);
 	}
 
-	// J17: a box slot as the player goes through it: its info (cost to open now from CRITERIA_MIN and
+	// A box slot as the player goes through it: its info (cost to open now from CRITERIA_MIN and
 	// CASH_PER_MIN), "open" starts its timer, an ad takes AD_BOX_OPEN_DEC_TIME off (here all of it),
 	// and the finished box opens on the box screen, its contents credited and the slot emptied.
 	[Fact]
@@ -252,7 +252,7 @@ public class ShopTests
 		Assert.Equal(SAUIRewardBoxItem.E_BOX_TYPE.Empty, slot.type);
 	}
 
-	// J17: opening for cash is refused with the lack-of-cash message when the cash is short (box kept);
+	// Opening for cash is refused with the lack-of-cash message when the cash is short (box kept);
 	// with enough it takes the price shown, opens the box and credits it.
 	[Fact]
 	public void BoxSlotOpenForCash()
@@ -283,7 +283,7 @@ public class ShopTests
 		Assert.True(User.gold > gold, "box gold not credited");
 	}
 
-	// J18: with the star gauge full (the local player's data) the star box opens the daily box; its
+	// With the star gauge full (the local player's data) the star box opens the daily box; its
 	// pieces are chosen on the daily select screen and everything is credited; the star box then
 	// shows the reset time and a second touch opens nothing.
 	[Fact]
@@ -313,7 +313,7 @@ public class ShopTests
 		Assert.False(UI<SAUIOpenBox>().isShow);
 	}
 
-	// J18: with the gauge short (a new server account) the star box only says so.
+	// With the gauge short (a new server account) the star box only says so.
 	[Fact]
 	public void StarBoxRefusedWhenGaugeShort()
 	{

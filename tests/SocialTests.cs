@@ -1,4 +1,4 @@
-// Jobs J20-J25: friends, rank, daily quests, management, chat, profile views.
+// Friends, rank, daily quests, management, chat, profile views.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -63,7 +63,7 @@ public class SocialTests
 		return found;
 	}
 
-	// J20: a player found by nickname is asked; once they accept the game hears it on the web
+	// A player found by nickname is asked; once they accept the game hears it on the web
 	// socket and lists them; deleting counts toward the day's limit.
 	[Fact]
 	public void FriendRequestAcceptedThenDeleted()
@@ -104,7 +104,7 @@ public class SocialTests
 		}
 	}
 
-	// J20: a received request can be refused or accepted; at the day's delete limit the delete
+	// A received request can be refused or accepted; at the day's delete limit the delete
 	// never reaches the server; a blocked player is listed until unblocked.
 	[Fact]
 	public void IncomingRequestsDeleteLimitAndBlock()
@@ -165,7 +165,7 @@ public class SocialTests
 		}
 	}
 
-	// J21: the rank popup asks for both lists; the top list is ranked by win points (ties by
+	// The rank popup asks for both lists; the top list is ranked by win points (ties by
 	// the lower previous points) and the friend list holds the player.
 	[Fact]
 	public void RankListsFillOnShow()
@@ -187,7 +187,7 @@ public class SocialTests
 		Assert.All(rows, r => Assert.False(r.IsInvoking("_OnInvokeRequest")));
 	}
 
-	// J22: progress counts only the quest's own target and stops at its count; the reward is
+	// Progress counts only the quest's own target and stops at its count; the reward is
 	// claimed once; "one more" by ad brings a new quest.
 	[Fact]
 	public void QuestProgressRewardAndMoreByAd()
@@ -220,7 +220,7 @@ public class SocialTests
 		Assert.NotEqual(0, quest.id);
 	}
 
-	// J22: on the server the change goes ADBegin -> rewarded ad -> ADEnd, and once the server has
+	// On the server the change goes ADBegin -> rewarded ad -> ADEnd, and once the server has
 	// counted the quest to its target (match results as Photon's web hook "GameUpdate" brings them, a
 	// box opened) the claim is paid from the server's answer.
 	[Fact]
@@ -253,7 +253,7 @@ public class SocialTests
 		if (isGold) Assert.True(Game.Wait(() => gold + reward == User.gold, 10));
 	}
 
-	// J23: selecting an owned character keeps it; a level-up takes the row's pieces and gold and
+	// Selecting an owned character keeps it; a level-up takes the row's pieces and gold and
 	// is refused when pieces are short or at max level.
 	[Fact]
 	public void ManagementSelectAndLevelUp()
@@ -299,7 +299,7 @@ public class SocialTests
 		Assert.Equal(9999, User.GetCharPieceAmount(id));
 	}
 
-	// J24: a lobby message loses its markup and bad words before the other player gets it; a
+	// A lobby message loses its markup and bad words before the other player gets it; a
 	// repeated message mutes the sender; a channel typed in the channel popup moves the talk (a
 	// negative one is refused); a touch on another player's chat line starts a whisper to them
 	// (not on one's own line).
@@ -368,7 +368,7 @@ public class SocialTests
 		chat.uiLinkLabelOnClick.SendMessage("OnClick");
 	}
 
-	// J25: profile, arena grade and event views show the player's data; the level-up badge
+	// Profile, arena grade and event views show the player's data; the level-up badge
 	// counts again only when its flag is raised.
 	[Fact]
 	public void ProfileArenaGradeEventAndBadges()
@@ -414,7 +414,7 @@ public class SocialTests
 
 	}
 
-	// J25: a pending abort reward is replayed once in the box popup, the currencies and pieces
+	// A pending abort reward is replayed once in the box popup, the currencies and pieces
 	// taken back first so the popup's credit leaves the totals as they were.
 	[Fact]
 	public void AbortRewardReplayedOnce()

@@ -4,7 +4,7 @@ using Xunit;
 
 public class TableTests
 {
-	// J43: every table loads through SACSVManager and answers its look-ups from the rows.
+	// Every table loads through SACSVManager and answers its look-ups from the rows.
 	[Fact]
 	public void TablesLoadAndAnswerLookUps()
 	{
