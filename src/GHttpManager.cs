@@ -19,6 +19,7 @@ public class GHttpManager : GSingletonMono<GHttpManager>
 		public func onCallback;
 	}
 	GQueue<S_Packet> m_queuePacket = new GQueue<S_Packet>();
+	bool m_IsSyncRunning = false;
 
 	public int requestCount
 	{
@@ -46,10 +47,11 @@ public class GHttpManager : GSingletonMono<GHttpManager>
 	{
 		if (IsSync)
 		{
-			// A sync request is queued only when others are already waiting. With an empty queue
-			// it starts at once.
-			if (0 == m_queuePacket.Count)
+			// A sync request is queued while another sync request is in flight; otherwise it
+			// starts at once.
+			if (false == m_IsSyncRunning)
             {
+				m_IsSyncRunning = true;
 				StartCoroutine(OnWaitingForResponse(url, wwwForm, data, onCallback, true));
 			}
 			else
@@ -128,6 +130,9 @@ public class GHttpManager : GSingletonMono<GHttpManager>
 			}
 
 		} while (false == string.IsNullOrEmpty(error) && 0 < m_nRequestCount);
+
+		if (IsSync)
+			m_IsSyncRunning = (string.IsNullOrEmpty(error) && 0 < m_queuePacket.Count);
 		
 		if (false == string.IsNullOrEmpty(error))
 		{

@@ -59,11 +59,11 @@ public class GInput : UnityEngine.MonoBehaviour
 			// 드래그 종료시 남은 버퍼 처리
 			float fDeltaTime_Calc	= UnityEngine.Time.time - this.pressedTime;
 			UnityEngine.Vector3 vDelta		= m_vDrag;
+			// At least one frame, so a release in the drag's own frame does not divide by zero.
+			fDeltaTime_Calc			= UnityEngine.Mathf.Max(UnityEngine.Time.deltaTime, fDeltaTime_Calc);
 			// For example, 0.1 seconds since the last drag times 10 gives 1, leaving the delta
 			// unchanged; a quicker release enlarges it.
 			float fDeltaTime_Calc_Delta = (fDeltaTime_Calc * this.unPressSmooth);
-			// This clamped value is not used in the division below.
-			fDeltaTime_Calc			= UnityEngine.Mathf.Max(UnityEngine.Time.deltaTime, fDeltaTime_Calc);
 
 			vDelta.x				/= fDeltaTime_Calc_Delta;
 			vDelta.y				/= fDeltaTime_Calc_Delta;

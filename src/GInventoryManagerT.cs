@@ -21,6 +21,16 @@ public class GInventoryManager<T> : GInventoryManager
 
     //------------------------------------------------------------------------------
     /**
+    @brief		
+    */
+    public override void RemoveAll()
+    {
+        base.RemoveAll();
+        m_hashType.Clear();
+    }
+
+    //------------------------------------------------------------------------------
+    /**
     @brief
     	데이타 담을만한 인벤토리 종류가 비어 있는지.
     	@param type 인벤 종류

@@ -589,6 +589,9 @@ public class GPhotonObject : Photon.MonoBehaviour
 				if( false == m_hashRPC.TryGetValue( rpcMethodName, out find ) )
 				{
 					find = GetType().GetMethod( rpcMethodName, BindingFlags.Instance|BindingFlags.NonPublic|BindingFlags.Public );
+					// Only the OnRPC* handlers may be called by name from the network.
+					if( null != find && false == find.Name.StartsWith( "OnRPC" ) )
+						find = null;
 					m_hashRPC.Add( rpcMethodName, find );
 				}
 

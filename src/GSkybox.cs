@@ -81,7 +81,8 @@ public class GSkybox : MonoBehaviour
             }
             else
             {
-                // The blend material has already been installed as the skybox at this point.
+                // The current skybox goes back in place of the blend material.
+                RenderSettings.skybox = oldMtr;
                 enabled = false;
             }
         }

@@ -578,7 +578,7 @@ public class SAObjectAIBlackout : SAObjectAI
 		}
 
 		if (0 > x ||
-			2 <= x)
+			3 <= x)
 		{
 			return false;
 		}
@@ -589,8 +589,7 @@ public class SAObjectAIBlackout : SAObjectAI
 			return false;
 		}
 
-		// Rooms are indexed row-major in a 3-wide grid: index = x + y*3, so (1,1) is 4. Note that
-		// x and y are accepted only in the range 0..1.
+		// Rooms are indexed row-major in a 3-wide, 2-high grid: index = x + y*3, so (1,1) is 4.
 		int nRoomIndex = x + (y * 3);
 
 		// 알림 방은 제외

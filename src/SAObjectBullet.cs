@@ -270,12 +270,12 @@ public class SAObjectBullet : SAObject {
 					objRiderPlayer.tmCache.position = tmCache.position;
 					objRiderPlayer.tmCache.rotation = Quaternion.LookRotation( vDir, Vector3.up );
 				}
-				objRiderPlayer = null;
 			}
 
-			// Area damage and push or pull run at the end point after the rider is released, so
-			// the rider is not pushed or hit by its own bullet.
+			// Area damage runs at the end point while the rider is still known, so the rider is not
+			// hit by its own bullet.
 			_SetDamage( csv.range.value );
+			objRiderPlayer = null;
 
 			// movement objects
 			_UpdateObjectMovement( tmCache.position );

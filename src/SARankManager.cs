@@ -215,13 +215,13 @@ public class SARankManager : GSingletonMono<SARankManager>
         // together with them.
         m_listFriend.Add(m_stDataMe);
         _SetFriendRank(m_listFriend);
+        // Cancelled before the callback, so a callback calling RequestFriendRank again starts a
+        // new poll.
+        this.CancelInvoke("OnInvokeFriendResponseCB");
         if (null != m_callbackFriend)
         {
             m_callbackFriend(m_listFriend);
         }
-        // Cancelled after the callback, so a callback calling RequestFriendRank again finds a poll
-        // still running and skips the clear.
-        this.CancelInvoke("OnInvokeFriendResponseCB");
     }
     public void OnWebResponseGetRankListCB(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
     {

@@ -45,8 +45,9 @@ public class SAUIChatChangeChannel : GUIBase
 
         int nChannel = GValueParse.IntParse(uiLabelInput.text);
 
-        // A negative entry shows an error and puts 1 in the field; zero is not rejected here.
-        if (0 > nChannel)
+        // Zero (also what an empty or non-numeric entry reads as) or a negative entry shows an
+        // error and puts 1 in the field.
+        if (0 >= nChannel)
         {
             GSingletonMono<GUIManager>.Inst.Get<SAUIToastMessage>().Show(Localization.Get("TEXT_CHAT_CHANNEL_ERROR"));
 

@@ -154,7 +154,8 @@ public class FrameworkTests
 
 	// Touches set on the Input stand-in reach a registered GInput as press, click, double
 	// click (second tap close by), drag (past the 40 px threshold, not a click), two-finger zoom
-	// (fingers apart) and rotate (fingers moving together); a disabled GInput gets nothing.
+	// (fingers apart) and rotate (fingers moving together); a release in the drag's own frame
+	// replays a finite drag; a disabled GInput gets nothing.
 	[Fact]
 	public void InputGesturesReachRegisteredInput()
 	{
@@ -186,6 +187,13 @@ public class FrameworkTests
 		Touches(new Touch(0, new Vector2(50, 150), TouchPhase.Ended), new Touch(1, new Vector2(350, 150), TouchPhase.Ended));
 		Assert.Contains("zoom 100 at 200", input.log);
 		Assert.Contains("rotate 50,0", input.log);
+
+		input.log.Clear();
+		input.OnPress(0, new Vector3(100, 100, 0));
+		input.OnDrag(new Vector3(120, 100, 0), new Vector3(20, 0, 0));
+		input.OnUnPress(0, new Vector3(120, 100, 0));
+		Assert.Equal(3, input.log.Count);
+		Assert.True(float.IsFinite(float.Parse(input.log[2].Substring("drag ".Length).Split(',')[0])), input.log[2]);
 
 		input.log.Clear();
 		input.enabled = false;

@@ -129,7 +129,8 @@ public class MatchTests
 	}
 
 	// The room state handed to a late joiner (S_Room through ZeroFormatter) carries the scores,
-	// the counters and each player's hp and place, and applying it puts them back.
+	// the counters and each player's hp and place, and applying it puts them back. An RPC by name
+	// runs only an OnRPC handler: a private method named in it is not called.
 	[Fact]
 	public void RoomStateRoundTripsThroughSRoom()
 	{
@@ -153,6 +154,12 @@ public class MatchTests
 		Assert.Equal(kills, Play.GetCountInfo(Play.hashKillCount, 1000));
 		Assert.Equal(321, bot.hp);
 		Assert.True(Vector3.Distance(place, bot.tmCache.position) < 0.5f, "player not put back at his place");
+
+		SAObjectSync sync = Photon.objMyPlayer as SAObjectSync;
+		Assert.True(sync.dataLoadingComplete.value);
+		sync.SendRPCData("OnDisable", PhotonTargets.All);
+		Game.Run(() => false, 2);
+		Assert.True(sync.dataLoadingComplete.value, "a non-RPC method ran by name");
 	}
 
 	// Another player's party invite comes in on the web socket and the invite banner shows; a

@@ -126,8 +126,9 @@ public class ModeTests
 	/// (the attack RPC sets its attack time and the tower fires its bullet), and once brought down waits its regen time before it
 	/// stands again with full HP. A rocket is unusable until the room's start delay and active time
 	/// have passed; a ride (the RPC the rocket's progress bar ends in) seats the rider, picks the
-	/// landing point from the room's seed, fires at the countdown's end and frees the rocket at the
-	/// respawn time. (The enemy is placed at the tower; the search is by distance.)
+	/// landing point from the room's seed, fires at the countdown's end, lands without hitting its
+	/// rider and frees the rocket at the respawn time. (The enemy is placed at the tower; the search
+	/// is by distance.)
 	/// </summary>
 	[Fact]
 	public void DefenceWakesAttacksAndRepairs_RocketRidesAndFires()
@@ -184,6 +185,11 @@ public class ModeTests
 		Assert.Equal(1, PM.GetCountInfo(PM.hashUseRocketCount, my.index));
 		Assert.True(Game.Run(() => null != rocket.objBullet, 120), "rocket did not fire");
 		Assert.True(Photon.timeStamp >= rocket.countdownEndTimestamp);
+		SAObjectBullet shot = rocket.objBullet;
+		int myHp = my.hp;
+		Assert.True(Game.Run(() => null == shot.objRiderPlayer, 300), "rocket did not land");
+		Game.Run(() => false, 10);
+		Assert.Equal(myHp, my.hp);
 		Assert.True(Game.Run(() => 0 == rocket.respawnTimestamp, (int)(csvMap.rocketRespawnTime.value * 30) + 120), "rocket not freed");
 		Assert.True(Photon.timeStamp >= respawn);
 	}
@@ -203,6 +209,35 @@ public class ModeTests
 		Assert.InRange(PM.GetFloorPos(new Vector3(-4f, 0f, -3f), new Vector3(-9f, 0f, -3f)).x, -5f, -4f);
 		// a player pushed (or walking) towards that wall stops short of it, on room 0's floor
 		Assert.Equal(0, (PM.map as SAMapBlackout).GetRoomIndex(PM.myPlayer.GetColliderCastPos(new Vector3(-2f, 0f, -3f), new Vector3(-9f, 0f, -3f), Quaternion.identity, false, true)));
+	}
+
+	/// <summary>
+	/// An AI player in the room announced to be sealed leaves it by its one open door, also into
+	/// the grid's third column (room 1's right door, into room 2).
+	/// </summary>
+	[Fact]
+	public void Blackout_AIPlayerLeavesTheAnnouncedRoomByItsOpenDoor()
+	{
+		Game.Match(1);
+		SAMapBlackout map = PM.map as SAMapBlackout;
+		SAObjectPlayer ai = null;
+		foreach (var pair in PM.aiPlayer.hashPlayer)
+		{
+			SAObjectPlayer p = PM.FindObjectPlayer(pair.Key);
+			if (null == ai)
+				ai = p;
+			else
+				p.objectAI.enabled = p.enabled = false;
+		}
+		map.SetCloseDoor(1, (int)SAMapBlackout.E_DIR.Left);
+		map.SetCloseDoor(1, (int)SAMapBlackout.E_DIR.Bottom);
+		Vector3 pos;
+		Quaternion rot;
+		map.GetRoomRandomPos(1, out pos, out rot);
+		ai.tmCache.position = pos;
+		map.SetCloseRoomNotice(1);
+		Assert.Equal(1, map.noticeRoomIndex);
+		Assert.True(Game.Run(() => 2 == map.GetRoomIndex(ai.tmCache.position), 30 * 8), "AI player stayed in room " + map.GetRoomIndex(ai.tmCache.position));
 	}
 
 	/// <summary>

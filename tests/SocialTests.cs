@@ -166,7 +166,8 @@ public class SocialTests
 	}
 
 	// The rank popup asks for both lists; the top list is ranked by win points (ties by
-	// the lower previous points) and the friend list holds the player.
+	// the lower previous points) and the friend list holds the player. The friend list asked for
+	// again from its own answer is answered again, and the wait popup goes.
 	[Fact]
 	public void RankListsFillOnShow()
 	{
@@ -185,6 +186,10 @@ public class SocialTests
 		SAUILobbyRankFriendItem[] rows = rank.uiGridFriend.GetComponentsInChildren<SAUILobbyRankFriendItem>();
 		rank.OnClickClose();
 		Assert.All(rows, r => Assert.False(r.IsInvoking("_OnInvokeRequest")));
+
+		int answers = 0;
+		GSingletonMono<SARankManager>.Inst.RequestFriendRank(list => GSingletonMono<SARankManager>.Inst.RequestFriendRank(again => ++answers));
+		Assert.True(Game.Wait(() => 1 == answers && false == UI<SAUIWait>().isShow, 5), "friend rank asked again never answered");
 	}
 
 	// Progress counts only the quest's own target and stops at its count; the reward is
@@ -300,8 +305,8 @@ public class SocialTests
 	}
 
 	// A lobby message loses its markup and bad words before the other player gets it; a
-	// repeated message mutes the sender; a channel typed in the channel popup moves the talk (a
-	// negative one is refused); a touch on another player's chat line starts a whisper to them
+	// repeated message mutes the sender; a channel typed in the channel popup moves the talk (zero
+	// or a negative one is refused); a touch on another player's chat line starts a whisper to them
 	// (not on one's own line).
 	[Fact]
 	public void ChatFilteredRelayedMutedAndChannel()
@@ -332,10 +337,13 @@ public class SocialTests
 			chat.OnClickChannelChange();
 			SAUIChatChangeChannel change = UI<SAUIChatChangeChannel>();
 			Assert.True(change.isShow);
-			change.uiInputChannel.value = "-1";
-			change.OnClickChangeChannel();
-			Assert.True(change.isShow);
-			Assert.Equal("1", change.uiInputChannel.value);
+			foreach (string refused in new[] { "-1", "0" })
+			{
+				change.uiInputChannel.value = refused;
+				change.OnClickChangeChannel();
+				Assert.True(change.isShow);
+				Assert.Equal("1", change.uiInputChannel.value);
+			}
 			change.uiInputChannel.value = "7";
 			change.OnClickChangeChannel();
 			Assert.True(Game.Wait(() => 7 == GSingletonMono<SAWebSocketManager>.Inst.channelIndex));
